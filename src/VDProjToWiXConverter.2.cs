@@ -1,0 +1,1281 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Collections.Generic;
+using System.Xml;
+
+namespace ObroVik.Installer
+{
+	#region VDProjToWiXConverter
+	/// <summary>
+	/// Class VDProjToWiXConverter.
+	/// </summary>
+	internal partial class VDProjToWiXConverter : IDisposable
+	{
+		/// <summary>
+		/// Parses the file system.
+		/// </summary>
+		private void ParseFileSystem()
+		{
+			// Holds the comment node that sits just before TARGETDIR. Properties, the on-demand
+			// binary and the folder custom actions found later are placed relative to it, so they
+			// land ahead of the directory tree and not after it.
+			XmlNode topLevelDirectory = null;
+
+			if ((xmlContent != null) && xmlContent.HasChildNodes)
+			{
+				XmlElement productFragment = null;
+				if (this.ParseCommonProperties(ref productFragment))
+				{
+					string tempData;
+					string tempItemString;
+					XmlAttribute tempAttr;
+					string tempBinaryId;
+					string tempFileId;
+					XmlElement productFragmentDll;
+					XmlElement productFragmentWebCustomAction;
+					XmlElement productFragmentGroupRef;
+					XmlElement productFragmentComponent;
+					XmlElement productFragmentRegistryKey;
+					XmlElement productFragmentRegistryValue;
+					XmlElement productFragmentMergeRef;
+
+					// Configurations and project outputs are parsed before anything else reads
+					// them, and fileList is filled only later by ParseFiles.
+					this.ParseConfigurations();
+					this.ParseProjectOutputs();
+
+					#region Locators
+					// For this project type no locators or launch conditions are emitted. The same
+					// type also skips the component groups, the main feature and the upgrade
+					// element, and it is the only one that gets the UI and admin sequences.
+					if (this.projectType != "{06A35CCD-C46D-44D5-987B-CF40FF872267}")
+					{
+						this.ParseLocators();   // Locators
+						if (this.locatorList.Count > 0)
+						{
+							foreach (LocatorProperties locatorItem in this.locatorList)
+							{
+								// The search elements below are nested inside this Property, so
+								// the property receives whatever the search finds.
+								XmlElement productFragmentLocator = this.wsxContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
+								AddXmlAttribute(productFragmentLocator, "Id", locatorItem.Property, this.wsxContent);
+								InsertNewXmlNode(productFragment, productFragmentLocator, this.wsxContent);
+
+								if (locatorItem.Type.Equals("{B8A5E33E-1082-4FE2-AC2E-1197791E9409}", StringComparison.InvariantCultureIgnoreCase))
+								{
+									#region Search by file version
+									InsertCommentXmlNode(" The '" + locatorItem.Name + "' Windows Installer Search. ", productFragmentLocator, this.wsxContent);
+									XmlElement productFragmentSearch = this.wsxContent.WxsDocument.CreateElement("ComponentSearch", WixFiles.WixNamespaceUri);
+									// The Id is a fresh GUID with hyphens turned into underscores
+									// and an underscore prefix so it forms a valid identifier. For
+									// example, 0f8fad5b-d9cb-469f-a165-70867728950e becomes
+									// _0f8fad5b_d9cb_469f_a165_70867728950e. A new value is
+									// produced on every run.
+									AddXmlAttribute(productFragmentSearch, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wsxContent);
+									AddXmlAttribute(productFragmentSearch, "Guid", locatorItem.ComponentId, this.wsxContent);
+									InsertNewXmlNode(productFragmentLocator, productFragmentSearch, this.wsxContent);
+									#endregion
+								}
+								else if (locatorItem.Type.Equals("{CF66B7F7-B7DA-4B08-A67A-233430638C9C}", StringComparison.InvariantCultureIgnoreCase))
+								{
+									#region Search the registry value
+									InsertCommentXmlNode(" The '" + locatorItem.Name + "' Registry Search. ", productFragmentLocator, this.wsxContent);
+									XmlElement productFragmentSearch = this.wsxContent.WxsDocument.CreateElement("RegistrySearch", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentSearch, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wsxContent);
+									AddXmlAttribute(productFragmentSearch, "Root", locatorItem.Root, this.wsxContent);
+									AddXmlAttribute(productFragmentSearch, "Key", locatorItem.RegKey, this.wsxContent);
+									AddXmlAttribute(productFragmentSearch, "Name", locatorItem.Value, this.wsxContent);
+									// Raw type makes the property receive the registry value as
+									// stored rather than as a path.
+									AddXmlAttribute(productFragmentSearch, "Type", "raw", this.wsxContent);
+									InsertNewXmlNode(productFragmentLocator, productFragmentSearch, this.wsxContent);
+									#endregion
+								}
+								else if (locatorItem.Type.Equals("{39E1837C-0DB9-45A2-89C8-438377A77565}", StringComparison.InvariantCultureIgnoreCase))
+								{
+									#region Search the directory (by using the file search)
+									InsertCommentXmlNode(" The '" + locatorItem.Name + "' File Search. ", productFragmentLocator, this.wsxContent);
+									XmlElement productFragmentSearch = this.wsxContent.WxsDocument.CreateElement("DirectorySearch", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentSearch, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wsxContent);
+									AddXmlAttribute(productFragmentSearch, "Depth", locatorItem.Depth, this.wsxContent);
+									AddXmlAttribute(productFragmentSearch, "Path", locatorItem.Folder, this.wsxContent);
+									InsertNewXmlNode(productFragmentLocator, productFragmentSearch, this.wsxContent);
+
+									// The file search is nested inside the directory search, so
+									// the file is looked for under Path down to Depth levels.
+									XmlElement productFragmentZFileSearch = this.wsxContent.WxsDocument.CreateElement("FileSearch", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentZFileSearch, "Name", locatorItem.FileName, this.wsxContent);
+									// Each limit is written only when the source gave it, so an
+									// empty limit adds no constraint.
+									if (!string.IsNullOrEmpty(locatorItem.MinVesion))
+									{
+										AddXmlAttribute(productFragmentZFileSearch, "MinVersion", locatorItem.MinVesion, this.wsxContent);
+									}
+									if (!string.IsNullOrEmpty(locatorItem.MaxVersion))
+									{
+										AddXmlAttribute(productFragmentZFileSearch, "MaxVersion", locatorItem.MaxVersion, this.wsxContent);
+									}
+									if (!string.IsNullOrEmpty(locatorItem.MinSize))
+									{
+										AddXmlAttribute(productFragmentZFileSearch, "MinSize", locatorItem.MinSize, this.wsxContent);
+									}
+									if (!string.IsNullOrEmpty(locatorItem.MaxSize))
+									{
+										AddXmlAttribute(productFragmentZFileSearch, "MaxSize", locatorItem.MaxSize, this.wsxContent);
+									}
+									if (!string.IsNullOrEmpty(locatorItem.MinDate))
+									{
+										AddXmlAttribute(productFragmentZFileSearch, "MinDate", locatorItem.MinDate, this.wsxContent);
+									}
+									if (!string.IsNullOrEmpty(locatorItem.MaxDate))
+									{
+										AddXmlAttribute(productFragmentZFileSearch, "MaxDate", locatorItem.MaxDate, this.wsxContent);
+									}
+									if (!string.IsNullOrEmpty(locatorItem.Languages))
+									{
+										AddXmlAttribute(productFragmentZFileSearch , "Languages", locatorItem.Languages, this.wsxContent);
+									}
+									InsertNewXmlNode(productFragmentSearch, productFragmentZFileSearch, this.wsxContent);
+									#endregion
+								}
+							}
+						}
+
+						// Launch Conditions
+						this.ParseLaunchConditions();
+						if (this.launchConditionList.Count > 0)
+						{
+							foreach (LaunchConditionProperties launchCondition in this.launchConditionList)
+							{
+								#region Launch Condition
+								XmlElement productFramentPropertyRef = null;
+								XmlElement productFramentLaunchCondition = null;
+								string condition = launchCondition.Condition;
+								// A framework version replaces the source condition entirely. Any
+								// version other than v3.0, v3.5 or v4.0 falls through to the 2.0
+								// reference.
+								if (!string.IsNullOrEmpty(launchCondition.ShortFrameworkVersion))
+								{
+									productFramentPropertyRef = this.wsxContent.WxsDocument.CreateElement("PropertyRef", WixFiles.WixNamespaceUri);
+
+									// Add the Microsoft .NET Framework property reference 
+									switch(launchCondition.ShortFrameworkVersion)
+									{
+										case "v3.0":
+											AddXmlAttribute(productFramentPropertyRef, "Id", "NETFRAMEWORK30", this.wsxContent);
+											// The "Installed OR" prefix lets repair and uninstall
+											// go ahead on a machine where the framework is no
+											// longer present.
+											condition = "Installed OR NETFRAMEWORK30";
+											break;
+
+										case "v3.5":
+											if (launchCondition.FrameworkProfile.Equals("Client", StringComparison.InvariantCultureIgnoreCase))
+											{
+												AddXmlAttribute(productFramentPropertyRef, "Id", "NETFRAMEWORK35_CLIENT", this.wsxContent);
+												condition = "Installed OR NETFRAMEWORK35_CLIENT";
+											}
+											else
+											{
+												AddXmlAttribute(productFramentPropertyRef, "Id", "NETFRAMEWORK35", this.wsxContent);
+												condition = "Installed OR NETFRAMEWORK35";
+											}
+											break;
+
+										case "v4.0":
+											if (launchCondition.FrameworkProfile.Equals("Client", StringComparison.InvariantCultureIgnoreCase))
+											{
+												AddXmlAttribute(productFramentPropertyRef, "Id", "NETFRAMEWORK40CLIENT", this.wsxContent);
+												condition = "Installed OR NETFRAMEWORK40CLIENT";
+
+											}
+											else
+											{
+												AddXmlAttribute(productFramentPropertyRef, "Id", "NETFRAMEWORK40FULL", this.wsxContent);
+												condition = "Installed OR NETFRAMEWORK40FULL";
+											}
+											break;
+
+										default:
+											AddXmlAttribute(productFramentPropertyRef, "Id", "NETFRAMEWORK20", this.wsxContent);
+											condition = "Installed OR NETFRAMEWORK20";
+											break;
+									}
+
+									// Append a new XML node with the property reference for the Microsoft .NET Framework
+									InsertNewXmlNode(productFragment, productFramentPropertyRef, this.wsxContent);
+								}
+
+								//  Append a new XML node with the source condition
+								if (!string.IsNullOrEmpty(condition))
+								{
+									productFramentLaunchCondition = this.wsxContent.WxsDocument.CreateElement("Condition", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFramentLaunchCondition, "Message", launchCondition.Message, this.wsxContent);
+									productFramentLaunchCondition.AppendChild(this.wsxContent.WxsDocument.CreateCDataSection(condition));
+									InsertNewXmlNode(productFragment, productFramentLaunchCondition, this.wsxContent);
+								}
+
+								// Append a comment XML node
+								if (productFramentPropertyRef != null)
+								{
+									InsertCommentXmlNode(" The '" + launchCondition.Name + "' launch condition. ", productFramentPropertyRef, this.wsxContent);
+								}
+								else if (productFramentLaunchCondition != null)
+								{
+									InsertCommentXmlNode(" The '" + launchCondition.Name + "' launch condition. ", productFramentLaunchCondition, this.wsxContent);
+								}
+
+								#endregion
+							}
+						}
+					}
+					#endregion
+
+					// Files and directories
+					this.ParseFiles();
+					// These collect references for the FileSystemGroup and the feature. The file
+					// id list is filled inside ParseDirectories.
+					List<string> productFragmentRefMergeIdList = new List<string>();
+					List<string> productFragmentRefFileIdList = new List<string>();
+					// Keyed by project output name, so each output appears once and the group
+					// references come out in sorted order.
+					SortedList<string, WiXProjectOutputGroups> productFragmentRefProjectIdSortedList = new SortedList<string, WiXProjectOutputGroups>();
+					// Maps icon Id to icon source path. Sorting keeps the Icon elements in a
+					// stable order, and the key check below keeps each icon to one entry.
+					SortedList<string, string> productFragmentSortedList = new SortedList<string, string>();
+					if (this.fileList.Count > 0)
+					{
+						#region File type data
+						// Get file type data
+						this.ParseFileTypes();
+						
+						FileProperties tempIconFile;
+						string tempIconFileName;
+						string tempIconFileResDir;
+						int tempIconFileIndex;
+						foreach (FileProperties fileItem in this.fileList.Values)
+						{
+							if (!string.IsNullOrEmpty(fileItem.ProjectOutputGuid))
+							{
+								// Binaries outputs get a shared id, which the custom actions below
+								// turn into the "com"-prefixed file key.
+								if (fileItem.ProjectOutputGroupValue == WiXProjectOutputGroups.Binaries)
+								{
+									// For the binary project output group, creates the special shared remote component ID (to be as part of the Regsitry group, etc.)
+									fileItem.SharedFileId = "_" + CreateNewGuid().Replace("-", "_");
+								}
+
+								#region Project output data
+								tempData = this.GetProjectInfo(fileItem);
+								if (!string.IsNullOrEmpty(tempData))
+								{
+									#region Parse the data string
+									string[] projectInfoTokens = tempData.Split(';');
+									if (projectInfoTokens.Length >= 3)
+									{
+										// 0 - OutputKeyName, 1 - ProjectOutputPath, 2 - TargetDir, 3 - FileName, 
+										// 4 - ProjectType, 5 - ProjectOutputGroup, 6 - ProjectName, 
+										// 7 -ProjectPath, 8 - ProjectOutputFileName, 9 - AssemblyName
+										fileItem.ProjectOutputNameOriginal = projectInfoTokens[0];
+										// The original name is kept in addition to the normalized
+										// one.
+										fileItem.ProjectOutputName = NormalizeProjectOutputName(projectInfoTokens[0], fileItem.Folder, fileItem.ProjectOutputGroupValue);
+										fileItem.ProjectOutputPath = projectInfoTokens[1];
+										tempItemString = projectInfoTokens[2].Trim();
+										if (!string.IsNullOrEmpty(tempItemString))
+										{
+											// Makes a full folder path, if needed
+											if (!Path.IsPathRooted(tempItemString))
+											{
+												// A relative target dir is resolved against the
+												// project output path, and GetDirectoryName then
+												// drops the last segment. For example, output path
+												// C:\P with "bin\a.dll" gives C:\P\bin.
+												tempItemString = Path.GetFullPath(Path.Combine(fileItem.ProjectOutputPath, tempItemString));
+											}
+											// Gets the folder path name
+											fileItem.ProjectOutputTargetDir = Path.GetDirectoryName(tempItemString);
+										}
+										// For web projects the file is moved into the first child
+										// folder named "bin". Only the first Folders element is
+										// searched, and the loop stops at the first match.
+										if (projectInfoTokens[4] == "web")
+										{
+											XmlElement tempFolderElement = this.FindFolderById(fileItem.Folder);
+											if (tempFolderElement != null)
+											{
+												if (tempFolderElement.HasChildNodes)
+												{
+													foreach(XmlNode fChildNode in tempFolderElement.ChildNodes)
+													{
+														if (fChildNode.Name.Equals("Folders", StringComparison.InvariantCultureIgnoreCase))
+														{
+															// Looks inside the Folders element
+															foreach(XmlNode fgChildNode in fChildNode.ChildNodes)
+															{
+																// Verify the 'bin' folder name
+																XmlElement fgChildElement = fgChildNode as XmlElement;
+																tempAttr = fgChildElement.Attributes["Name"];
+																if ((tempAttr != null) && 
+																	tempAttr.Value.Equals("bin", StringComparison.InvariantCultureIgnoreCase))
+																{
+																	fileItem.Folder = NormalizeId(fgChildElement.Name);
+																	tempAttr = fgChildElement.Attributes["Property"];
+																	if (tempAttr != null)
+																	{
+																		fileItem.FolderProperty = NormalizeId(tempAttr.Value);
+																	}
+																	break;
+																}
+															}
+															break;
+														}
+													}
+												}
+											}
+										}
+									}
+									#endregion
+								}
+
+								// Save the project output group to the temporary sorted list
+								if (!string.IsNullOrEmpty(fileItem.ProjectOutputName)
+									&& !fileItem.Exclude)
+								{
+									// Excluded outputs get no group reference. A repeated name
+									// keeps the group value of the last file seen.
+									productFragmentRefProjectIdSortedList[fileItem.ProjectOutputName] = fileItem.ProjectOutputGroupValue;
+								}
+								#endregion
+							}
+							else if ((fileItem.Register == "COM") || (fileItem.Register == "COMRelativePath"))
+							{
+								// For the COM register, creates the special shared component ID (to be as part of the Regsitry group, etc.)
+								fileItem.SharedFileId = "_" + CreateNewGuid().Replace("-", "_");
+							}
+						}
+
+						#region Parse hierarchy information for files and folders (MSP-dependencies and icons) 
+						XmlElement hierarchyElement = this.xmlContent.DocumentElement["Hierarchy"];
+						if (hierarchyElement != null)
+						{
+							foreach (FileProperties fileItem in this.fileList.Values)
+							{
+								// A dependency is linked to the owner named by the first Hierarchy
+								// entry whose MsmKey matches its Id. Entries whose OwnerKey is
+								// _UNDEFINED are skipped.
+								if (fileItem.IsDependency)
+								{
+									// This is the MSP file or assembly with MSI-like dependencies to another files
+									for (int i = 0; i < hierarchyElement.ChildNodes.Count; i++)
+									{
+										tempItemString = NormalizeId(this.GetXmlAttributeValue(hierarchyElement.ChildNodes[i] as XmlElement, "MsmKey"));
+										if (fileItem.Id.Equals(tempItemString, StringComparison.InvariantCultureIgnoreCase))
+										{
+											tempItemString = NormalizeId(this.GetXmlAttributeValue(hierarchyElement.ChildNodes[i] as XmlElement, "OwnerKey"));
+											if (!tempItemString.Equals("_UNDEFINED", StringComparison.InvariantCultureIgnoreCase))
+											{
+												FileProperties dependencyParent = this.fileList[tempItemString];
+												if (dependencyParent != null)
+												{
+													fileItem.Owner = dependencyParent;
+													if (dependencyParent.Dependencies == null)
+													{
+														dependencyParent.Dependencies = new List<FileProperties>();
+													}
+													// The owner collects its dependencies, and they are
+													// resolved after all files have been linked.
+													dependencyParent.Dependencies.Add(fileItem);
+													break;
+												}
+											}
+										}
+									}
+								}
+								else
+								{
+									#region Icon
+									if ((fileItem.FileTypes != null) && (fileItem.FileTypes.Count > 0))
+									{
+										foreach (FileTypeProperties fileTypeItem in fileItem.FileTypes)
+										{
+											if (!string.IsNullOrEmpty(fileTypeItem.IconFileId) && this.fileList.ContainsKey(fileTypeItem.IconFileId))
+											{
+												//Find an icon file
+												tempIconFile = this.fileList[fileTypeItem.IconFileId];
+												if (!string.IsNullOrEmpty(tempIconFile.SourcePath))
+												{
+													// A missing or unparsable index leaves 0, which
+													// takes the main-icon branch.
+													int.TryParse(fileTypeItem.IconIndex, out tempIconFileIndex);
+													if (tempIconFileIndex > 0)
+													{
+														// Add an extracted icon
+														fileTypeItem.IconId = tempIconFile.Id.Substring(tempIconFile.Id.LastIndexOf('_')) + "." + tempIconFileIndex.ToString() + Path.GetExtension(tempIconFile.SourcePath);
+														if (!productFragmentSortedList.ContainsKey(fileTypeItem.IconId))
+														{
+															tempIconFileName = Path.GetFileNameWithoutExtension(tempIconFile.SourcePath) + "." + tempIconFileIndex.ToString() + ".ico";
+															productFragmentSortedList[fileTypeItem.IconId] = Path.Combine("Resources", tempIconFileName);
+															// Add to the list all icon resources for the current file
+															if (tempIconFile.IconResIds == null)
+															{
+																tempIconFile.IconResIds = new List<int>();
+																tempIconFileResDir = tempIconFile.SourcePath;
+																if (!Path.IsPathRooted(tempIconFileResDir))
+																{
+																	tempIconFileResDir = Path.GetFullPath(Path.Combine(this.WiXProjectDirectory, tempIconFile.SourcePath));
+																}
+																tempIconFile.IconResources = new IconExtractor(tempIconFileResDir);
+															}
+															tempIconFile.IconResIds.Add(tempIconFileIndex);
+														}
+													}
+													else
+													{
+														// Just add the main icon
+														fileTypeItem.IconId = tempIconFile.Id.Substring(tempIconFile.Id.LastIndexOf('_')) + Path.GetExtension(tempIconFile.SourcePath);
+														if (!productFragmentSortedList.ContainsKey(fileTypeItem.IconId))
+														{
+															productFragmentSortedList[fileTypeItem.IconId] = tempIconFile.SourcePath;
+														}
+													}
+												}
+											}
+										}
+									}
+									#endregion
+								}
+							}
+									
+							#region Sets all registered MSPs to the corresponding assemblies
+							// This runs only after every dependency has been attached to its
+							// owner, so each owner's list is complete when it is resolved.
+							foreach (FileProperties fileItem in this.fileList.Values)
+							{
+								if (!fileItem.IsDependency && (fileItem.Dependencies != null))
+								{
+									ResolveDependencies(fileItem.Dependencies);
+								}
+							}
+							#endregion
+						}
+						#endregion
+
+						#region Icon elements
+
+						if (productFragmentSortedList.Count > 0)
+						{
+							// Add root icon elements
+							foreach (string binLinkKey in productFragmentSortedList.Keys)
+							{
+								XmlElement productFragmentIcon = this.wsxContent.WxsDocument.CreateElement("Icon", WixFiles.WixNamespaceUri);
+								AddXmlAttribute(productFragmentIcon, "Id", binLinkKey, this.wsxContent);
+								AddXmlAttribute(productFragmentIcon, "SourceFile", productFragmentSortedList[binLinkKey], this.wsxContent);
+								InsertNewXmlNode(productFragment, productFragmentIcon, this.wsxContent);
+							}
+						}
+
+						#endregion
+					}
+					#endregion
+
+					#region Web custom actions
+					// The web custom-action DLL is added here unconditionally for web projects, so
+					// the later blocks add ADXDPCADLL only when the project is not a web type.
+					if (this.isWebType)
+					{
+					    string resDir = Path.Combine("Resources", "Binary");
+
+						// DLL library with the managed custom actions
+						productFragmentDll = this.wsxContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentDll, "Id", "ADXDPCADLL", this.wsxContent);
+						// Any platform other than "x86" gets the 64-bit DLL.
+						if (targetPlatform == "x86")
+						{
+							AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca.dll"), this.wsxContent);
+						}
+						else
+						{
+							AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca64.dll"), this.wsxContent);
+						}
+						InsertNewXmlNode(productFragment, productFragmentDll, this.wsxContent);
+
+						// Web custom actions
+						InsertCommentXmlNode(" The web site custom actions. ", productFragmentDll, this.wsxContent);
+						productFragmentWebCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentWebCustomAction, "Id", "WEBCA_GatherWebSites", this.wsxContent);
+						AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "ADXDPCADLL", this.wsxContent);
+						AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "GatherWebSites", this.wsxContent);
+						InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wsxContent);
+
+						productFragmentWebCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentWebCustomAction, "Id", "WEBCA_GatherAppPools", this.wsxContent);
+						AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "ADXDPCADLL", this.wsxContent);
+						AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "GatherAppPools", this.wsxContent);
+						InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wsxContent);
+
+						productFragmentWebCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentWebCustomAction, "Id", "WEBCA_CreateURLs", this.wsxContent);
+						AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "ADXDPCADLL", this.wsxContent);
+						AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "CreateURLs", this.wsxContent);
+						InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wsxContent);
+					}
+					#endregion
+
+					#region Custom actions
+					this.ParseCustomActions();
+					if (this.customActionList.Count > 0)
+					{
+						#region Binarties for custom actions
+						foreach (CustomActionProperties customActionItem in this.customActionList.Values)
+						{
+							if (this.fileList.ContainsKey(customActionItem.Object))
+							{
+								FileProperties customActionFile = this.fileList[customActionItem.Object];
+								if (customActionItem.InstallerClass)
+								{
+									// Special environment for managed custom action scripts
+									if (!this.supportManagedCustomActions)
+									{
+										this.supportManagedCustomActions = true;
+										string resDir = Path.Combine("Resources", "Binary");
+										// With DTE major version 10 or later, managed actions run
+										// on the v4.0 runtime.
+										if (_dteMajorVersion >= 10)
+										{
+											this.managedRuntimeVersion = "v4.0";
+										}
+
+										productFragmentDll = this.wsxContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
+										AddXmlAttribute(productFragmentDll, "Id", "InstallUtil", this.wsxContent);
+										AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "InstallUtil"), this.wsxContent);
+										InsertNewXmlNode(productFragment, productFragmentDll, this.wsxContent);
+
+										InsertCommentXmlNode(" The support for managed custom actions. ", productFragmentDll, this.wsxContent);
+
+										productFragmentDll = this.wsxContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
+										AddXmlAttribute(productFragmentDll, "Id", "InstallUtilConfig", this.wsxContent);
+										AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "InstallUtilConfig"), this.wsxContent);
+										InsertNewXmlNode(productFragment, productFragmentDll, this.wsxContent);
+
+										if (!this.isWebType)
+										{
+											// DLL library with the custom actions. In the web context, always present
+											productFragmentDll = this.wsxContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
+											AddXmlAttribute(productFragmentDll, "Id", "ADXDPCADLL", this.wsxContent);
+											if (targetPlatform == "x86")
+											{
+												AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca.dll"), this.wsxContent);
+											}
+											else
+											{
+												AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca64.dll"), this.wsxContent);
+											}
+											InsertNewXmlNode(productFragment, productFragmentDll, this.wsxContent);
+										}
+
+										productFragmentWebCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+										AddXmlAttribute(productFragmentWebCustomAction, "Id", "CA_CreateConfig", this.wsxContent);
+										AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "ADXDPCADLL", this.wsxContent);
+										AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "GetConfig", this.wsxContent);
+										InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wsxContent);
+									}
+								}
+								else if (customActionFile.Exclude)
+								{
+									// Adds a Windows Installer binary element, if needed
+									if (customActionFile.BinaryElement == null)
+									{
+										customActionFile.BinaryElement = this.wsxContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
+										if (!string.IsNullOrEmpty(customActionFile.ProjectOutputGuid))
+										{
+											// Project outputs use the name-based Binary Id, and
+											// the second loop builds the same name for them.
+											tempBinaryId = customActionFile.ProjectOutputName + ".Binaries." + customActionFile.TargetName;
+										}
+										else
+										{
+											tempBinaryId = customActionFile.Id;
+										}
+										AddXmlAttribute(customActionFile.BinaryElement, "Id", tempBinaryId, this.wsxContent);
+										AddXmlAttribute(customActionFile.BinaryElement, "SourceFile", customActionFile.SourcePath, this.wsxContent);
+										InsertNewXmlNode(productFragment, customActionFile.BinaryElement, this.wsxContent);
+									}
+								}
+							}
+						}
+						#endregion
+						#region Custom actions
+						foreach (CustomActionProperties customActionItem in this.customActionList.Values)
+						{
+							if (this.fileList.ContainsKey(customActionItem.Object))
+							{
+								FileProperties customActionFile = this.fileList[customActionItem.Object];
+								productFragmentWebCustomAction = null;
+
+								// Gets custom action parameters
+								if (!string.IsNullOrEmpty(customActionFile.ProjectOutputGuid))
+								{
+									// With no shared id, the binary and file ids are both the
+									// name-based id. With a shared id, the file id gets the "com"
+									// prefix, which is the form used in the component-state
+									// condition below.
+									if (string.IsNullOrEmpty(customActionFile.SharedFileId))
+									{
+										tempBinaryId = customActionFile.ProjectOutputName + ".Binaries." + customActionFile.TargetName;
+										tempFileId = tempBinaryId;
+									}
+									else
+									{
+										tempBinaryId = customActionFile.SharedFileId;
+										tempFileId = "com" + tempBinaryId;
+									}
+								}
+								else
+								{
+									tempBinaryId = customActionFile.Id;
+									tempFileId = "com" + tempBinaryId;
+								}
+
+								productFragmentWebCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+								// Installer-class actions are suffixed with the install action so
+								// that the matching SetProperty action below can target a property
+								// of exactly that name.
+								if (customActionItem.InstallerClass)
+								{
+									AddXmlAttribute(productFragmentWebCustomAction, "Id", customActionItem.Identifier + "." + customActionItem.InstallAction, this.wsxContent);
+								}
+								else
+								{
+									AddXmlAttribute(productFragmentWebCustomAction, "Id", customActionItem.Identifier, this.wsxContent);
+								}
+								InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wsxContent);
+
+                                InsertCommentXmlNode(" The '" + customActionItem.Name + "' custom action. ", productFragmentWebCustomAction, this.wsxContent);
+
+                                if (customActionFile.BinaryElement != null)
+								{
+									// Binary key
+									AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", tempBinaryId, this.wsxContent);
+
+									// Condition
+									if (string.IsNullOrEmpty(customActionItem.Condition))
+									{
+										if (customActionItem.InstallAction != "Uninstall")
+										{
+											customActionItem.Condition = "NOT REMOVE~=\"ALL\"";
+										}
+										else
+										{
+											customActionItem.Condition = "REMOVE~=\"ALL\" AND ProductState <> 1";
+										}
+									}
+									else
+									{
+										if (customActionItem.InstallAction != "Uninstall")
+										{
+											customActionItem.Condition = "(" + customActionItem.Condition + ") AND NOT REMOVE~=\"ALL\"";
+										}
+										else
+										{
+											customActionItem.Condition = "(" + customActionItem.Condition + ") AND REMOVE~=\"ALL\" AND ProductState <> 1";
+										}
+									}
+                                }
+                                else
+                                {
+                                    if (!customActionItem.InstallerClass)
+                                    {
+                                        // File key
+                                        AddXmlAttribute(productFragmentWebCustomAction, "FileKey", tempBinaryId, this.wsxContent);
+                                    }
+
+									// Condition
+									if (string.IsNullOrEmpty(customActionItem.Condition))
+									{
+										if (customActionItem.InstallAction != "Uninstall")
+										{
+											// $id>2 is true when the component is being installed
+											// locally or from source; $id=2 is true when it is
+											// being removed. This ties the action to the installed
+											// file.
+											customActionItem.Condition = "$" + tempFileId + ">2";
+										}
+										else
+										{
+											customActionItem.Condition = "$" + tempFileId + "=2";
+										}
+									}
+									else
+									{
+										if (customActionItem.InstallAction != "Uninstall")
+										{
+											customActionItem.Condition = "(" + customActionItem.Condition + ") AND $" + tempFileId + ">2";
+										}
+										else
+										{
+											customActionItem.Condition = "(" + customActionItem.Condition + ") AND $" + tempFileId + "=2";
+										}
+									}
+								}
+
+                                // Execution time
+                                switch (customActionItem.InstallAction)
+                                {
+                                    case "Install":
+                                    case "Uninstall":
+                                        AddXmlAttribute(productFragmentWebCustomAction, "Execute", "deferred", this.wsxContent);
+                                        break;
+
+                                    case "Commit":
+                                        AddXmlAttribute(productFragmentWebCustomAction, "Execute", "commit", this.wsxContent);
+                                        break;
+
+                                    case "Rollback":
+                                        AddXmlAttribute(productFragmentWebCustomAction, "Execute", "rollback", this.wsxContent);
+                                        break;
+                                }
+
+                                switch(customActionItem.FileType)
+								{
+									case "DLL":
+									case "EXE":
+										if (customActionItem.InstallerClass)
+										{
+											// Sets the .NET Framework script
+											AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "InstallUtil", this.wsxContent);
+											AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "ManagedInstall", this.wsxContent);
+											AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "no", this.wsxContent);
+										}
+										else
+										{
+											// Executable file
+											if (customActionItem.FileType.Equals("DLL"))
+											{
+												AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", customActionItem.EntryPoint, this.wsxContent);
+												AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "no", this.wsxContent);
+											}
+											else
+											{
+												AddXmlAttribute(productFragmentWebCustomAction, "ExeCommand", customActionItem.Arguments, this.wsxContent);
+												// Only adxregistrator.exe runs impersonated; every
+												// other EXE runs with no impersonation.
+												if (Path.GetFileName(customActionFile.SourcePath).Equals("adxregistrator.exe", StringComparison.InvariantCultureIgnoreCase))
+												{
+													AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "yes", this.wsxContent);
+												}
+												else
+												{
+													AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "no", this.wsxContent);
+												}
+											}
+										}
+
+										// The deferred managed action reads its arguments from a
+										// property with its own Id, which this SetProperty action
+										// fills. For example, action "install", data "/x=1" and
+										// binary id "F" give: /installtype=notransaction
+										// /action=install /LogFile= /x=1 "[#F]"
+										// "[VSDFxConfigFile]".
+										if (customActionItem.InstallerClass)
+										{
+											// Property with options, depending on the installation operation
+											productFragmentWebCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+											AddXmlAttribute(productFragmentWebCustomAction, "Id", customActionItem.Identifier + "." + customActionItem.InstallAction + ".SetProperty", this.wsxContent);
+											AddXmlAttribute(productFragmentWebCustomAction, "Property", customActionItem.Identifier + "." + customActionItem.InstallAction, this.wsxContent);
+
+											string param = customActionItem.CustomActionData.Trim();
+											tempItemString = string.Format("/installtype=notransaction /action={0} /LogFile= {1}\"[#{2}]\" \"[VSDFxConfigFile]\"",
+												customActionItem.InstallAction.ToLowerInvariant(),
+												string.IsNullOrEmpty(param) ? string.Empty : param + " ",
+												tempBinaryId);
+											AddXmlAttribute(productFragmentWebCustomAction, "Value", tempItemString, this.wsxContent);
+
+											InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wsxContent);
+										}
+										break;
+
+									case "JS":
+									case "VBS":
+										// Sets the console script
+										if (customActionItem.FileType.Equals("JS"))
+										{
+											AddXmlAttribute(productFragmentWebCustomAction, "JScriptCall", string.Empty, this.wsxContent);
+										}
+										else
+										{
+											if (customActionItem.FileType.Equals("VBS"))
+											{
+												AddXmlAttribute(productFragmentWebCustomAction, "VBScriptCall", string.Empty, this.wsxContent);
+											}
+										}
+										AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "no", this.wsxContent);
+										// Script actions get a SetProperty action only when there
+										// is custom action data, and its property is named after
+										// the action Id.
+										if (!string.IsNullOrEmpty(customActionItem.CustomActionData))
+										{
+											// Property with arguments
+											productFragmentWebCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+											AddXmlAttribute(productFragmentWebCustomAction, "Id", customActionItem.Identifier + ".SetProperty", this.wsxContent);
+											AddXmlAttribute(productFragmentWebCustomAction, "Property", customActionItem.Identifier, this.wsxContent);
+											AddXmlAttribute(productFragmentWebCustomAction, "Value", customActionItem.CustomActionData, this.wsxContent);
+											InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wsxContent);
+										}
+										break;
+								}
+							}
+						}
+						#endregion
+					}
+					#endregion
+
+					#region Shortcuts data
+					this.ParseShortcuts();
+					#endregion
+
+					// Directory tree of the installation package
+					XmlElement productFragmentTargetDir = this.wsxContent.WxsDocument.CreateElement("Directory", WixFiles.WixNamespaceUri);
+					AddXmlAttribute(productFragmentTargetDir, "Id", "TARGETDIR", this.wsxContent);
+					AddXmlAttribute(productFragmentTargetDir, "Name", "SourceDir", this.wsxContent);
+					InsertNewXmlNode(productFragment, productFragmentTargetDir, this.wsxContent);
+					// The returned comment node is the anchor used for the later insert-before
+					// calls.
+					topLevelDirectory = InsertCommentXmlNode(" The directory tree of the installation package. ", productFragmentTargetDir, this.wsxContent);
+					this.targetDirElement = productFragmentTargetDir;
+
+					#region Web folders
+
+					XmlElement tempTargetVirtualDirPropElement = null;
+					XmlElement tempTargetWebAppPoolPropElement;
+					XmlElement tempIISRootPropElement;
+					XmlElement tempIISRootRegSearchElement;
+					XmlElement tempWebAppPoolElement;
+
+					XmlNodeList fDirectoryListList = this.xmlContent.DocumentElement.GetElementsByTagName("Folder");
+					
+					#region Web virtual directory search
+					// The first pass only sets up the web properties, the IIS root search and the
+					// app pool, once, on the first folder carrying a VirtualDirectory. It must
+					// finish before the tree is built.
+					foreach (XmlNode folderNode in fDirectoryListList)
+					{
+						if (folderNode.HasChildNodes)
+						{
+							foreach (XmlNode folderChildNode in folderNode.ChildNodes)
+							{
+								XmlElement folderElement = folderChildNode as XmlElement;
+								if (folderElement.HasAttribute("VirtualDirectory"))
+								{
+									if (!this.hasWebFolders)
+									{
+										this.hasWebFolders = true;
+										// Set and add the target web virtual directory property
+										if (this.isWebType)
+										{
+											tempTargetVirtualDirPropElement = this.wsxContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
+											AddXmlAttribute(tempTargetVirtualDirPropElement, "Id", "TARGETVDIR", this.wsxContent);
+											AddXmlAttribute(tempTargetVirtualDirPropElement, "Value", string.Empty, this.wsxContent);
+											// TARGETVDIR is created only for web projects, and
+											// only it receives the virtual directory value below.
+											InsertBeforeNewXmlNode(productFragment, topLevelDirectory, tempTargetVirtualDirPropElement, this.wsxContent);
+											InsertCommentXmlNode(" The name of the target virtual directory. ", tempTargetVirtualDirPropElement, this.wsxContent);
+										}
+
+										// Set and add the application pool property
+										tempTargetWebAppPoolPropElement = this.wsxContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
+										AddXmlAttribute(tempTargetWebAppPoolPropElement, "Id", "TARGETAPPPOOL", this.wsxContent);
+										AddXmlAttribute(tempTargetWebAppPoolPropElement, "Value", "DefaultAppPool", this.wsxContent);
+										InsertBeforeNewXmlNode(productFragment, topLevelDirectory, tempTargetWebAppPoolPropElement, this.wsxContent);
+										InsertCommentXmlNode(" The name of the application pool. ", tempTargetWebAppPoolPropElement, this.wsxContent);
+
+										// Set and add the IIS root property
+										tempIISRootPropElement = this.wsxContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
+										AddXmlAttribute(tempIISRootPropElement, "Id", "IISROOT", this.wsxContent);
+										InsertBeforeNewXmlNode(productFragment, topLevelDirectory, tempIISRootPropElement, this.wsxContent);
+										InsertCommentXmlNode(" Search for the IIS root directory from the registry. ", tempIISRootPropElement, this.wsxContent);
+										tempIISRootRegSearchElement = this.wsxContent.WxsDocument.CreateElement("RegistrySearch", WixFiles.WixNamespaceUri);
+										AddXmlAttribute(tempIISRootRegSearchElement, "Id", "IISROOT", this.wsxContent);
+										AddXmlAttribute(tempIISRootRegSearchElement, "Root", "HKLM", this.wsxContent);
+										AddXmlAttribute(tempIISRootRegSearchElement, "Key", "Software\\Microsoft\\InetStp", this.wsxContent);
+										AddXmlAttribute(tempIISRootRegSearchElement, "Name", "PathWWWRoot", this.wsxContent);
+										AddXmlAttribute(tempIISRootRegSearchElement, "Type", "directory", this.wsxContent);
+										InsertNewXmlNode(tempIISRootPropElement, tempIISRootRegSearchElement, this.wsxContent);
+
+										// Set and add properties for the AppPool
+										tempWebAppPoolElement = this.wsxContent.WxsDocument.CreateElement("iis:WebAppPool", "http://schemas.microsoft.com/wix/IIsExtension");
+										AddXmlAttribute(tempWebAppPoolElement, "Id", "TargetWebAppPool", this.wsxContent);
+										AddXmlAttribute(tempWebAppPoolElement, "Name", "[TARGETAPPPOOL]", this.wsxContent);
+										InsertBeforeNewXmlNode(productFragment, topLevelDirectory, tempWebAppPoolElement, this.wsxContent);
+										InsertCommentXmlNode(" The application pool for all web directories. ", tempWebAppPoolElement, this.wsxContent);
+										// Append a new reference for the WIX IIS schema namespace 
+										if (!(this.wsxContent.WxsDocument.DocumentElement.HasAttribute("xmlns:iis")))
+										{
+											AddXmlAttribute(this.wsxContent.WxsDocument.DocumentElement, "xmlns:iis", "http://schemas.microsoft.com/wix/IIsExtension", this.wsxContent);
+										}
+									}
+									if (tempTargetVirtualDirPropElement != null)
+									{
+										// Search for the target virtual directory id
+										tempAttr = folderElement.Attributes["Type"];
+										if (tempAttr != null)
+										{
+											tempItemString = "{" + tempAttr.Value + "}";
+											// Only the folder of this Type supplies the TARGETVDIR
+											// value. If several such folders exist, the last one
+											// seen wins.
+											if (tempItemString.Equals("{80453C8E-1031-40EC-8E7A-9762B297303A}"))
+											{
+												tempAttr = folderElement.Attributes["VirtualDirectory"];
+												if (tempAttr != null)
+												{
+													tempTargetVirtualDirPropElement.Attributes["Value"].Value = tempAttr.Value;
+												}
+											}
+										}
+									}
+								}
+							}
+						}
+					}
+					#endregion
+					#region Directory tree parsing
+					// The second pass builds the tree. The flag passed in is true only for the
+					// three listed folder types.
+					foreach (XmlNode wChildNode in fDirectoryListList)
+					{
+						if (wChildNode.HasChildNodes)
+						{
+							foreach (XmlNode wChildNode2 in wChildNode.ChildNodes)
+							{
+								tempAttr = wChildNode2.Attributes["Type"];
+								if (tempAttr != null)
+								{
+									XmlElement fVirtualSitePropertyElement = null;
+									tempItemString = "{" + tempAttr.Value + "}";
+									this.ParseDirectories(productFragmentTargetDir, wChildNode2,
+										tempItemString, 
+										(tempItemString.Equals("{80453C8E-1031-40EC-8E7A-9762B297303A}") || tempItemString.Equals("{B217119D-EFCE-4DB2-B977-4E6C310987BC}") || tempItemString.Equals("{4C6F2762-250E-4E7D-82DC-65B304135C98}")), 
+										productFragmentRefFileIdList, 
+										ref fVirtualSitePropertyElement,
+										this.wsxContent);
+								}
+							}
+						}
+					}
+					#endregion
+					#endregion
+
+					// On-demand custom actions
+					if (!this.isWebType && !this.supportManagedCustomActions)
+					{
+						string resDir = Path.Combine("Resources", "Binary");
+						productFragmentDll = this.wsxContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentDll, "Id", "ADXDPCADLL", this.wsxContent);
+						if (targetPlatform == "x86")
+						{
+							AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca.dll"), this.wsxContent);
+						}
+						else
+						{
+							AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca64.dll"), this.wsxContent);
+						}
+						InsertNewXmlNode(topLevelDirectory.ParentNode, topLevelDirectory, productFragmentDll, this.wsxContent);
+					}
+					#region Custom actions
+					if (this.folderCustomActionList.Count > 0)
+					{
+						foreach (FolderCustomActionProperties folderCustomActionItem in this.folderCustomActionList)
+						{
+							XmlElement productFragmentFolderCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+							AddXmlAttribute(productFragmentFolderCustomAction, "Id", folderCustomActionItem.Id, this.wsxContent);
+							if (!string.IsNullOrEmpty(folderCustomActionItem.BinaryKey))
+							{
+								AddXmlAttribute(productFragmentFolderCustomAction, "BinaryKey", folderCustomActionItem.BinaryKey, this.wsxContent);
+								AddXmlAttribute(productFragmentFolderCustomAction, "DllEntry", folderCustomActionItem.DllEntry, this.wsxContent);
+							}
+							else
+							{
+								AddXmlAttribute(productFragmentFolderCustomAction, "Property", folderCustomActionItem.Property, this.wsxContent);
+								AddXmlAttribute(productFragmentFolderCustomAction, "Value", folderCustomActionItem.Value, this.wsxContent);
+							}
+							AddXmlAttribute(productFragmentFolderCustomAction, "Execute", folderCustomActionItem.Execute, this.wsxContent);
+							InsertNewXmlNode(topLevelDirectory.ParentNode, topLevelDirectory, productFragmentFolderCustomAction, this.wsxContent);
+
+							InsertCommentXmlNode(" Initialize the '" + folderCustomActionItem.Property + "' directory property. ", productFragmentFolderCustomAction, this.wsxContent);
+
+							// A retargetable folder gets a Configuration entry and a Substitution
+							// that rewrites this action's Target column with the configured value.
+							// Both are inserted before the custom action.
+							if (folderCustomActionItem.IsRetargetable)
+							{
+								// Support retargeting
+								XmlElement productFragmentFolderConfigProperty = this.wsxContent.WxsDocument.CreateElement("Configuration", WixFiles.WixNamespaceUri);
+								AddXmlAttribute(productFragmentFolderConfigProperty, "Name", "config." + folderCustomActionItem.Property, this.wsxContent);
+								AddXmlAttribute(productFragmentFolderConfigProperty, "Format", "Text", this.wsxContent);
+								AddXmlAttribute(productFragmentFolderConfigProperty, "Type", "Formatted", this.wsxContent);
+								AddXmlAttribute(productFragmentFolderConfigProperty, "ContextData", "_RetargetableFolder", this.wsxContent);
+								AddXmlAttribute(productFragmentFolderConfigProperty, "DefaultValue", folderCustomActionItem.Value, this.wsxContent);
+								AddXmlAttribute(productFragmentFolderConfigProperty, "NonNullable", "yes", this.wsxContent);
+								AddXmlAttribute(productFragmentFolderConfigProperty, "DisplayName", folderCustomActionItem.DisplayName, this.wsxContent);
+								InsertBeforeNewXmlNode(topLevelDirectory.ParentNode, productFragmentFolderCustomAction, productFragmentFolderConfigProperty, this.wsxContent);
+
+								XmlElement productFragmentFolderConfigPropertySubstitution = this.wsxContent.WxsDocument.CreateElement("Substitution", WixFiles.WixNamespaceUri);
+								AddXmlAttribute(productFragmentFolderConfigPropertySubstitution, "Table", "CustomAction", this.wsxContent);
+								AddXmlAttribute(productFragmentFolderConfigPropertySubstitution, "Row", folderCustomActionItem.Id, this.wsxContent);
+								AddXmlAttribute(productFragmentFolderConfigPropertySubstitution, "Column", "Target", this.wsxContent);
+								AddXmlAttribute(productFragmentFolderConfigPropertySubstitution, "Value", "[=config." + folderCustomActionItem.Property + "]", this.wsxContent);
+								InsertBeforeNewXmlNode(topLevelDirectory.ParentNode, productFragmentFolderCustomAction, productFragmentFolderConfigPropertySubstitution, this.wsxContent);
+							}
+						}
+					}
+					#endregion
+
+					#region Collect merge module information
+					// For this project type, merge module references are placed at the top level
+					// instead of under TARGETDIR.
+					if (this.projectType != "{06A35CCD-C46D-44D5-987B-CF40FF872267}")
+					{
+						this.ParseMergeModules(productFragmentTargetDir, productFragmentRefMergeIdList);
+					}
+					else
+					{
+						//Put references in the top level
+						this.ParseMergeModules(topLevelDirectory, productFragmentRefMergeIdList);
+					}
+					#endregion
+
+					#region Merge all components of the installation package into one component group
+					XmlElement fileSystemGroupElement = null;
+					XmlElement registryGroupElement = null;
+					if (this.projectType != "{06A35CCD-C46D-44D5-987B-CF40FF872267}")
+					{
+						// The group is created only when there is something to reference. Project
+						// output groups come first, each as name.group, followed by single
+						// components.
+						if (productFragmentRefFileIdList.Count > 0 ||
+							productFragmentRefProjectIdSortedList.Count > 0)
+						{
+							fileSystemGroupElement = this.wsxContent.WxsDocument.CreateElement("ComponentGroup", WixFiles.WixNamespaceUri);
+							AddXmlAttribute(fileSystemGroupElement, "Id", "FileSystemGroup", this.wsxContent);
+							InsertNewXmlNode(productFragment, fileSystemGroupElement, this.wsxContent);
+							InsertCommentXmlNode(" The FileSystem group of the installation package. ", fileSystemGroupElement, this.wsxContent);
+							foreach (string addinOutputKey in productFragmentRefProjectIdSortedList.Keys)
+							{
+								productFragmentGroupRef = this.wsxContent.WxsDocument.CreateElement("ComponentGroupRef", WixFiles.WixNamespaceUri);
+								AddXmlAttribute(productFragmentGroupRef, "Id", addinOutputKey + "." + productFragmentRefProjectIdSortedList[addinOutputKey], this.wsxContent);
+								InsertNewXmlNode(fileSystemGroupElement, productFragmentGroupRef, this.wsxContent);
+							}
+							foreach (string refComponentId in productFragmentRefFileIdList)
+							{
+								productFragmentGroupRef = this.wsxContent.WxsDocument.CreateElement("ComponentRef", WixFiles.WixNamespaceUri);
+								AddXmlAttribute(productFragmentGroupRef, "Id", refComponentId, this.wsxContent);
+								InsertNewXmlNode(fileSystemGroupElement, productFragmentGroupRef, this.wsxContent);
+							}
+						}
+					}
+					#endregion
+
+					#region Registry keys for Add-In/Wizard/Installer
+					this.ParseRegistry();
+					if (this.registryKeyList.Count > 0)
+					{
+						#region Creates directories and components
+						if (this.projectType != "{06A35CCD-C46D-44D5-987B-CF40FF872267}")
+						{
+							registryGroupElement = this.wsxContent.WxsDocument.CreateElement("ComponentGroup", WixFiles.WixNamespaceUri);
+							AddXmlAttribute(registryGroupElement, "Id", "RegistryGroup", this.wsxContent);
+							InsertNewXmlNode(productFragment, registryGroupElement, this.wsxContent);
+							InsertCommentXmlNode(" The Registry group of the installation package. ", registryGroupElement, this.wsxContent);
+						}
+						else
+						{
+							registryGroupElement = productFragmentTargetDir;
+						}
+						// Conditional or transitive values cannot share the key's component, since
+						// condition and transitivity apply to a whole component. Each one gets its
+						// own component, with a Guid that is new on every run.
+						ArrayList collapsedRegValues = new ArrayList();
+						foreach (RegistryKeyProperties registryKeysItem in this.registryKeyList)
+						{
+							collapsedRegValues.Clear();
+							productFragmentComponent = this.wsxContent.WxsDocument.CreateElement("Component", WixFiles.WixNamespaceUri);
+							AddXmlAttribute(productFragmentComponent, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wsxContent);
+							AddXmlAttribute(productFragmentComponent, "Guid", CreateNewGuid(), this.wsxContent);
+							// The key component uses the key's Transitive flag, and its values are
+							// written under the RegistryKey element.
+							AddXmlAttribute(productFragmentComponent, "Transitive", registryKeysItem.Transitive? "yes" : "no", this.wsxContent);
+							if (this.projectType != "{06A35CCD-C46D-44D5-987B-CF40FF872267}")
+							{
+								AddXmlAttribute(productFragmentComponent, "Directory", "TARGETDIR", this.wsxContent);
+							}
+							InsertNewXmlNode(registryGroupElement, productFragmentComponent, this.wsxContent);
+
+							if (!string.IsNullOrEmpty(registryKeysItem.Condition))
+							{
+								XmlElement productFragmentComponentCondition = this.wsxContent.WxsDocument.CreateElement("Condition", WixFiles.WixNamespaceUri);
+
+								productFragmentComponentCondition.AppendChild(this.wsxContent.WxsDocument.CreateCDataSection(registryKeysItem.Condition));
+								InsertNewXmlNode(productFragmentComponent, productFragmentComponentCondition, this.wsxContent);
+							}
+							
+							productFragmentRegistryKey = this.wsxContent.WxsDocument.CreateElement("RegistryKey", WixFiles.WixNamespaceUri);
+							AddXmlAttribute(productFragmentRegistryKey, "Root", registryKeysItem.RootKeyName, this.wsxContent);
+							AddXmlAttribute(productFragmentRegistryKey, "Key", registryKeysItem.Name, this.wsxContent);
+							AddXmlAttribute(productFragmentRegistryKey, "ForceCreateOnInstall", registryKeysItem.AlwaysCreate ? "yes" : "no", this.wsxContent);
+							AddXmlAttribute(productFragmentRegistryKey, "ForceDeleteOnUninstall", registryKeysItem.DeleteAtUninstall ? "yes" : "no", this.wsxContent);
+							InsertNewXmlNode(productFragmentComponent, productFragmentRegistryKey, this.wsxContent);
+
+							foreach (RegistryValueProperties registryValuesItem in registryKeysItem.ValueList)
+							{
+								if (!registryValuesItem.Transitive && string.IsNullOrEmpty(registryValuesItem.Condition))
+								{
+									productFragmentRegistryValue = this.wsxContent.WxsDocument.CreateElement("RegistryValue", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentRegistryValue, "Type", registryValuesItem.ValueType, this.wsxContent);
+									if (!string.IsNullOrEmpty(registryValuesItem.Name))
+									{
+										AddXmlAttribute(productFragmentRegistryValue, "Name", registryValuesItem.Name, this.wsxContent);
+									}
+									AddXmlAttribute(productFragmentRegistryValue, "Value", registryValuesItem.Value, this.wsxContent);
+									InsertNewXmlNode(productFragmentRegistryKey, productFragmentRegistryValue, this.wsxContent);
+								}
+								else
+								{
+									// Collapse transitive or conditional registry values
+									collapsedRegValues.Add(registryValuesItem);
+								}
+							}
+							if (collapsedRegValues.Count > 0)
+							{
+								// Add new components for the conditional and transitive registry values
+								for (int i = 0; i < collapsedRegValues.Count; i++)
+								{
+									// Add the registry value with condition
+									RegistryValueProperties currentRegValue = collapsedRegValues[i] as RegistryValueProperties;
+									productFragmentComponent = this.wsxContent.WxsDocument.CreateElement("Component", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentComponent, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wsxContent);
+									AddXmlAttribute(productFragmentComponent, "Guid", CreateNewGuid(), this.wsxContent);
+									AddXmlAttribute(productFragmentComponent, "Transitive", currentRegValue.Transitive ? "yes" : "no", this.wsxContent);
+									if (this.projectType != "{06A35CCD-C46D-44D5-987B-CF40FF872267}")
+									{
+										AddXmlAttribute(productFragmentComponent, "Directory", "TARGETDIR", this.wsxContent);
+									}
+									InsertNewXmlNode(registryGroupElement, productFragmentComponent, this.wsxContent);
+
+									if (!string.IsNullOrEmpty(currentRegValue.Condition))
+									{
+										XmlElement productFragmentComponentCondition = this.wsxContent.WxsDocument.CreateElement("Condition", WixFiles.WixNamespaceUri);
+										productFragmentComponentCondition.AppendChild(this.wsxContent.WxsDocument.CreateCDataSection(currentRegValue.Condition));
+										InsertNewXmlNode(productFragmentComponent, productFragmentComponentCondition, this.wsxContent);
+									}
+
+									// A value in its own component carries Root and Key itself,
+									// because it has no RegistryKey parent.
+									productFragmentRegistryValue = this.wsxContent.WxsDocument.CreateElement("RegistryValue", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentRegistryValue, "Root", registryKeysItem.RootKeyName, this.wsxContent);
+									AddXmlAttribute(productFragmentRegistryValue, "Key", registryKeysItem.Name, this.wsxContent);
+									AddXmlAttribute(productFragmentRegistryValue, "Type", currentRegValue.ValueType, this.wsxContent);
+									if (!string.IsNullOrEmpty(currentRegValue.Name))
+									{
+										AddXmlAttribute(productFragmentRegistryValue, "Name", currentRegValue.Name, this.wsxContent);
+									}
+									AddXmlAttribute(productFragmentRegistryValue, "Value", currentRegValue.Value, this.wsxContent);
+									InsertNewXmlNode(productFragmentComponent, productFragmentRegistryValue, this.wsxContent);
+								}
+							}
+						}
+						#endregion
+					}
+					#endregion
+
+					#region Feature elements
+					// Add all references to the feature element
+					if (this.projectType != "{06A35CCD-C46D-44D5-987B-CF40FF872267}")
+					{
+						// Every component group and merge module referenced below is installed
+						// through this single level-1 feature.
+						XmlElement productFragmentFeature = this.wsxContent.WxsDocument.CreateElement("Feature", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentFeature, "Id", "CompleteInstall", this.wsxContent);
+						AddXmlAttribute(productFragmentFeature, "Title", "All Files", this.wsxContent);
+						AddXmlAttribute(productFragmentFeature, "Level", "1", this.wsxContent);
+						InsertNewXmlNode(productFragment, productFragmentFeature, this.wsxContent);
+						InsertCommentXmlNode(" The composite feature of the installation package. ", productFragmentFeature, this.wsxContent);
+						if (fileSystemGroupElement != null)
+						{
+							XmlElement productFragmentFeatureGroupRef = this.wsxContent.WxsDocument.CreateElement("ComponentGroupRef", WixFiles.WixNamespaceUri);
+							AddXmlAttribute(productFragmentFeatureGroupRef, "Id", "FileSystemGroup", this.wsxContent);
+							InsertNewXmlNode(productFragmentFeature, productFragmentFeatureGroupRef, this.wsxContent);
+						}
+						if (registryGroupElement != null)
+						{
+							XmlElement productFragmentRegFeatureGroupRef = this.wsxContent.WxsDocument.CreateElement("ComponentGroupRef", WixFiles.WixNamespaceUri);
+							AddXmlAttribute(productFragmentRegFeatureGroupRef, "Id", "RegistryGroup", this.wsxContent);
+							InsertNewXmlNode(productFragmentFeature, productFragmentRegFeatureGroupRef, this.wsxContent);
+						}
+						if (productFragmentRefMergeIdList.Count > 0)
+						{
+							foreach (string addinOutputKey in productFragmentRefMergeIdList)
+							{
+								productFragmentMergeRef = this.wsxContent.WxsDocument.CreateElement("MergeRef", WixFiles.WixNamespaceUri);
+								AddXmlAttribute(productFragmentMergeRef, "Id", addinOutputKey, this.wsxContent);
+								InsertNewXmlNode(productFragmentFeature, productFragmentMergeRef, this.wsxContent);
+							}
+						}
+						//Upgrade
+						XmlElement productFragmentUpgrade = this.wsxContent.WxsDocument.CreateElement("Upgrade", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentUpgrade, "Id", upgradeCode, this.wsxContent);
+						InsertNewXmlNode(productFragment, productFragmentUpgrade, this.wsxContent);
+						// The upgrade entry only detects versions from 1.0.0 up into
+						// NEWERPRODUCTFOUND. It removes nothing.
+						XmlElement productFragmentUpgradeVersion = this.wsxContent.WxsDocument.CreateElement("UpgradeVersion", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentUpgradeVersion, "Minimum", "1.0.0", this.wsxContent);
+						AddXmlAttribute(productFragmentUpgradeVersion, "Property", "NEWERPRODUCTFOUND", this.wsxContent);
+						AddXmlAttribute(productFragmentUpgradeVersion, "OnlyDetect", "yes", this.wsxContent);
+						AddXmlAttribute(productFragmentUpgradeVersion, "IncludeMinimum", "yes", this.wsxContent);
+						InsertNewXmlNode(productFragmentUpgrade, productFragmentUpgradeVersion, this.wsxContent);
+					}
+					#endregion
+
+					#region Install and UI sequences
+					XmlElement productFragmentInstallUISequence = this.wsxContent.WxsDocument.CreateElement("InstallExecuteSequence", WixFiles.WixNamespaceUri);
+					InsertNewXmlNode(productFragment, productFragmentInstallUISequence, this.wsxContent);
+
+					if (this.supportManagedCustomActions)
+					{
+						// Sequence 1 places CA_CreateConfig ahead of the other sequenced actions,
+						// so the configuration exists before any managed action runs.
+						XmlElement productFragmentCaCustomSequncr = this.wsxContent.WxsDocument.CreateElement("Custom", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentCaCustomSequncr, "Action", "CA_CreateConfig", this.wsxContent);
+						AddXmlAttribute(productFragmentCaCustomSequncr, "Sequence", "1", this.wsxContent);
+						InsertNewXmlNode(productFragmentInstallUISequence, productFragmentCaCustomSequncr, this.wsxContent);
+					}
+
+					this.PopulateInstallSequenceWithCustomActions(productFragmentInstallUISequence);
+
+					// For this project type the same custom actions are also placed into the UI
+					// and admin sequences.
+					if (this.projectType.Equals("{06A35CCD-C46D-44D5-987B-CF40FF872267}"))
+					{
+						// Install UI Sequence
+						XmlElement productFragmentXInstallUISequence = this.wsxContent.WxsDocument.CreateElement("InstallUISequence", WixFiles.WixNamespaceUri);
+						InsertNewXmlNode(productFragment, productFragmentXInstallUISequence, this.wsxContent);
+						this.PopulateInstallSequenceWithCustomActions(productFragmentXInstallUISequence);
+
+						// Admin Execute Sequence
+						XmlElement productFragmentAdminExecuteSequence = this.wsxContent.WxsDocument.CreateElement("AdminExecuteSequence", WixFiles.WixNamespaceUri);
+						InsertNewXmlNode(productFragment, productFragmentAdminExecuteSequence, this.wsxContent);
+						this.PopulateInstallSequenceWithCustomActions(productFragmentAdminExecuteSequence);
+
+						// Admin UI Sequence
+						XmlElement productFragmentAdminUISequence = this.wsxContent.WxsDocument.CreateElement("AdminUISequence", WixFiles.WixNamespaceUri);
+						InsertNewXmlNode(productFragment, productFragmentAdminUISequence, this.wsxContent);
+						this.PopulateInstallSequenceWithCustomActions(productFragmentAdminUISequence);
+					}
+					#endregion
+				}
+			}
+		}
+	}
+	#endregion
+}
