@@ -13,7 +13,6 @@ namespace ObroVik.Installer
     using EnvDTE80;
     using Extensibility;
     using Microsoft.VisualStudio.CommandBars;
-    using VDProjToWiXConverter;
 
     [GuidAttribute("322BB8AD-A2FF-4C35-9E89-D2D68433D3FC")]
     [ProgIdAttribute("InstallerConverter.VDProjConverterAddin")]
@@ -47,7 +46,7 @@ namespace ObroVik.Installer
             get
             {
                 if (_applicationObject != null)
-                    return new IntPtr(_applicationObject.MainWindow.HWnd);
+                    return _applicationObject.MainWindow.HWnd;
                 return IntPtr.Zero;
             }
         }
@@ -774,7 +773,7 @@ namespace ObroVik.Installer
                                 }
                                 // The converter is disposed even when Convert throws. Any
                                 // exception ends in the error box below.
-                                using (VDProjToWiXConverter.VDProjToWiXConverter converter = new VDProjToWiXConverter.VDProjToWiXConverter(path, outputName, prjPathList, major))
+                                using (VDProjToWiXConverter converter = new VDProjToWiXConverter(path, outputName, prjPathList, major))
                                 {
                                     string wixPath = converter.Convert();
                                     if (!string.IsNullOrEmpty(wixPath) && File.Exists(wixPath))

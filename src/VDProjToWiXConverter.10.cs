@@ -12,7 +12,6 @@ namespace ObroVik.Installer
 {
     internal partial class VDProjToWiXConverter : IDisposable
     {
-        private XmlDocument xmlContent;
 
         /// <summary>
         /// Goes from the system folder to its parent and then into Microsoft.NET.
@@ -471,13 +470,13 @@ namespace ObroVik.Installer
                     if (nodeAttr.Name.ToLower() == "type")
                         this.Type = nodeAttr.Value;
                     else if (nodeAttr.Name.ToLower() == "sequence")
-                        this.Sequence = Convert.ToInt32(nodeAttr.Value);
+                        this.Sequence = System.Convert.ToInt32(nodeAttr.Value);
                     else if (nodeAttr.Name.ToLower() == "displayname")
                         this.DisplayName = nodeAttr.Value;
                     else if (nodeAttr.Name.ToLower() == "usedynamicproperties")
-                        this.UseDynamicProperties = Convert.ToBoolean(nodeAttr.Value);
+                        this.UseDynamicProperties = System.Convert.ToBoolean(nodeAttr.Value);
                     else if (nodeAttr.Name.ToLower() == "isdependency")
-                        this.IsDependency = Convert.ToBoolean(nodeAttr.Value);
+                        this.IsDependency = System.Convert.ToBoolean(nodeAttr.Value);
                     else if (nodeAttr.Name.ToLower() == "sourcepath")
                     {
                         this.SourcePath = nodeAttr.Value;

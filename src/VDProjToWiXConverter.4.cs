@@ -13,10 +13,7 @@ namespace ObroVik.Installer
 	partial class VDProjToWiXConverter : IDisposable
 	{
 		#region Parser object declarations
-		private XmlDocument xmlContent;
-		private WixFiles wsxContent;
 
-		private bool isWebType;
 		#endregion
 
 		/// <summary>

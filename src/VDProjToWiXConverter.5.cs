@@ -15,10 +15,6 @@ namespace ObroVik.Installer
 {
     internal partial class VDProjToWiXConverter : IDisposable
     {
-        // A member to hold the loaded VDPROJ/XML file content.
-        private XmlDocument xmlContent;
-        // A member to hold the generated WSX/XML file content.
-        private WixFiles wsxContent;
         // A flag to indicate if web folders are declared.
         private bool hasWebFolders;
 

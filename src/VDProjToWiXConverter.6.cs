@@ -19,7 +19,6 @@ namespace ObroVik.Installer {
         private VSDialogs _adminDialogs;
         private int _dteMajorVersion = 0;
         private bool supportManagedCustomActions = false;
-        private WixFiles wsxContent;
         private bool isWebType = false;
 
         internal VSDialogs InstallDialogs {
@@ -136,7 +135,7 @@ namespace ObroVik.Installer {
                                     this.managedRuntimeVersion = "v4.0";
 
                                 this.CreateFileFromTemplate(installUtilFullCfg, ObroVik.Installer.Resources.Trial.ResData.VSDNETCFG_v4.Replace("$supportedRuntimeVersion$", this.managedRuntimeVersion));
-                                ArrayList versions = this.GetFrameworkVersions();
+                                ArrayList versions = GetFrameworkVersions();
                                 if (versions.Count > 0) {
                                     // The last entry in the list is taken as the newest, which
                                     // assumes GetFrameworkVersions returns them in ascending

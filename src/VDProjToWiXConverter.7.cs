@@ -5,8 +5,7 @@ using System.IO;
 using Microsoft.VisualStudio.CommandBars;
 using System.ComponentModel.Design;
 using System.Windows.Forms;
-using ObroVik.Installer.Converter;
-using ObroVik.Installer.Resources.Trial.ResData;
+using static ObroVik.Installer.Resources.Trial.ResData;
 
 namespace ObroVik.Installer {
     #region VDProjToWiXConverter
@@ -14,8 +13,6 @@ namespace ObroVik.Installer {
     internal partial class VDProjToWiXConverter : IDisposable {
         #region Private Members
 
-        private XmlDocument xmlContent = null;
-        private WixFiles wsxContent = null;
 
         #endregion
 

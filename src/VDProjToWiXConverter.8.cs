@@ -22,17 +22,13 @@ namespace ObroVik.Installer {
         /// suppress finalization.
         /// </summary>
         private bool _isDisposed;
-        private int _dteMajorVersion;
 
-        private bool supportManagedCustomActions;
         private string managedRuntimeVersion = string.Empty;
         private string _vdProjFilePath = string.Empty;
         private string _projectOutputName = string.Empty;
-        private SortedList _solutionProjects = null;
 
         private List<string> vdProjContent = new List<string>();
 
-        private XmlDocument xmlContent = null;
         private List<XmlElement> parentStack = new List<XmlElement>();
 
         private string projectName = string.Empty;

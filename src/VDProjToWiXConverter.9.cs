@@ -377,9 +377,6 @@ namespace ObroVik.Installer
 
         #region Private/Protected
 
-        SortedList _solutionProjects;
-        WixFiles wsxContent;
-        static string searchText;
 
         #endregion
 

@@ -6,21 +6,12 @@ namespace ObroVik.Installer
 {
 	internal partial class VDProjToWiXConverter : IDisposable
 	{
-        private VSDialogs _installDialogs, _adminDialogs;
-        private bool _isDisposed;
-        private int _dteMajorVersion;
-        bool supportManagedCustomActions;
         /// <summary>
         /// SortedList keeps solution projects ordered by key; its entries are untyped objects, so
         /// readers must cast them back.
         /// </summary>
         private System.Collections.SortedList _solutionProjects;
 
-        XmlDocument xmlContent;
-
-        WixFiles wsxContent;
-        private bool isWebType;
-        bool hasWebFolders;
 
         XmlElement targetDirElement;
        
