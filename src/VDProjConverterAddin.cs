@@ -78,6 +78,60 @@ namespace ObroVik.Installer
         #endregion Timer Tick
 
         #region IDTExtensibility Members
+        public void OnConnection(object application, ext_ConnectMode connectMode, object addInInst, ref Array custom)
+        {
+            _applicationObject = (DTE)application;
+            _addInInstance = (AddIn)addInInst;
+            if (connectMode != ext_ConnectMode.ext_cm_CommandLine)
+            {
+                // Initialize writes the trial start only once, so it must run before the check.
+                // An expired trial still gets the command; QueryStatus shows it disabled.
+                EvaluationChecker.Initialize(7);
+                trialPeriodExpired = !EvaluationChecker.ValidateLicense();
+                if (trialPeriodExpired)
+                {
+                    licenseTimer.Tick -= licenseTimer_Tick;
+                    licenseTimer.Tick += licenseTimer_Tick;
+                    licenseTimer.Enabled = true;
+                }
+
+                // OnDisconnection deletes the command, so it is created again on every start
+                // unless it is still there.
+                Commands2 commands = (Commands2)_applicationObject.Commands;
+                Command command = null;
+                try
+                {
+                    command = commands.Item(CommandId);
+                }
+                catch (Exception) { }
+                if (command == null)
+                {
+                    object[] contextGUIDs = new object[] { };
+                    command = commands.AddNamedCommand2(_addInInstance, "Command", "Convert to WiX", "Converts the selected setup project to a WiX setup project",
+                        true, 59, ref contextGUIDs, (int)vsCommandStatus.vsCommandStatusSupported + (int)vsCommandStatus.vsCommandStatusEnabled,
+                        (int)vsCommandStyle.vsCommandStylePictAndText, vsCommandControlType.vsCommandControlTypeButton);
+                }
+
+                // Menu names differ between versions and languages, so each lookup may fail alone.
+                CommandBars commandBars = (CommandBars)_applicationObject.CommandBars;
+                try
+                {
+                    CommandBarPopup projectPopup = (CommandBarPopup)commandBars[MenuBarName].Controls[ProjectPopupName];
+                    command.AddControl(projectPopup.CommandBar, 1);
+                }
+                catch (Exception) { }
+                foreach (string menuName in new string[] { ProjectNodeMenuName, CabProjectNodeMenuName, StubProjectMenuName })
+                {
+                    try
+                    {
+                        CommandBarPopup contextPopup = (CommandBarPopup)commandBars[ProjectContextsMenuName].Controls[menuName];
+                        command.AddControl(contextPopup.CommandBar, 1);
+                    }
+                    catch (Exception) { }
+                }
+            }
+        }
+
         public void OnDisconnection(ext_DisconnectMode disconnectMode, ref Array custom)
         {
             // The command is deleted only on host shutdown or when the user unloads the add-in.

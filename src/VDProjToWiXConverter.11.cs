@@ -699,6 +699,123 @@ namespace ObroVik.Installer
         }
       }
       //--------------------------------------------------------------
+      private string GetVsdAdminReadmeDialog(string language)
+      {
+        // The admin readme template has its own resources, whose dialog id is AdminReadmeForm.
+        switch (language)
+        {
+          case "1028":
+            return Resources.Trial.ResData.AdminReadmeDlg1028;
+          case "1029":
+            return Resources.Trial.ResData.AdminReadmeDlg1029;
+          case "1031":
+            return Resources.Trial.ResData.AdminReadmeDlg1031;
+          case "1033":
+            return Resources.Trial.ResData.AdminReadmeDlg1033;
+          case "1036":
+            return Resources.Trial.ResData.AdminReadmeDlg1036;
+          case "1040":
+            return Resources.Trial.ResData.AdminReadmeDlg1040;
+          case "1041":
+            return Resources.Trial.ResData.AdminReadmeDlg1041;
+          case "1042":
+            return Resources.Trial.ResData.AdminReadmeDlg1042;
+          case "1045":
+            return Resources.Trial.ResData.AdminReadmeDlg1045;
+          case "1046":
+            return Resources.Trial.ResData.AdminReadmeDlg1046;
+          case "1049":
+            return Resources.Trial.ResData.AdminReadmeDlg1049;
+          case "1055":
+            return Resources.Trial.ResData.AdminReadmeDlg1055;
+          case "2052":
+            return Resources.Trial.ResData.AdminReadmeDlg2052;
+          case "3082":
+            return Resources.Trial.ResData.AdminReadmeDlg3082;
+          // The neutral admin readme template is the fallback.
+          default:
+            return Resources.Trial.ResData.AdminReadmeDlg0;
+        }
+      }
+      //--------------------------------------------------------------
+      private string GetVsdAdminWebFolderDialog(string language)
+      {
+        // The admin web folder template has its own resources, whose dialog id is AdminWebFolderForm.
+        switch (language)
+        {
+          case "1028":
+            return Resources.Trial.ResData.AdminWebFolderDlg1028;
+          case "1029":
+            return Resources.Trial.ResData.AdminWebFolderDlg1029;
+          case "1031":
+            return Resources.Trial.ResData.AdminWebFolderDlg1031;
+          case "1033":
+            return Resources.Trial.ResData.AdminWebFolderDlg1033;
+          case "1036":
+            return Resources.Trial.ResData.AdminWebFolderDlg1036;
+          case "1040":
+            return Resources.Trial.ResData.AdminWebFolderDlg1040;
+          case "1041":
+            return Resources.Trial.ResData.AdminWebFolderDlg1041;
+          case "1042":
+            return Resources.Trial.ResData.AdminWebFolderDlg1042;
+          case "1045":
+            return Resources.Trial.ResData.AdminWebFolderDlg1045;
+          case "1046":
+            return Resources.Trial.ResData.AdminWebFolderDlg1046;
+          case "1049":
+            return Resources.Trial.ResData.AdminWebFolderDlg1049;
+          case "1055":
+            return Resources.Trial.ResData.AdminWebFolderDlg1055;
+          case "2052":
+            return Resources.Trial.ResData.AdminWebFolderDlg2052;
+          case "3082":
+            return Resources.Trial.ResData.AdminWebFolderDlg3082;
+          // The neutral admin web folder template is the fallback.
+          default:
+            return Resources.Trial.ResData.AdminWebFolderDlg0;
+        }
+      }
+      //--------------------------------------------------------------
+      private string GetVsdAdminSplashDialog(string language)
+      {
+        // The admin splash template has its own resources, whose dialog id is AdminSplashForm.
+        switch (language)
+        {
+          case "1028":
+            return Resources.Trial.ResData.AdminSplashDlg1028;
+          case "1029":
+            return Resources.Trial.ResData.AdminSplashDlg1029;
+          case "1031":
+            return Resources.Trial.ResData.AdminSplashDlg1031;
+          case "1033":
+            return Resources.Trial.ResData.AdminSplashDlg1033;
+          case "1036":
+            return Resources.Trial.ResData.AdminSplashDlg1036;
+          case "1040":
+            return Resources.Trial.ResData.AdminSplashDlg1040;
+          case "1041":
+            return Resources.Trial.ResData.AdminSplashDlg1041;
+          case "1042":
+            return Resources.Trial.ResData.AdminSplashDlg1042;
+          case "1045":
+            return Resources.Trial.ResData.AdminSplashDlg1045;
+          case "1046":
+            return Resources.Trial.ResData.AdminSplashDlg1046;
+          case "1049":
+            return Resources.Trial.ResData.AdminSplashDlg1049;
+          case "1055":
+            return Resources.Trial.ResData.AdminSplashDlg1055;
+          case "2052":
+            return Resources.Trial.ResData.AdminSplashDlg2052;
+          case "3082":
+            return Resources.Trial.ResData.AdminSplashDlg3082;
+          // The neutral admin splash template is the fallback.
+          default:
+            return Resources.Trial.ResData.AdminSplashDlg0;
+        }
+      }
+      //--------------------------------------------------------------
 
     }
     //--------------------------------------------------------------
