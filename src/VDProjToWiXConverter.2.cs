@@ -939,6 +939,9 @@ namespace ObroVik.Installer
 							}
 						}
 					}
+					// candle rejects an empty Value (CNDL0006); with none, TARGETVDIR stays unset.
+					if (tempTargetVirtualDirPropElement != null && tempTargetVirtualDirPropElement.GetAttribute("Value").Length == 0)
+						tempTargetVirtualDirPropElement.RemoveAttribute("Value");
 					#endregion
 					#region Directory tree parsing
 					// The second pass builds the tree. The flag passed in is true only for the

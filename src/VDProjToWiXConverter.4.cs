@@ -176,7 +176,7 @@ namespace ObroVik.Installer
 									// A mapping whose executable is not in fileList, or whose key
 									// is empty, is dropped, since an extension without an
 									// executable is not written.
-									FileProperties fp = this.fileList[xmlAttr.Value];
+									FileProperties fp = this.fileList.ContainsKey(xmlAttr.Value) ? this.fileList[xmlAttr.Value] : null;
 									if (fp != null)
 									{
 										// A file shared between components is referenced by its
@@ -531,7 +531,7 @@ namespace ObroVik.Installer
 
 						// The WiX document is only created here, so wsxContent stays unset
 						// whenever this method returns false.
-						wsxContent = new WixFiles(String.Format(emptyWxs, productCode.ToUpper(), upgradeCode.ToUpper(), productName));
+						wsxContent = new WixFiles(String.Format(emptyWxs, productCode.ToUpper(), upgradeCode.ToUpper(), System.Security.SecurityElement.Escape(productName)));
 						root = (XmlElement)wsxContent.WxsDocument["Wix"];
 						wsxProductElem = (XmlElement)root["Product"];
 						// These attributes are assumed to exist in the emptyWxs template; if one

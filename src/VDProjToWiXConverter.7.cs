@@ -23,7 +23,7 @@ namespace ObroVik.Installer {
         /// found, it writes the dialogs, custom actions and both UI sequences into Product. If none
         /// are found, it adds LIMITUI and ARPNOMODIFY instead. The FolderDlg/AdminFolderDlg
         /// adjustment at the end runs in every case, even when xmlContent is null, so wsxContent
-        /// must already hold Wix/Product.
+        /// must already hold Wix/Product or Wix/Module.
         /// </summary>
         private void ParseUI() {
             if (this.xmlContent != null && this.xmlContent.HasChildNodes) {
@@ -370,10 +370,10 @@ namespace ObroVik.Installer {
             } //this.xmlContent
 
             #region changes to WiXUI_InstallDir dialog
-            // This runs even if nothing above was inserted, and reads Wix/Product from the
-            // reloaded document.
+            // This runs even if nothing above was inserted, and reads Wix/Product (Wix/Module for a
+            // merge module) from the reloaded document.
             XmlElement wsxWixElem = this.wsxContent.WxsDocument["Wix"];
-            XmlElement wsxProductElem = wsxWixElem["Product"];
+            XmlElement wsxProductElem = wsxWixElem["Product"] ?? wsxWixElem["Module"];
 
             for (int i = 0; i < wsxProductElem.ChildNodes.Count; i++) {
                 // The name test is case-insensitive. Nodes without attributes, such as text nodes,

@@ -1,0 +1,1 @@
+WScript.Echo Session.Property("CustomActionData")
