@@ -12,10 +12,6 @@ namespace ObroVik.Installer
 {
 	partial class VDProjToWiXConverter : IDisposable
 	{
-		#region Parser object declarations
-
-		#endregion
-
 		/// <summary>
 		/// Adds IIS markup for one web folder: a web site with address, virtual directory,
 		/// properties and an optional application for the two site folder types, or a web directory

@@ -11,11 +11,6 @@ namespace ObroVik.Installer {
     #region VDProjToWiXConverter
 
     internal partial class VDProjToWiXConverter : IDisposable {
-        #region Private Members
-
-
-        #endregion
-
         #region Public Members
 
         /// <summary>

@@ -375,11 +375,6 @@ namespace ObroVik.Installer
 
         #endregion
 
-        #region Private/Protected
-
-
-        #endregion
-
         #region Private - FileProperties, RegistryProperties & ShortCutProperties
 
         /// <summary>
