@@ -819,9 +819,10 @@ namespace ObroVik.Installer
                                                 "VDProj to WiX Converter", MessageBoxButtons.YesNo, MessageBoxIcon.Information) == DialogResult.No)
                                                 return;
                                             // The project is removed while the loop is still
-                                            // running, so later calls to Item(i) see a shorter
-                                            // collection.
+                                            // running, so the next project moves to index i and
+                                            // is read on the next pass.
                                             solution.Remove(project);
+                                            i--;
                                         }
                                     }
                                 }

@@ -27,13 +27,13 @@ namespace ObroVik.Installer.Tests
         private readonly List<string> _dialogs = new List<string>();
         private string _dir;
 
-        private void WithHost(Action<HostForm> test)
+        private void WithHost(Action<HostForm> test, string solution = "Sample.sln")
         {
             WixSetup.Run();
             _dir = Path.Combine(Path.GetTempPath(), "addin-" + Guid.NewGuid().ToString("N"));
             Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "addin"), _dir);
             using (Timer closer = new Timer())
-            using (HostForm host = new HostForm(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VDProjConverterAddin.AddIn"), Path.Combine(_dir, "Sample.sln")))
+            using (HostForm host = new HostForm(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VDProjConverterAddin.AddIn"), Path.Combine(_dir, solution)))
             {
                 closer.Interval = 100;
                 closer.Tick += delegate { CloseDialogs(host); };
@@ -154,6 +154,22 @@ namespace ObroVik.Installer.Tests
                 Assert.NotEqual(-1, host.ProjectList.FindStringExact("Setup_wix"));
                 Assert.Contains("converted successfully", _dialogs.Last());
             });
+        }
+
+        /// <summary>
+        /// An earlier Setup_wix listed before App is replaced; App, which then moves up, still
+        /// gives its output to the conversion.
+        /// </summary>
+        [Fact]
+        public void Exec_ReplacesEarlierConversionAndKeepsLaterProjects()
+        {
+            WithHost(host =>
+            {
+                ProjectMenuItem(host, "Setup").PerformClick();
+                Assert.Contains(_dialogs, d => d.Contains("Do you want to replace it?"));
+                Assert.Contains("App.csproj", File.ReadAllText(Path.Combine(_dir, "Setup", "Setup_wix.wixproj")));
+                Assert.Equal(1, host.ProjectList.Items.Cast<object>().Count(p => p.ToString() == "Setup_wix"));
+            }, "Replace.sln");
         }
 
         [Fact]
