@@ -31,7 +31,7 @@ namespace ObroVik.Installer.Tests
         {
             WixSetup.Run();
             _dir = Path.Combine(Path.GetTempPath(), "addin-" + Guid.NewGuid().ToString("N"));
-            Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "addin"), _dir);
+            Conversion.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "addin"), _dir);
             using (Timer closer = new Timer())
             using (HostForm host = new HostForm(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VDProjConverterAddin.AddIn"), Path.Combine(_dir, solution)))
             {
@@ -50,15 +50,6 @@ namespace ObroVik.Installer.Tests
                     Directory.Delete(_dir, true);
                 }
             }
-        }
-
-        private static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from))
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-            foreach (string dir in Directory.GetDirectories(from))
-                Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
         }
 
         private void CloseDialogs(HostForm host)

@@ -29,7 +29,7 @@ namespace ObroVik.Installer.Tests
             return dir;
         }
 
-        static void Copy(string from, string to)
+        internal static void Copy(string from, string to)
         {
             Directory.CreateDirectory(to);
             foreach (string f in Directory.GetFiles(from))
