@@ -91,11 +91,16 @@ namespace ObroVik.Installer.Tests
         /// <summary>Compiles the .wxs with candle under Mono; returns candle's output.</summary>
         public string Candle(params string[] extensions)
         {
-            string args = Path.Combine(Environment.GetEnvironmentVariable("WIX"), "candle.exe") + " -nologo -out obj/";
+            string args = "-nologo -out obj/";
             foreach (string ext in extensions)
                 args += " -ext " + ext;
-            args += " " + Path.GetFileName(Wxs.BaseURI);
-            var psi = new ProcessStartInfo("mono", args) { WorkingDirectory = Dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            return Wix("candle.exe", args + " " + Path.GetFileName(Wxs.BaseURI));
+        }
+
+        /// <summary>Runs a WiX tool under Mono in the output folder, which must succeed; returns its output.</summary>
+        public string Wix(string tool, string args)
+        {
+            var psi = new ProcessStartInfo("mono", Path.Combine(Environment.GetEnvironmentVariable("WIX"), tool) + " " + args) { WorkingDirectory = Dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             using (Process p = Process.Start(psi))
             {
                 string output = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();

@@ -31,9 +31,9 @@ namespace ObroVik.Installer.Resources.Trial
         }
 
         internal static readonly string Setup = Text("Setup.wixproj.in");
-        internal static readonly string XslProjectOutput = Text("Identity.xslt");
-        internal static readonly string XslFile = XslProjectOutput;
-        internal static readonly string XslRegisterForCOM = XslProjectOutput;
+        internal static readonly string XslProjectOutput = Text("XslProjectOutput.xslt");
+        internal static readonly string XslFile = Text("XslFile.xslt");
+        internal static readonly string XslRegisterForCOM = Text("XslRegisterForCOM.xslt");
         internal static readonly string RegisterForCOM = Text("RegisterForCOM.xml");
         internal static readonly string readme = Text("readme.txt");
         internal static readonly string VSDNETCFG_v2 = Text("VSDNETCFG_v2.config");
