@@ -152,7 +152,9 @@ namespace ObroVik.Installer
             }
             /// <summary>
             /// Replaces every span from startMarker through endMarker, markers included, by value.
-            /// A start marker without an end marker after it is left as it is.
+            /// A start marker without an end marker after it is left as it is. The value is
+            /// escaped for XML where the span lies outside a CDATA section, and inserted as it is
+            /// inside one.
             /// </summary>
             private static void ReplaceSubstring(ref string text, string startMarker, string endMarker, string value)
             {
@@ -164,9 +166,11 @@ namespace ObroVik.Installer
                     int end = text.IndexOf(endMarker, start + startMarker.Length, StringComparison.Ordinal);
                     if (end < 0)
                         break;
-                    text = text.Substring(0, start) + value + text.Substring(end + endMarker.Length);
+                    string inserted = text.LastIndexOf("<![CDATA[", start, StringComparison.Ordinal) > text.LastIndexOf("]]>", start, StringComparison.Ordinal)
+                        ? value : SecurityElement.Escape(value);
+                    text = text.Substring(0, start) + inserted + text.Substring(end + endMarker.Length);
                     // The search goes on after the inserted value, which may hold a marker itself.
-                    pos = start + value.Length;
+                    pos = start + inserted.Length;
                 }
             }
             private static void RemoveSubstring(ref string text, string placeholder)

@@ -34,7 +34,7 @@ namespace ObroVik.Installer.Tests
             Assert.Equal("1", c.Node("//w:CustomAction[@Id='CustomCheckA_SetProperty_CHECKBOX1'][@Property='INSTALLDOCS']").GetAttribute("Value"));
 
             string text = "//w:Dialog[@Id='CustomTextA']/w:Control";
-            Assert.Equal("User name:", c.Node(text + "[@Id='Label1']").InnerText);
+            Assert.Equal("&User name:", c.Node(text + "[@Id='Label1']").InnerText);
             Assert.Equal("USERNAME", c.Node(text + "[@Id='Edit1']").GetAttribute("Property"));
             Assert.Equal("yes", c.Node(text + "[@Id='Edit2']").GetAttribute("Hidden"));
             Assert.Equal("guest", c.Node("//w:CustomAction[@Id='CustomTextA_SetProperty_EDIT1'][@Property='USERNAME']").GetAttribute("Value"));
@@ -42,7 +42,7 @@ namespace ObroVik.Installer.Tests
                 .Select(id => c.Node("//w:InstallUISequence/w:Custom[@Action='" + id + "']").GetAttribute("Sequence")));
 
             Assert.Equal("2", c.Node("//w:Property[@Id='SETUPTYPE']").GetAttribute("Value"));
-            Assert.Equal(new[] { "1:Typical", "2:Option 2", "3:Full" }, c.Nodes("//w:Dialog[@Id='Custom3Buttons']//w:RadioButtonGroup[@Property='SETUPTYPE']/w:RadioButton")
+            Assert.Equal(new[] { "1:&Typical", "2:Option 2", "3:Full" }, c.Nodes("//w:Dialog[@Id='Custom3Buttons']//w:RadioButtonGroup[@Property='SETUPTYPE']/w:RadioButton")
                 .Cast<XmlElement>().Select(b => b.GetAttribute("Value") + ":" + b.GetAttribute("Text")));
 
             XmlElement register = c.Node("//w:CustomAction[@Id='RegisterUserExeForm_Action']");
