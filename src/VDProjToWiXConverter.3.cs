@@ -424,6 +424,8 @@ namespace ObroVik.Installer
                         AddXmlAttribute(shortcutElem, "Show", shortcut.ShowCmd, wixOutput);
                         if (!string.IsNullOrEmpty(shortcut.Description))
                             AddXmlAttribute(shortcutElem, "Description", shortcut.Description, wixOutput);
+                        if (!string.IsNullOrEmpty(shortcut.Arguments))
+                            AddXmlAttribute(shortcutElem, "Arguments", shortcut.Arguments, wixOutput);
                         AddXmlAttribute(shortcutElem, "WorkingDirectory", shortcut.WorkingFolderProperty, wixOutput);
 
                         if (!string.IsNullOrEmpty(shortcut.TargetFileId))

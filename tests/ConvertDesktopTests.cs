@@ -99,12 +99,12 @@ namespace ObroVik.Installer.Tests
         public void Shortcuts()
         {
             string startMenu = "//w:Directory[@Id='ProgramMenuFolder']/w:Directory[@Id='" + StartMenuDir + "']/w:Component[@Id='com_dir" + StartMenuDir + "']";
-            Has(startMenu + "/w:Shortcut", "Name", "Read Me", "Show", "maximized", "Description", "Opens the notes",
+            Has(startMenu + "/w:Shortcut", "Name", "Read Me", "Show", "maximized", "Description", "Opens the notes", "Arguments", "/view",
                 "Target", "[TARGETDIR]readme.txt", "WorkingDirectory", "TARGETDIR");
             Has(startMenu + "/w:Shortcut/w:Icon", "SourceFile", "app.ico");
             // A shortcut to a folder, on the desktop.
             string desktop = "//w:Directory[@Id='DesktopFolder']/w:Component[@Id='com_dirDesktopFolder']";
-            Has(desktop + "/w:Shortcut", "Name", "Notes Data", "Show", "minimized", "Description", null,
+            Has(desktop + "/w:Shortcut", "Name", "Notes Data", "Show", "minimized", "Description", null, "Arguments", null,
                 "Target", "[DATAFOLDER]", "WorkingDirectory", "DATAFOLDER");
             Has(desktop + "/w:RegistryValue", "Root", "HKCU", "KeyPath", "yes");
             Assert.Empty(c.Nodes(desktop + "/w:Shortcut/w:Icon"));
