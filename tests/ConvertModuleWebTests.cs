@@ -72,6 +72,9 @@ namespace ObroVik.Installer.Tests
             Assert.Equal("[#" + c.Node("//w:File[@Name='Handler.dll']").GetAttribute("Id") + "]", ((XmlElement)extensions[0]).GetAttribute("Executable"));
             c.Node("//w:Directory[@Name='bin']/w:Component/iis:WebDir[@Path='bin'][@WebSite='website_TARGETDIR']");
             c.Node("//w:Directory[@Id='NEWWEBPROPERTY1']/w:Component/iis:WebSite/iis:WebVirtualDir[@Alias='Docs']/iis:WebDirProperties[@Write='yes']");
+            // The IIS condition keeps its message, which the Base UI defines.
+            c.Node("/w:Wix/w:Product/w:Condition[@Message='[VSDIISMSG]']");
+            Assert.NotEqual("", c.Node("/w:Wix/w:Product/w:UI[@Id='Base']/w:Property[@Id='VSDIISMSG']").GetAttribute("Value"));
             c.Candle("WixNetFxExtension", "WixIIsExtension");
         }
 
