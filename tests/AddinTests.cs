@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
+using System.Xml;
 using Microsoft.Win32;
 using ObroVik.Installer.VSHost;
 using Xunit;
@@ -140,10 +141,18 @@ namespace ObroVik.Installer.Tests
         {
             WithHost(host =>
             {
+                string lib = Path.Combine(_dir, "Lib", "bin", "Debug", "Lib.dll");
+                Directory.CreateDirectory(Path.GetDirectoryName(lib));
+                File.WriteAllText(lib, string.Empty);
                 ProjectMenuItem(host, "Setup").PerformClick();
                 Assert.True(File.Exists(Path.Combine(_dir, "Setup", "Setup_wix.wixproj")));
                 Assert.NotEqual(-1, host.ProjectList.FindStringExact("Setup_wix"));
                 Assert.Contains("converted successfully", _dialogs.Last());
+                // The dependency Lib.dll is found among App's references, through its project reference to Lib.
+                XmlDocument wxs = new XmlDocument();
+                wxs.Load(Path.Combine(_dir, "Setup", "Product.wxs"));
+                string source = wxs.SelectSingleNode("//*[local-name()='File'][@Name='Lib.dll']/@Source").Value;
+                Assert.Equal(lib, Path.GetFullPath(Path.Combine(_dir, "Setup", source)));
             });
         }
 

@@ -130,8 +130,27 @@ namespace ObroVik.Installer.VSHost
             return path.Replace('\\', Path.DirectorySeparatorChar);
         }
 
+        // Loads a C# or VB project file and reads its Debug configuration's output path and its
+        // output file name.
+        private static XmlDocument LoadProject(string fileName, out string outputPath, out string outputFileName)
+        {
+            XmlDocument document = new XmlDocument();
+            document.Load(fileName);
+            outputPath = string.Empty;
+            foreach (XmlElement element in document.GetElementsByTagName("OutputPath"))
+            {
+                if (((XmlElement)element.ParentNode).GetAttribute("Condition").Contains("Debug"))
+                    outputPath = ToLocalPath(element.InnerText);
+            }
+            XmlNodeList outputType = document.GetElementsByTagName("OutputType");
+            bool exe = outputType.Count > 0 && outputType[0].InnerText.EndsWith("Exe", StringComparison.OrdinalIgnoreCase);
+            outputFileName = document.GetElementsByTagName("AssemblyName")[0].InnerText + (exe ? ".exe" : ".dll");
+            return document;
+        }
+
         // C# and VB projects get the properties, the Debug configuration's output path and the
-        // references (late-bound, each with a Path) from their project file.
+        // references (late-bound, each with a Path: a HintPath, or the output file of a referenced
+        // project) from their project file.
         private Served Open(string fileName, string name, string kind)
         {
             string solutionDir = Path.GetDirectoryName((string)Get("FullName")) + Path.DirectorySeparatorChar;
@@ -139,27 +158,25 @@ namespace ObroVik.Installer.VSHost
                 .Set("UniqueName", fileName.StartsWith(solutionDir) ? fileName.Substring(solutionDir.Length) : fileName);
             if (kind == CSharpKind || kind == VBKind)
             {
-                XmlDocument document = new XmlDocument();
-                document.Load(fileName);
+                string outputPath, outputFileName;
+                XmlDocument document = LoadProject(fileName, out outputPath, out outputFileName);
                 string projectDir = Path.GetDirectoryName(fileName) + Path.DirectorySeparatorChar;
-                string outputPath = string.Empty;
-                foreach (XmlElement element in document.GetElementsByTagName("OutputPath"))
-                {
-                    if (((XmlElement)element.ParentNode).GetAttribute("Condition").Contains("Debug"))
-                        outputPath = ToLocalPath(element.InnerText);
-                }
-                XmlNodeList outputType = document.GetElementsByTagName("OutputType");
-                bool exe = outputType.Count > 0 && outputType[0].InnerText.EndsWith("Exe", StringComparison.OrdinalIgnoreCase);
                 Items properties = new Items(typeof(Properties));
                 properties.List.Add(new Served(typeof(Property)).Set("Name", "FullPath").Set("Value", projectDir));
-                properties.List.Add(new Served(typeof(Property)).Set("Name", "OutputFileName")
-                    .Set("Value", document.GetElementsByTagName("AssemblyName")[0].InnerText + (exe ? ".exe" : ".dll")));
+                properties.List.Add(new Served(typeof(Property)).Set("Name", "OutputFileName").Set("Value", outputFileName));
                 Items configurationProperties = new Items(typeof(Properties));
                 configurationProperties.List.Add(new Served(typeof(Property)).Set("Name", "OutputPath").Set("Value", outputPath));
                 Served configuration = new Served(typeof(Configuration)).Set("ConfigurationName", "Debug").Set("Properties", configurationProperties);
                 List<object> references = new List<object>();
                 foreach (XmlElement element in document.GetElementsByTagName("HintPath"))
                     references.Add(new { Path = Path.GetFullPath(Path.Combine(projectDir, ToLocalPath(element.InnerText))) });
+                foreach (XmlElement element in document.GetElementsByTagName("ProjectReference"))
+                {
+                    string referenced = Path.GetFullPath(Path.Combine(projectDir, ToLocalPath(element.GetAttribute("Include"))));
+                    string referencedPath, referencedFileName;
+                    LoadProject(referenced, out referencedPath, out referencedFileName);
+                    references.Add(new { Path = Path.Combine(Path.GetDirectoryName(referenced), referencedPath, referencedFileName) });
+                }
                 project.Set("Properties", properties).Set("Object", new { References = references })
                     .Set("ConfigurationManager", new Served(typeof(ConfigurationManager)).Set("ActiveConfiguration", configuration));
             }
