@@ -24,6 +24,7 @@ namespace ObroVik.Installer
 			string allowReadAccess = "yes";
 			string allowWriteAccess = "no";
 			string allowDirectoryBrowse = "no";
+			string allowExecute = "no";
 			string logVisits = "yes";
 			string index = "yes";
 			string webPropId = String.Empty;
@@ -45,6 +46,12 @@ namespace ObroVik.Installer
 			xmlAttr = folderNode.Attributes["AllowDirectoryBrowse"];
 			if (xmlAttr != null)
 				allowDirectoryBrowse = (xmlAttr.Value.Equals("TRUE", StringComparison.InvariantCultureIgnoreCase) ? "yes" : "no");
+
+			// Execute permissions 2 (scripts and executables) let executables run; 0 (none) and 1
+			// (scripts only) do not.
+			xmlAttr = folderNode.Attributes["ExecutePermissions"];
+			if (xmlAttr != null)
+				allowExecute = (xmlAttr.Value == "2" ? "yes" : "no");
 
 			xmlAttr = folderNode.Attributes["LogVisits"];
 			if (xmlAttr != null)
@@ -131,7 +138,7 @@ namespace ObroVik.Installer
 				AddXmlAttribute(webPropElem, "Read", allowReadAccess, wsxContent);
 				AddXmlAttribute(webPropElem, "Write", allowWriteAccess, wsxContent);
 				AddXmlAttribute(webPropElem, "Script", allowScriptSourceAccess, wsxContent);
-				AddXmlAttribute(webPropElem, "Execute", allowDirectoryBrowse, wsxContent);
+				AddXmlAttribute(webPropElem, "Execute", allowExecute, wsxContent);
 				AddXmlAttribute(webPropElem, "LogVisits", logVisits, wsxContent);
 				AddXmlAttribute(webPropElem, "Index", index, wsxContent);
 				// DefaultDocuments is only written when set, leaving the IIS default otherwise.
@@ -239,7 +246,7 @@ namespace ObroVik.Installer
 				AddXmlAttribute(webPropElem, "Read", allowReadAccess, wsxContent);
 				AddXmlAttribute(webPropElem, "Write", allowWriteAccess, wsxContent);
 				AddXmlAttribute(webPropElem, "Script", allowScriptSourceAccess, wsxContent);
-				AddXmlAttribute(webPropElem, "Execute", allowDirectoryBrowse, wsxContent);
+				AddXmlAttribute(webPropElem, "Execute", allowExecute, wsxContent);
 				AddXmlAttribute(webPropElem, "LogVisits", logVisits, wsxContent);
 				AddXmlAttribute(webPropElem, "Index", index, wsxContent);
 				InsertNewXmlNode(webDirElem, webPropElem, wsxContent);

@@ -65,13 +65,16 @@ namespace ObroVik.Installer.Tests
             Assert.Equal("SampleSite", c.Node("//w:Property[@Id='TARGETVDIR']").GetAttribute("Value"));
             Assert.Equal("8080", c.Node("//iis:WebSite[@Id='website_TARGETDIR']/iis:WebAddress").GetAttribute("Port"));
             XmlElement vdir = c.Node("//iis:WebSite[@Id='website_TARGETDIR']/iis:WebVirtualDir[@Alias='[TARGETVDIR]']");
-            Assert.Equal("Default.aspx", vdir["WebDirProperties", c.Ns.LookupNamespace("iis")].GetAttribute("DefaultDocuments"));
+            XmlElement properties = vdir["WebDirProperties", c.Ns.LookupNamespace("iis")];
+            Assert.Equal("Default.aspx", properties.GetAttribute("DefaultDocuments"));
+            // Execute follows the folder's execute permissions (scripts and executables here), not directory browsing.
+            Assert.Equal("yes", properties.GetAttribute("Execute"));
             // Only the mapping whose executable is a file of the project is kept.
             XmlNodeList extensions = vdir.SelectNodes("iis:WebApplication[@WebAppPool='TargetWebAppPool']/iis:WebApplicationExtension", c.Ns);
             Assert.Equal(1, extensions.Count);
             Assert.Equal("[#" + c.Node("//w:File[@Name='Handler.dll']").GetAttribute("Id") + "]", ((XmlElement)extensions[0]).GetAttribute("Executable"));
             c.Node("//w:Directory[@Name='bin']/w:Component/iis:WebDir[@Path='bin'][@WebSite='website_TARGETDIR']");
-            c.Node("//w:Directory[@Id='NEWWEBPROPERTY1']/w:Component/iis:WebSite/iis:WebVirtualDir[@Alias='Docs']/iis:WebDirProperties[@Write='yes']");
+            c.Node("//w:Directory[@Id='NEWWEBPROPERTY1']/w:Component/iis:WebSite/iis:WebVirtualDir[@Alias='Docs']/iis:WebDirProperties[@Write='yes'][@Execute='no']");
             // The IIS condition keeps its message, which the Base UI defines.
             c.Node("/w:Wix/w:Product/w:Condition[@Message='[VSDIISMSG]']");
             Assert.NotEqual("", c.Node("/w:Wix/w:Product/w:UI[@Id='Base']/w:Property[@Id='VSDIISMSG']").GetAttribute("Value"));
