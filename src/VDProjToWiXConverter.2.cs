@@ -376,7 +376,7 @@ namespace ObroVik.Installer
 											tempItemString = NormalizeId(this.GetXmlAttributeValue(hierarchyElement.ChildNodes[i] as XmlElement, "OwnerKey"));
 											if (!tempItemString.Equals("_UNDEFINED", StringComparison.InvariantCultureIgnoreCase))
 											{
-												FileProperties dependencyParent = this.fileList[tempItemString];
+												FileProperties dependencyParent = this.fileList.ContainsKey(tempItemString) ? this.fileList[tempItemString] : null;
 												if (dependencyParent != null)
 												{
 													fileItem.Owner = dependencyParent;

@@ -21,8 +21,9 @@ namespace ObroVik.Installer.Tests
             Assert.Equal("Shared.msm", merge.GetAttribute("Id"));
             Assert.Equal(@"Lib\Shared.msm", merge.GetAttribute("SourceFile"));
             Assert.Equal("1031", merge.GetAttribute("Language"));
-            // The module marked Exclude is left out.
+            // The module marked Exclude is left out, and so is the excluded file that the module owns in the Hierarchy.
             Assert.Equal(1, c.Nodes("//w:Merge").Count);
+            Assert.Empty(c.Nodes("//w:File"));
             c.Node("//w:Feature/w:MergeRef[@Id='Shared.msm']");
             c.Candle("WixNetFxExtension");
         }
