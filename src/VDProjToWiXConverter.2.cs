@@ -590,9 +590,12 @@ namespace ObroVik.Installer
 										customActionFile.BinaryElement = this.wsxContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
 										if (!string.IsNullOrEmpty(customActionFile.ProjectOutputGuid))
 										{
-											// Project outputs use the name-based Binary Id, and
-											// the second loop builds the same name for them.
-											tempBinaryId = customActionFile.ProjectOutputName + ".Binaries." + customActionFile.TargetName;
+											// Project outputs use the shared id when they have one,
+											// else the name-based Binary Id, as the second loop does.
+											if (string.IsNullOrEmpty(customActionFile.SharedFileId))
+												tempBinaryId = customActionFile.ProjectOutputName + ".Binaries." + customActionFile.TargetName;
+											else
+												tempBinaryId = customActionFile.SharedFileId;
 										}
 										else
 										{

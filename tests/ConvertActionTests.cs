@@ -15,7 +15,8 @@ namespace ObroVik.Installer.Tests
         private const string Tool = "_000000A1_0000_0000_0000_000000000001", Native = "_000000A1_0000_0000_0000_000000000002",
             Undo = "_000000A1_0000_0000_0000_000000000003", Lib = "_000000A1_0000_0000_0000_000000000004",
             ToolCa = "_000000B1_0000_0000_0000_000000000001", NativeCa = "_000000B1_0000_0000_0000_000000000002",
-            UndoCa = "_000000B1_0000_0000_0000_000000000003", LibCa = "_000000B1_0000_0000_0000_000000000004.Uninstall";
+            UndoCa = "_000000B1_0000_0000_0000_000000000003", LibCa = "_000000B1_0000_0000_0000_000000000004.Uninstall",
+            HooksCa = "_000000B1_0000_0000_0000_000000000005";
 
         [Fact]
         public void LaunchConditionsAndSearches()
@@ -42,7 +43,7 @@ namespace ObroVik.Installer.Tests
         [Fact]
         public void CustomActions()
         {
-            Conversion c = Conversion.Run("Actions", "Actions.vdproj");
+            Conversion c = Conversion.Run("Actions", "Actions.vdproj", "{8C0E8F2A-6B1D-4E3F-9A5C-7D2B8E1F3A63}", "Hooks;$dir$/Hooks/Hooks.csproj;$dir$/Hooks/obj/Debug/Hooks.dll;;desktop");
             string ca = "/w:Wix/w:Product/w:CustomAction[@Id='{0}']", seq = "/w:Wix/w:Product/w:InstallExecuteSequence/w:Custom[@Action='{0}']";
 
             // Install: an exe run from its installed file.
@@ -52,6 +53,10 @@ namespace ObroVik.Installer.Tests
             XmlAssert(c.Node("/w:Wix/w:Product/w:Binary[@Id='" + Native + "']"), "SourceFile=Native.dll");
             XmlAssert(c.Node(string.Format(ca, NativeCa)), "BinaryKey=" + Native, "DllEntry=CommitIt", "Execute=commit");
             Assert.Equal("NOT REMOVE~=\"ALL\"", c.Node(string.Format(seq, NativeCa)).InnerText);
+            // An excluded primary output becomes a Binary under the key that its action names.
+            XmlElement hooks = c.Node(string.Format(ca, HooksCa));
+            XmlAssert(hooks, "DllEntry=InstallHooks");
+            XmlAssert(c.Node("/w:Wix/w:Product/w:Binary[@Id='" + hooks.GetAttribute("BinaryKey") + "']"), @"SourceFile=Hooks\obj\Debug\Hooks.dll");
             // Rollback: a script with its CustomActionData set by a property action.
             XmlAssert(c.Node(string.Format(ca, UndoCa)), "FileKey=" + Undo, "VBScriptCall=", "Execute=rollback");
             XmlAssert(c.Node(string.Format(ca, UndoCa + ".SetProperty")), "Property=" + UndoCa, "Value=/mode=undo");
