@@ -252,7 +252,7 @@ namespace ObroVik.Installer
             dirCompId = (folder.StartsWith("dir")) ? "com_" + folder : "com_dir" + folder;
             foreach (XmlNode compNode in directoryElem.ChildNodes)
             {
-                branchIdAttr = compNode.Attributes["Id"];
+                branchIdAttr = compNode.Attributes?["Id"];
                 // If a child with this Id already exists (case-insensitive), nothing is added and
                 // an empty list is returned. Callers therefore only receive ids of components
                 // created by this call.
@@ -346,7 +346,7 @@ namespace ObroVik.Installer
                 // enumerating ChildNodes after it has been changed.
                 foreach (XmlNode dirChild in directoryElem.ChildNodes)
                 {
-                    branchIdAttr = dirChild.Attributes["Id"];
+                    branchIdAttr = dirChild.Attributes?["Id"];
                     if (branchIdAttr != null && (branchIdAttr.Value.Equals(compId, StringComparison.InvariantCultureIgnoreCase)))
                     {
                         directoryElem.RemoveChild(dirChild);
