@@ -300,7 +300,7 @@ namespace ObroVik.Installer
 										// For web projects the file is moved into the first child
 										// folder named "bin". Only the first Folders element is
 										// searched, and the loop stops at the first match.
-										if (projectInfoTokens[4] == "web")
+										if (projectInfoTokens.Length > 4 && projectInfoTokens[4] == "web")
 										{
 											XmlElement tempFolderElement = this.FindFolderById(fileItem.Folder);
 											if (tempFolderElement != null)
