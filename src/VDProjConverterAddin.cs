@@ -514,14 +514,14 @@ namespace ObroVik.Installer
                         chromeOutputPath = GetChromeOutputPath(project.FullName, activeConfig.ConfigurationName);
                     if (chromeOutputPath != string.Empty)
                     {
-                        // The output is AssemblyName with its extension swapped for ".dll". For
-                        // example, "Lib.exe" becomes "Lib.dll".
+                        // The output is AssemblyName followed by ".dll". For example,
+                        // "Company.Lib" becomes "Company.Lib.dll".
                         if (Path.IsPathRooted(chromeOutputPath))
-                            output = Path.Combine(chromeOutputPath, Path.GetFileNameWithoutExtension(keyName) + ".dll");
+                            output = Path.Combine(chromeOutputPath, keyName + ".dll");
                         else
                         {
                             output = Path.GetFullPath(Path.Combine(fullPath, chromeOutputPath));
-                            output = Path.Combine(output, Path.GetFileNameWithoutExtension(keyName) + ".dll");
+                            output = Path.Combine(output, keyName + ".dll");
                         }
                     }
                     else 
