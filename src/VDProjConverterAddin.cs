@@ -612,7 +612,7 @@ namespace ObroVik.Installer
                     messageBoxEx.NativeForm.CustomCancelButton = messageBoxEx.AddButton(MessageBoxExButtons.Ignore,
                                                                                    defaultButton == MessageBoxExButtons.Ignore);
                 }
-                else if ((buttons & MessageBoxExButtons.Cancel) == MessageBoxExButtons.Cancel)
+                else if ((buttons & MessageBoxExButtons.Ok) == MessageBoxExButtons.Ok && (buttons & MessageBoxExButtons.Cancel) == MessageBoxExButtons.Cancel)
                 {
                     messageBoxEx.AddButton(MessageBoxExButtons.Ok, defaultButton == MessageBoxExButtons.Ok);
                     messageBoxEx.NativeForm.CustomCancelButton = messageBoxEx.AddButton(MessageBoxExButtons.Cancel,
@@ -629,7 +629,7 @@ namespace ObroVik.Installer
                                                                                    defaultButton == MessageBoxExButtons.Cancel);
                 }
                 else if ((buttons & MessageBoxExButtons.Yes) == MessageBoxExButtons.Yes && 
-                    (buttons & MessageBoxExButtons.No) == MessageBoxExButtons.No)
+                    (buttons & MessageBoxExButtons.No) == MessageBoxExButtons.No && (buttons & MessageBoxExButtons.Cancel) != MessageBoxExButtons.Cancel)
                 {
                     if (defaultButton == MessageBoxExButtons.Ok)
                         messageBoxEx.AddButton(MessageBoxExButtons.Yes, true);
