@@ -104,39 +104,39 @@ namespace ObroVik.Installer
 
 									// The file search is nested inside the directory search, so
 									// the file is looked for under Path down to Depth levels.
-									XmlElement productFragmentZFileSearch = this.wsxContent.WxsDocument.CreateElement("FileSearch", WixFiles.WixNamespaceUri);
-									AddXmlAttribute(productFragmentZFileSearch, "Name", locatorItem.FileName, this.wsxContent);
+									XmlElement productFragmentFileSearch = this.wsxContent.WxsDocument.CreateElement("FileSearch", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentFileSearch, "Name", locatorItem.FileName, this.wsxContent);
 									// Each limit is written only when the source gave it, so an
 									// empty limit adds no constraint.
 									if (!string.IsNullOrEmpty(locatorItem.MinVesion))
 									{
-										AddXmlAttribute(productFragmentZFileSearch, "MinVersion", locatorItem.MinVesion, this.wsxContent);
+										AddXmlAttribute(productFragmentFileSearch, "MinVersion", locatorItem.MinVesion, this.wsxContent);
 									}
 									if (!string.IsNullOrEmpty(locatorItem.MaxVersion))
 									{
-										AddXmlAttribute(productFragmentZFileSearch, "MaxVersion", locatorItem.MaxVersion, this.wsxContent);
+										AddXmlAttribute(productFragmentFileSearch, "MaxVersion", locatorItem.MaxVersion, this.wsxContent);
 									}
 									if (!string.IsNullOrEmpty(locatorItem.MinSize))
 									{
-										AddXmlAttribute(productFragmentZFileSearch, "MinSize", locatorItem.MinSize, this.wsxContent);
+										AddXmlAttribute(productFragmentFileSearch, "MinSize", locatorItem.MinSize, this.wsxContent);
 									}
 									if (!string.IsNullOrEmpty(locatorItem.MaxSize))
 									{
-										AddXmlAttribute(productFragmentZFileSearch, "MaxSize", locatorItem.MaxSize, this.wsxContent);
+										AddXmlAttribute(productFragmentFileSearch, "MaxSize", locatorItem.MaxSize, this.wsxContent);
 									}
 									if (!string.IsNullOrEmpty(locatorItem.MinDate))
 									{
-										AddXmlAttribute(productFragmentZFileSearch, "MinDate", locatorItem.MinDate, this.wsxContent);
+										AddXmlAttribute(productFragmentFileSearch, "MinDate", locatorItem.MinDate, this.wsxContent);
 									}
 									if (!string.IsNullOrEmpty(locatorItem.MaxDate))
 									{
-										AddXmlAttribute(productFragmentZFileSearch, "MaxDate", locatorItem.MaxDate, this.wsxContent);
+										AddXmlAttribute(productFragmentFileSearch, "MaxDate", locatorItem.MaxDate, this.wsxContent);
 									}
 									if (!string.IsNullOrEmpty(locatorItem.Languages))
 									{
-										AddXmlAttribute(productFragmentZFileSearch , "Languages", locatorItem.Languages, this.wsxContent);
+										AddXmlAttribute(productFragmentFileSearch , "Languages", locatorItem.Languages, this.wsxContent);
 									}
-									InsertNewXmlNode(productFragmentSearch, productFragmentZFileSearch, this.wsxContent);
+									InsertNewXmlNode(productFragmentSearch, productFragmentFileSearch, this.wsxContent);
 									#endregion
 								}
 							}
@@ -149,21 +149,21 @@ namespace ObroVik.Installer
 							foreach (LaunchConditionProperties launchCondition in this.launchConditionList)
 							{
 								#region Launch Condition
-								XmlElement productFramentPropertyRef = null;
-								XmlElement productFramentLaunchCondition = null;
+								XmlElement productFragmentPropertyRef = null;
+								XmlElement productFragmentLaunchCondition = null;
 								string condition = launchCondition.Condition;
 								// A framework version replaces the source condition entirely. Any
 								// version other than v3.0, v3.5 or v4.0 falls through to the 2.0
 								// reference.
 								if (!string.IsNullOrEmpty(launchCondition.ShortFrameworkVersion))
 								{
-									productFramentPropertyRef = this.wsxContent.WxsDocument.CreateElement("PropertyRef", WixFiles.WixNamespaceUri);
+									productFragmentPropertyRef = this.wsxContent.WxsDocument.CreateElement("PropertyRef", WixFiles.WixNamespaceUri);
 
 									// Add the Microsoft .NET Framework property reference 
 									switch(launchCondition.ShortFrameworkVersion)
 									{
 										case "v3.0":
-											AddXmlAttribute(productFramentPropertyRef, "Id", "NETFRAMEWORK30", this.wsxContent);
+											AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK30", this.wsxContent);
 											// The "Installed OR" prefix lets repair and uninstall
 											// go ahead on a machine where the framework is no
 											// longer present.
@@ -173,12 +173,12 @@ namespace ObroVik.Installer
 										case "v3.5":
 											if (launchCondition.FrameworkProfile.Equals("Client", StringComparison.InvariantCultureIgnoreCase))
 											{
-												AddXmlAttribute(productFramentPropertyRef, "Id", "NETFRAMEWORK35_CLIENT", this.wsxContent);
+												AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK35_CLIENT", this.wsxContent);
 												condition = "Installed OR NETFRAMEWORK35_CLIENT";
 											}
 											else
 											{
-												AddXmlAttribute(productFramentPropertyRef, "Id", "NETFRAMEWORK35", this.wsxContent);
+												AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK35", this.wsxContent);
 												condition = "Installed OR NETFRAMEWORK35";
 											}
 											break;
@@ -186,44 +186,44 @@ namespace ObroVik.Installer
 										case "v4.0":
 											if (launchCondition.FrameworkProfile.Equals("Client", StringComparison.InvariantCultureIgnoreCase))
 											{
-												AddXmlAttribute(productFramentPropertyRef, "Id", "NETFRAMEWORK40CLIENT", this.wsxContent);
+												AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK40CLIENT", this.wsxContent);
 												condition = "Installed OR NETFRAMEWORK40CLIENT";
 
 											}
 											else
 											{
-												AddXmlAttribute(productFramentPropertyRef, "Id", "NETFRAMEWORK40FULL", this.wsxContent);
+												AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK40FULL", this.wsxContent);
 												condition = "Installed OR NETFRAMEWORK40FULL";
 											}
 											break;
 
 										default:
-											AddXmlAttribute(productFramentPropertyRef, "Id", "NETFRAMEWORK20", this.wsxContent);
+											AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK20", this.wsxContent);
 											condition = "Installed OR NETFRAMEWORK20";
 											break;
 									}
 
 									// Append a new XML node with the property reference for the Microsoft .NET Framework
-									InsertNewXmlNode(productFragment, productFramentPropertyRef, this.wsxContent);
+									InsertNewXmlNode(productFragment, productFragmentPropertyRef, this.wsxContent);
 								}
 
 								//  Append a new XML node with the source condition
 								if (!string.IsNullOrEmpty(condition))
 								{
-									productFramentLaunchCondition = this.wsxContent.WxsDocument.CreateElement("Condition", WixFiles.WixNamespaceUri);
-									AddXmlAttribute(productFramentLaunchCondition, "Message", launchCondition.Message, this.wsxContent);
-									productFramentLaunchCondition.AppendChild(this.wsxContent.WxsDocument.CreateCDataSection(condition));
-									InsertNewXmlNode(productFragment, productFramentLaunchCondition, this.wsxContent);
+									productFragmentLaunchCondition = this.wsxContent.WxsDocument.CreateElement("Condition", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentLaunchCondition, "Message", launchCondition.Message, this.wsxContent);
+									productFragmentLaunchCondition.AppendChild(this.wsxContent.WxsDocument.CreateCDataSection(condition));
+									InsertNewXmlNode(productFragment, productFragmentLaunchCondition, this.wsxContent);
 								}
 
 								// Append a comment XML node
-								if (productFramentPropertyRef != null)
+								if (productFragmentPropertyRef != null)
 								{
-									InsertCommentXmlNode(" The '" + launchCondition.Name + "' launch condition. ", productFramentPropertyRef, this.wsxContent);
+									InsertCommentXmlNode(" The '" + launchCondition.Name + "' launch condition. ", productFragmentPropertyRef, this.wsxContent);
 								}
-								else if (productFramentLaunchCondition != null)
+								else if (productFragmentLaunchCondition != null)
 								{
-									InsertCommentXmlNode(" The '" + launchCondition.Name + "' launch condition. ", productFramentLaunchCondition, this.wsxContent);
+									InsertCommentXmlNode(" The '" + launchCondition.Name + "' launch condition. ", productFragmentLaunchCondition, this.wsxContent);
 								}
 
 								#endregion
@@ -243,7 +243,7 @@ namespace ObroVik.Installer
 					SortedList<string, WiXProjectOutputGroups> productFragmentRefProjectIdSortedList = new SortedList<string, WiXProjectOutputGroups>();
 					// Maps icon Id to icon source path. Sorting keeps the Icon elements in a
 					// stable order, and the key check below keeps each icon to one entry.
-					SortedList<string, string> productFragmentSortedList = new SortedList<string, string>();
+					SortedList<string, string> productFragmentIconSortedList = new SortedList<string, string>();
 					if (this.fileList.Count > 0)
 					{
 						#region File type data
@@ -252,7 +252,7 @@ namespace ObroVik.Installer
 						
 						FileProperties tempIconFile;
 						string tempIconFileName;
-						string tempIconFileResDir;
+						string tempIconFilePath;
 						int tempIconFileIndex;
 						foreach (FileProperties fileItem in this.fileList.Values)
 						{
@@ -413,20 +413,20 @@ namespace ObroVik.Installer
 													{
 														// Add an extracted icon
 														fileTypeItem.IconId = tempIconFile.Id.Substring(tempIconFile.Id.LastIndexOf('_')) + "." + tempIconFileIndex.ToString() + Path.GetExtension(tempIconFile.SourcePath);
-														if (!productFragmentSortedList.ContainsKey(fileTypeItem.IconId))
+														if (!productFragmentIconSortedList.ContainsKey(fileTypeItem.IconId))
 														{
 															tempIconFileName = Path.GetFileNameWithoutExtension(tempIconFile.SourcePath) + "." + tempIconFileIndex.ToString() + ".ico";
-															productFragmentSortedList[fileTypeItem.IconId] = Path.Combine("Resources", tempIconFileName);
+															productFragmentIconSortedList[fileTypeItem.IconId] = Path.Combine("Resources", tempIconFileName);
 															// Add to the list all icon resources for the current file
 															if (tempIconFile.IconResIds == null)
 															{
 																tempIconFile.IconResIds = new List<int>();
-																tempIconFileResDir = tempIconFile.SourcePath;
-																if (!Path.IsPathRooted(tempIconFileResDir))
+																tempIconFilePath = tempIconFile.SourcePath;
+																if (!Path.IsPathRooted(tempIconFilePath))
 																{
-																	tempIconFileResDir = Path.GetFullPath(Path.Combine(this.WiXProjectDirectory, tempIconFile.SourcePath));
+																	tempIconFilePath = Path.GetFullPath(Path.Combine(this.WiXProjectDirectory, tempIconFile.SourcePath));
 																}
-																tempIconFile.IconResources = new IconExtractor(tempIconFileResDir);
+																tempIconFile.IconResources = new IconExtractor(tempIconFilePath);
 															}
 															tempIconFile.IconResIds.Add(tempIconFileIndex);
 														}
@@ -435,9 +435,9 @@ namespace ObroVik.Installer
 													{
 														// Just add the main icon
 														fileTypeItem.IconId = tempIconFile.Id.Substring(tempIconFile.Id.LastIndexOf('_')) + Path.GetExtension(tempIconFile.SourcePath);
-														if (!productFragmentSortedList.ContainsKey(fileTypeItem.IconId))
+														if (!productFragmentIconSortedList.ContainsKey(fileTypeItem.IconId))
 														{
-															productFragmentSortedList[fileTypeItem.IconId] = tempIconFile.SourcePath;
+															productFragmentIconSortedList[fileTypeItem.IconId] = tempIconFile.SourcePath;
 														}
 													}
 												}
@@ -464,14 +464,14 @@ namespace ObroVik.Installer
 
 						#region Icon elements
 
-						if (productFragmentSortedList.Count > 0)
+						if (productFragmentIconSortedList.Count > 0)
 						{
 							// Add root icon elements
-							foreach (string binLinkKey in productFragmentSortedList.Keys)
+							foreach (string iconId in productFragmentIconSortedList.Keys)
 							{
 								XmlElement productFragmentIcon = this.wsxContent.WxsDocument.CreateElement("Icon", WixFiles.WixNamespaceUri);
-								AddXmlAttribute(productFragmentIcon, "Id", binLinkKey, this.wsxContent);
-								AddXmlAttribute(productFragmentIcon, "SourceFile", productFragmentSortedList[binLinkKey], this.wsxContent);
+								AddXmlAttribute(productFragmentIcon, "Id", iconId, this.wsxContent);
+								AddXmlAttribute(productFragmentIcon, "SourceFile", productFragmentIconSortedList[iconId], this.wsxContent);
 								InsertNewXmlNode(productFragment, productFragmentIcon, this.wsxContent);
 							}
 						}
@@ -856,13 +856,13 @@ namespace ObroVik.Installer
 					XmlElement tempIISRootRegSearchElement;
 					XmlElement tempWebAppPoolElement;
 
-					XmlNodeList fDirectoryListList = this.xmlContent.DocumentElement.GetElementsByTagName("Folder");
+					XmlNodeList folderNodeList = this.xmlContent.DocumentElement.GetElementsByTagName("Folder");
 					
 					#region Web virtual directory search
 					// The first pass only sets up the web properties, the IIS root search and the
 					// app pool, once, on the first folder carrying a VirtualDirectory. It must
 					// finish before the tree is built.
-					foreach (XmlNode folderNode in fDirectoryListList)
+					foreach (XmlNode folderNode in folderNodeList)
 					{
 						if (folderNode.HasChildNodes)
 						{
@@ -949,18 +949,18 @@ namespace ObroVik.Installer
 					#region Directory tree parsing
 					// The second pass builds the tree. The flag passed in is true only for the
 					// three listed folder types.
-					foreach (XmlNode wChildNode in fDirectoryListList)
+					foreach (XmlNode folderNode in folderNodeList)
 					{
-						if (wChildNode.HasChildNodes)
+						if (folderNode.HasChildNodes)
 						{
-							foreach (XmlNode wChildNode2 in wChildNode.ChildNodes)
+							foreach (XmlNode folderChildNode in folderNode.ChildNodes)
 							{
-								tempAttr = wChildNode2.Attributes["Type"];
+								tempAttr = folderChildNode.Attributes["Type"];
 								if (tempAttr != null)
 								{
 									XmlElement fVirtualSitePropertyElement = null;
 									tempItemString = "{" + tempAttr.Value + "}";
-									this.ParseDirectories(productFragmentTargetDir, wChildNode2,
+									this.ParseDirectories(productFragmentTargetDir, folderChildNode,
 										tempItemString, 
 										(tempItemString.Equals("{80453C8E-1031-40EC-8E7A-9762B297303A}") || tempItemString.Equals("{B217119D-EFCE-4DB2-B977-4E6C310987BC}") || tempItemString.Equals("{4C6F2762-250E-4E7D-82DC-65B304135C98}")), 
 										productFragmentRefFileIdList, 
@@ -1067,10 +1067,10 @@ namespace ObroVik.Installer
 							AddXmlAttribute(fileSystemGroupElement, "Id", "FileSystemGroup", this.wsxContent);
 							InsertNewXmlNode(productFragment, fileSystemGroupElement, this.wsxContent);
 							InsertCommentXmlNode(" The FileSystem group of the installation package. ", fileSystemGroupElement, this.wsxContent);
-							foreach (string addinOutputKey in productFragmentRefProjectIdSortedList.Keys)
+							foreach (string projectOutputName in productFragmentRefProjectIdSortedList.Keys)
 							{
 								productFragmentGroupRef = this.wsxContent.WxsDocument.CreateElement("ComponentGroupRef", WixFiles.WixNamespaceUri);
-								AddXmlAttribute(productFragmentGroupRef, "Id", addinOutputKey + "." + productFragmentRefProjectIdSortedList[addinOutputKey], this.wsxContent);
+								AddXmlAttribute(productFragmentGroupRef, "Id", projectOutputName + "." + productFragmentRefProjectIdSortedList[projectOutputName], this.wsxContent);
 								InsertNewXmlNode(fileSystemGroupElement, productFragmentGroupRef, this.wsxContent);
 							}
 							foreach (string refComponentId in productFragmentRefFileIdList)
@@ -1221,10 +1221,10 @@ namespace ObroVik.Installer
 						}
 						if (productFragmentRefMergeIdList.Count > 0)
 						{
-							foreach (string addinOutputKey in productFragmentRefMergeIdList)
+							foreach (string mergeId in productFragmentRefMergeIdList)
 							{
 								productFragmentMergeRef = this.wsxContent.WxsDocument.CreateElement("MergeRef", WixFiles.WixNamespaceUri);
-								AddXmlAttribute(productFragmentMergeRef, "Id", addinOutputKey, this.wsxContent);
+								AddXmlAttribute(productFragmentMergeRef, "Id", mergeId, this.wsxContent);
 								InsertNewXmlNode(productFragmentFeature, productFragmentMergeRef, this.wsxContent);
 							}
 						}
@@ -1244,29 +1244,29 @@ namespace ObroVik.Installer
 					#endregion
 
 					#region Install and UI sequences
-					XmlElement productFragmentInstallUISequence = this.wsxContent.WxsDocument.CreateElement("InstallExecuteSequence", WixFiles.WixNamespaceUri);
-					InsertNewXmlNode(productFragment, productFragmentInstallUISequence, this.wsxContent);
+					XmlElement productFragmentInstallExecuteSequence = this.wsxContent.WxsDocument.CreateElement("InstallExecuteSequence", WixFiles.WixNamespaceUri);
+					InsertNewXmlNode(productFragment, productFragmentInstallExecuteSequence, this.wsxContent);
 
 					if (this.supportManagedCustomActions)
 					{
 						// Sequence 1 places CA_CreateConfig ahead of the other sequenced actions,
 						// so the configuration exists before any managed action runs.
-						XmlElement productFragmentCaCustomSequncr = this.wsxContent.WxsDocument.CreateElement("Custom", WixFiles.WixNamespaceUri);
-						AddXmlAttribute(productFragmentCaCustomSequncr, "Action", "CA_CreateConfig", this.wsxContent);
-						AddXmlAttribute(productFragmentCaCustomSequncr, "Sequence", "1", this.wsxContent);
-						InsertNewXmlNode(productFragmentInstallUISequence, productFragmentCaCustomSequncr, this.wsxContent);
+						XmlElement productFragmentCreateConfigCustom = this.wsxContent.WxsDocument.CreateElement("Custom", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentCreateConfigCustom, "Action", "CA_CreateConfig", this.wsxContent);
+						AddXmlAttribute(productFragmentCreateConfigCustom, "Sequence", "1", this.wsxContent);
+						InsertNewXmlNode(productFragmentInstallExecuteSequence, productFragmentCreateConfigCustom, this.wsxContent);
 					}
 
-					this.PopulateInstallSequenceWithCustomActions(productFragmentInstallUISequence);
+					this.PopulateInstallSequenceWithCustomActions(productFragmentInstallExecuteSequence);
 
 					// For this project type the same custom actions are also placed into the UI
 					// and admin sequences.
 					if (this.projectType.Equals("{06A35CCD-C46D-44D5-987B-CF40FF872267}"))
 					{
 						// Install UI Sequence
-						XmlElement productFragmentXInstallUISequence = this.wsxContent.WxsDocument.CreateElement("InstallUISequence", WixFiles.WixNamespaceUri);
-						InsertNewXmlNode(productFragment, productFragmentXInstallUISequence, this.wsxContent);
-						this.PopulateInstallSequenceWithCustomActions(productFragmentXInstallUISequence);
+						XmlElement productFragmentInstallUISequence = this.wsxContent.WxsDocument.CreateElement("InstallUISequence", WixFiles.WixNamespaceUri);
+						InsertNewXmlNode(productFragment, productFragmentInstallUISequence, this.wsxContent);
+						this.PopulateInstallSequenceWithCustomActions(productFragmentInstallUISequence);
 
 						// Admin Execute Sequence
 						XmlElement productFragmentAdminExecuteSequence = this.wsxContent.WxsDocument.CreateElement("AdminExecuteSequence", WixFiles.WixNamespaceUri);
