@@ -144,28 +144,28 @@ namespace ObroVik.Installer
         private ArrayList ParseDefaultLocation(string defaultLocation)
         {
             ArrayList result = new ArrayList();
-            string[] path0 = defaultLocation.Split(new char[] { '\\', '\\' });
-            if (path0.Length > 0)
+            string[] segments = defaultLocation.Split(new char[] { '\\', '\\' });
+            if (segments.Length > 0)
             {
-                foreach (string path1 in path0)
+                foreach (string segment in segments)
                 {
-                    string[] path2 = path1.Split(new char[] { ']' });
-                    if (path2.Length > 1)
+                    string[] pieces = segment.Split(new char[] { ']' });
+                    if (pieces.Length > 1)
                     {
-                        foreach (string path3 in path2)
+                        foreach (string piece in pieces)
                         {
-                            if (!string.IsNullOrEmpty(path3))
-                                if (path3.StartsWith("[Manufacturer", StringComparison.InvariantCultureIgnoreCase))
+                            if (!string.IsNullOrEmpty(piece))
+                                if (piece.StartsWith("[Manufacturer", StringComparison.InvariantCultureIgnoreCase))
                                     result.Add(manufacturer);
-                                else if (path3.StartsWith("[ProductName", StringComparison.InvariantCultureIgnoreCase))
+                                else if (piece.StartsWith("[ProductName", StringComparison.InvariantCultureIgnoreCase))
                                     result.Add(productName);
                                 else
-                                    result.Add(path3);
+                                    result.Add(piece);
                         }
                     }
                     else
                     {
-                        result.Add(path1);
+                        result.Add(segment);
                     }
                 }
             }
@@ -234,8 +234,8 @@ namespace ObroVik.Installer
         {
             List<string> result = new List<string>();
 
-            bool addElement = false;
-            XmlAttribute branchIdAttr;
+            bool componentExists = false;
+            XmlAttribute childIdAttr;
             string dirCompId;
             string folder;
 
@@ -252,18 +252,18 @@ namespace ObroVik.Installer
             dirCompId = (folder.StartsWith("dir")) ? "com_" + folder : "com_dir" + folder;
             foreach (XmlNode compNode in directoryElem.ChildNodes)
             {
-                branchIdAttr = compNode.Attributes?["Id"];
+                childIdAttr = compNode.Attributes?["Id"];
                 // If a child with this Id already exists (case-insensitive), nothing is added and
                 // an empty list is returned. Callers therefore only receive ids of components
                 // created by this call.
-                if (branchIdAttr != null && (branchIdAttr.Value.Equals(dirCompId, StringComparison.InvariantCultureIgnoreCase)))
+                if (childIdAttr != null && (childIdAttr.Value.Equals(dirCompId, StringComparison.InvariantCultureIgnoreCase)))
                 {
-                    addElement = true;
+                    componentExists = true;
                     break;
                 }
             }
 
-            if (!addElement)
+            if (!componentExists)
             {
                 XmlElement dirComp, removeFolderElem, registryValueElem;
 
@@ -333,7 +333,7 @@ namespace ObroVik.Installer
             // that IsPreDefinedFolderId accepts.
             if (createDir || (userProfile && !IsPreDefinedFolderId(folder)))
             {
-                XmlAttribute branchIdAttr;
+                XmlAttribute childIdAttr;
                 string compId;
                 XmlElement createFolderElem, removeFolderElem, conditionElem, registryValueElem;
                 XmlElement shortcutElem, iconElem;
@@ -346,8 +346,8 @@ namespace ObroVik.Installer
                 // enumerating ChildNodes after it has been changed.
                 foreach (XmlNode dirChild in directoryElem.ChildNodes)
                 {
-                    branchIdAttr = dirChild.Attributes?["Id"];
-                    if (branchIdAttr != null && (branchIdAttr.Value.Equals(compId, StringComparison.InvariantCultureIgnoreCase)))
+                    childIdAttr = dirChild.Attributes?["Id"];
+                    if (childIdAttr != null && (childIdAttr.Value.Equals(compId, StringComparison.InvariantCultureIgnoreCase)))
                     {
                         directoryElem.RemoveChild(dirChild);
                         break;
@@ -469,7 +469,7 @@ namespace ObroVik.Installer
                     // CreateProjectOutputs.
                     if (!file.Exclude && string.IsNullOrEmpty(file.ProjectOutputGuid) && file.FolderProperty.Equals(folder, StringComparison.InvariantCultureIgnoreCase))
                     {
-                        bool addChild = false;
+                        bool isDuplicate = false;
                         // Among files with the same target name (case-insensitive), only the first
                         // one met is kept. Files with an empty target name skip the duplicate
                         // check.
@@ -479,19 +479,19 @@ namespace ObroVik.Installer
                             {
                                 if (item.TargetName.Equals(file.TargetName, StringComparison.InvariantCultureIgnoreCase))
                                 {
-                                    addChild = true;
+                                    isDuplicate = true;
                                     break;
                                 }
                             }
                         }
-                        if (!addChild)
+                        if (!isDuplicate)
                             files.Add(file);
                     }
                 }
 
                 string conditionText, compId;
                 XmlElement fileCompElem, fileElem, conditionElem;
-                XmlElement registryValueElem, directoryElem2;
+                XmlElement registryValueElem, comDirectoryElem;
                 if (files.Count > 0)
                 {
                     foreach (FileProperties file in files)
@@ -507,15 +507,15 @@ namespace ObroVik.Installer
                             // turned into underscores, and "com_" plus that name is returned.
                             // Example: "My Lib.dll" gives Directory "dir_My_Lib.dll" and the id
                             // "com_My_Lib.dll".
-                            directoryElem2 = wixOutput.WxsDocument.CreateElement("Directory", WixFiles.WixNamespaceUri);
-                            AddXmlAttribute(directoryElem2, "Id", "dir_" + file.TargetName.Replace(" ", "_"), wixOutput);
-                            InsertNewXmlNode(directoryElem, directoryElem2, wixOutput);
+                            comDirectoryElem = wixOutput.WxsDocument.CreateElement("Directory", WixFiles.WixNamespaceUri);
+                            AddXmlAttribute(comDirectoryElem, "Id", "dir_" + file.TargetName.Replace(" ", "_"), wixOutput);
+                            InsertNewXmlNode(directoryElem, comDirectoryElem, wixOutput);
                             result.Add("com_" + file.TargetName.Replace(" ", "_"));
 
                             // In a user profile this also returns "com_dir_My_Lib.dll", because
                             // the new Directory Id starts with "dir".
                             if (userProfile)
-                                result.AddRange(CreateDirectoryComponent(directoryElem2, file.TargetName + " file directory", true, wixOutput));
+                                result.AddRange(CreateDirectoryComponent(comDirectoryElem, file.TargetName + " file directory", true, wixOutput));
                         }
                         else
                         {

@@ -160,20 +160,19 @@ namespace ObroVik.Installer
 
 					// Only the first ApplicationMappings element that has children is used; the
 					// loop stops after it.
-					foreach (XmlNode childXmlNode1 in folderNode.ChildNodes)
+					foreach (XmlNode mappingsNode in folderNode.ChildNodes)
 					{
-						if (childXmlNode1.HasChildNodes &&
-							childXmlNode1.Name.Equals("ApplicationMappings", StringComparison.InvariantCultureIgnoreCase))
+						if (mappingsNode.HasChildNodes &&
+							mappingsNode.Name.Equals("ApplicationMappings", StringComparison.InvariantCultureIgnoreCase))
 						{
 							XmlElement webAppExtElem = null;
-							foreach (XmlNode childXmlNode2 in childXmlNode1.ChildNodes)
+							foreach (XmlNode mappingNode in mappingsNode.ChildNodes)
 							{
-								string extensionNameString = string.Empty;
 								string executableString = string.Empty;
 								string verbsString = string.Empty;
 								string extensionString = string.Empty;
 
-								xmlAttr = childXmlNode2.Attributes["Executable"];
+								xmlAttr = mappingNode.Attributes["Executable"];
 								if (xmlAttr != null && !string.IsNullOrEmpty(xmlAttr.Value))
 								{
 									// A mapping whose executable is not in fileList, or whose key
@@ -194,11 +193,11 @@ namespace ObroVik.Installer
 
 								if (!string.IsNullOrEmpty(executableString))
 								{
-									xmlAttr = childXmlNode2.Attributes["Extension"];
+									xmlAttr = mappingNode.Attributes["Extension"];
 									if (xmlAttr != null)
 										extensionString = xmlAttr.Value;
 
-									xmlAttr = childXmlNode2.Attributes["Verbs"];
+									xmlAttr = mappingNode.Attributes["Verbs"];
 									if (xmlAttr != null)
 										verbsString = xmlAttr.Value;
 
@@ -301,7 +300,7 @@ namespace ObroVik.Installer
 			// its whole subtree, including its subfolders, are skipped.
 			if (!string.IsNullOrEmpty(folderName) && !string.IsNullOrEmpty(dirProperty))
 			{
-				XmlElement webPropElem = null;
+				XmlElement dirCompElem = null;
 
 				// A directory custom action is made when the folder has a DefaultLocation, or for
 				// this web folder type, whose location is built from IISROOT and TARGETVDIR
@@ -378,7 +377,7 @@ namespace ObroVik.Installer
 					}
 
 					// Add uninstallable component
-					componentRefs.AddRange(CreateComponents((XmlElement)parentNode, alwaysCreate, condition, instPropsAttribTransitive, false, isWebFolder, wixOutput, ref webPropElem));
+					componentRefs.AddRange(CreateComponents((XmlElement)parentNode, alwaysCreate, condition, instPropsAttribTransitive, false, isWebFolder, wixOutput, ref dirCompElem));
 					componentRefs.AddRange(CreateProjectOutputs((XmlElement)parentNode, wixOutput));
 				}
 				else
@@ -401,23 +400,23 @@ namespace ObroVik.Installer
 
 					// Only this branch checks for a user profile folder; components under a custom
 					// action location always pass false.
-					componentRefs.AddRange(CreateComponents(foundElement, alwaysCreate, condition, instPropsAttribTransitive, IsUserProfileFolder(foundElement), isWebFolder, wixOutput, ref webPropElem));
+					componentRefs.AddRange(CreateComponents(foundElement, alwaysCreate, condition, instPropsAttribTransitive, IsUserProfileFolder(foundElement), isWebFolder, wixOutput, ref dirCompElem));
 					componentRefs.AddRange(CreateProjectOutputs(foundElement, wixOutput));
 				}
 
 				// Web elements are added only when CreateComponents returned a component element
-				// through webPropElem; with none, a web folder adds no IIS markup.
-				if (isWebFolder && webPropElem != null)
-					ParseWebDirectories(webPropElem, ref parentWebSiteElem, folderNode, folderType, wixOutput);
+				// through dirCompElem; with none, a web folder adds no IIS markup.
+				if (isWebFolder && dirCompElem != null)
+					ParseWebDirectories(dirCompElem, ref parentWebSiteElem, folderNode, folderType, wixOutput);
 
 				#region Subfolders recursion
-				foreach (XmlNode childXmlNode1 in folderNode.ChildNodes)
-					if (childXmlNode1.HasChildNodes &&
-						childXmlNode1.Name.Equals("Folders", StringComparison.InvariantCultureIgnoreCase))
+				foreach (XmlNode foldersNode in folderNode.ChildNodes)
+					if (foldersNode.HasChildNodes &&
+						foldersNode.Name.Equals("Folders", StringComparison.InvariantCultureIgnoreCase))
 					{
-						foreach (XmlNode childXmlNode2 in childXmlNode1.ChildNodes)
+						foreach (XmlNode subfolderNode in foldersNode.ChildNodes)
 						{
-							xmlAttr = childXmlNode2.Attributes["Type"];
+							xmlAttr = subfolderNode.Attributes["Type"];
 							if (xmlAttr != null)
 							{
 								// Subfolder Type attributes are stored without braces, so they are
@@ -427,14 +426,14 @@ namespace ObroVik.Installer
 								// A subfolder counts as a web folder only for these three type
 								// IDs, the same IDs ParseWebDirectories branches on; any other
 								// type is parsed as a plain directory.
-								bool isWebFilder2 = (subfolderType.Equals("{80453C8E-1031-40EC-8E7A-9762B297303A}") ||
+								bool isWebSubfolder = (subfolderType.Equals("{80453C8E-1031-40EC-8E7A-9762B297303A}") ||
 									subfolderType.Equals("{B217119D-EFCE-4DB2-B977-4E6C310987BC}") ||
 									subfolderType.Equals("{4C6F2762-250E-4E7D-82DC-65B304135C98}"));
 								// The recursion passes the possibly replaced parentNode, so
 								// subfolders nest under this folder's WiX Directory element;
 								// parentWebSiteElem is passed by ref so web directories found
 								// deeper can attach to the web site created above them.
-								ParseDirectories(parentNode, childXmlNode2, subfolderType, isWebFilder2, componentRefs, ref parentWebSiteElem, wixOutput);
+								ParseDirectories(parentNode, subfolderNode, subfolderType, isWebSubfolder, componentRefs, ref parentWebSiteElem, wixOutput);
 							}
 						}
 					}
@@ -535,8 +534,8 @@ namespace ObroVik.Installer
 						// The WiX document is only created here, so wsxContent stays unset
 						// whenever this method returns false.
 						wsxContent = new WixFiles(String.Format(emptyWxs, productCode.ToUpper(), upgradeCode.ToUpper(), System.Security.SecurityElement.Escape(productName)));
-						root = (XmlElement)wsxContent.WxsDocument["Wix"];
-						wsxProductElem = (XmlElement)root["Product"];
+						root = wsxContent.WxsDocument["Wix"];
+						wsxProductElem = root["Product"];
 						// These attributes are assumed to exist in the emptyWxs template; if one
 						// is missing, the indexer returns null and the assignment throws.
 						wsxProductElem.Attributes["Codepage"].Value = codePage;
@@ -545,7 +544,7 @@ namespace ObroVik.Installer
 						wsxProductElem.Attributes["Name"].Value = productName;
 						wsxProductElem.Attributes["Version"].Value = productVersion;
 
-						parent = (XmlElement)wsxProductElem["Package"];
+						parent = wsxProductElem["Package"];
 						AddXmlAttribute(parent, "AdminImage", "no", wsxContent);
 						if (!string.IsNullOrEmpty(arpComments))
 							AddXmlAttribute(parent, "Comments", arpComments, wsxContent);
@@ -601,13 +600,13 @@ namespace ObroVik.Installer
 						postBuildEvent = GetXmlAttributeValue(mergeModuleElem, "PostBuildEvent");
 
 						wsxContent = new WixFiles(String.Format(emptyModuleWxs, moduleSignature));
-						root = (XmlElement)wsxContent.WxsDocument["Wix"];
-						wsxProductElem = (XmlElement)root["Module"];
+						root = wsxContent.WxsDocument["Wix"];
+						wsxProductElem = root["Module"];
 						wsxProductElem.Attributes["Codepage"].Value = codePage;
 						wsxProductElem.Attributes["Language"].Value = languageId;
 						wsxProductElem.Attributes["Version"].Value = productVersion;
 
-						parent = (XmlElement)wsxProductElem["Package"];
+						parent = wsxProductElem["Package"];
 						// A signature of the form "Name.GUID" keeps only the text after the first
 						// dot, so "MyModule.1234ABCD-..." yields a GUID string for the package Id.
 						String uppercaseMergeModuleSignature = moduleSignature.ToUpperInvariant();
@@ -697,12 +696,12 @@ namespace ObroVik.Installer
 
 						newConfigProperty.BootstrapperComponentsUrl = GetXmlAttributeValue((XmlElement)configElem.FirstChild, "ComponentsUrl");
 
-						XmlElement mergeElement = configElem.FirstChild["Items"];
-						if (mergeElement != null)
+						XmlElement itemsElem = configElem.FirstChild["Items"];
+						if (itemsElem != null)
 						{
 							newConfigProperty.Prerequisites = new SortedList();
 
-							foreach (XmlElement element in mergeElement.ChildNodes)
+							foreach (XmlElement element in itemsElem.ChildNodes)
 							{
 								string itemName = GetXmlAttributeValue(element, "Name");
 								string itemProductCode = GetXmlAttributeValue(element, "ProductCode");
