@@ -454,8 +454,7 @@ namespace ObroVik.Installer {
                 // "_33221100_5544_7766_8899_AABBCCDDEEFF". Other values are left unchanged.
                 if (val.StartsWith("_")) {
                     Guid guid;
-                    string _val = val.Substring(1);
-                    if (TryParse(_val, out guid)) {
+                    if (TryParse(val.Substring(1), out guid)) {
                         val = "_" + guid.ToString("D").ToUpperInvariant().Replace("-", "_");
                     }
                 }
@@ -471,8 +470,7 @@ namespace ObroVik.Installer {
         private string NormalizeId(string value) {
             if (value.StartsWith("_")) {
                 Guid guid;
-                string _val = value.Substring(1);
-                if (TryParse(_val, out guid)) {
+                if (TryParse(value.Substring(1), out guid)) {
                     value = "_" + guid.ToString("D").ToUpperInvariant().Replace("-", "_");
                 }
             }
@@ -780,10 +778,6 @@ namespace ObroVik.Installer {
         }
 
         private void InsertNewXmlNode(XmlNode parentElement, XmlNode beforeElement, XmlNode newElement, WixFiles wixOutput) {
-            string elementName = newElement.Name;
-            if (elementName.IndexOf(":") < 0) {
-                elementName = "wix:" + newElement.Name;
-            }
             // The new node goes before beforeElement only when that node is a direct child of the
             // parent; otherwise it is appended at the end.
             if (beforeElement != null && beforeElement.ParentNode == parentElement) {
@@ -826,10 +820,6 @@ namespace ObroVik.Installer {
         }
 
         private void InsertBeforeNewXmlNode(XmlNode parentElement, XmlNode beforeElement, XmlNode newElement, WixFiles wixOutput) {
-            string elementName = newElement.Name;
-            if (elementName.IndexOf(":") < 0) {
-                elementName = "wix:" + newElement.Name;
-            }
             if (beforeElement != null && beforeElement.ParentNode == parentElement) {
                 parentElement.InsertBefore(newElement, beforeElement);
             }
@@ -839,10 +829,6 @@ namespace ObroVik.Installer {
         }
 
         private void InsertAfterNewXmlNode(XmlNode parentElement, XmlNode afterElement, XmlNode newElement, WixFiles wixOutput) {
-            string elementName = newElement.Name;
-            if (elementName.IndexOf(":") < 0) {
-                elementName = "wix:" + newElement.Name;
-            }
             if (afterElement != null && afterElement.ParentNode == parentElement) {
                 parentElement.InsertAfter(newElement, afterElement);
             }
@@ -853,7 +839,6 @@ namespace ObroVik.Installer {
 
         private XmlNode InsertCommentXmlNode(string text, XmlNode beforeElement, WixFiles wixOutput) {
             XmlNode parent = beforeElement.ParentNode;
-            StringBuilder sb = new StringBuilder(" " + text);
             // beforeElement must have a parent; the comment is placed directly before it.
             XmlComment newNode = wixOutput.WxsDocument.CreateComment(text);
             parent.InsertBefore(newNode, beforeElement);
@@ -929,24 +914,24 @@ namespace ObroVik.Installer {
         private bool IsUserProfileFolder(string directoryLocation) {
             ArrayList directoryPath = ParseDefaultLocation(directoryLocation);
             if (directoryPath.Count > 0) {
-                string preDefandedDirectory = (string)directoryPath[0];
+                string predefinedDirectory = (string)directoryPath[0];
 
                 // Only a first path segment that starts with '[' is tested; the bracket is removed
                 // before the name is compared against the predefined folders.
-                if (preDefandedDirectory.StartsWith("[")) {
-                    preDefandedDirectory = preDefandedDirectory.Substring(1);
-                    if (IsPreDefinedFolderId(preDefandedDirectory)) {
+                if (predefinedDirectory.StartsWith("[")) {
+                    predefinedDirectory = predefinedDirectory.Substring(1);
+                    if (IsPreDefinedFolderId(predefinedDirectory)) {
                         // A folder counts as per-user only when its root is one of these nine
                         // predefined folders.
-                        if (preDefandedDirectory.Equals("ProgramMenuFolder", StringComparison.InvariantCultureIgnoreCase) ||
-                                preDefandedDirectory.Equals("PersonalFolder", StringComparison.InvariantCultureIgnoreCase) ||
-                                preDefandedDirectory.Equals("StartMenuFolder", StringComparison.InvariantCultureIgnoreCase) ||
-                                preDefandedDirectory.Equals("TemplateFolder", StringComparison.InvariantCultureIgnoreCase) ||
-                                preDefandedDirectory.Equals("SendToFolder", StringComparison.InvariantCultureIgnoreCase) ||
-                                preDefandedDirectory.Equals("DesktopFolder", StringComparison.InvariantCultureIgnoreCase) ||
-                                preDefandedDirectory.Equals("AppDataFolder", StringComparison.InvariantCultureIgnoreCase) ||
-                                preDefandedDirectory.Equals("FavoritesFolder", StringComparison.InvariantCultureIgnoreCase) ||
-                                preDefandedDirectory.Equals("StartupFolder", StringComparison.InvariantCultureIgnoreCase)) {
+                        if (predefinedDirectory.Equals("ProgramMenuFolder", StringComparison.InvariantCultureIgnoreCase) ||
+                                predefinedDirectory.Equals("PersonalFolder", StringComparison.InvariantCultureIgnoreCase) ||
+                                predefinedDirectory.Equals("StartMenuFolder", StringComparison.InvariantCultureIgnoreCase) ||
+                                predefinedDirectory.Equals("TemplateFolder", StringComparison.InvariantCultureIgnoreCase) ||
+                                predefinedDirectory.Equals("SendToFolder", StringComparison.InvariantCultureIgnoreCase) ||
+                                predefinedDirectory.Equals("DesktopFolder", StringComparison.InvariantCultureIgnoreCase) ||
+                                predefinedDirectory.Equals("AppDataFolder", StringComparison.InvariantCultureIgnoreCase) ||
+                                predefinedDirectory.Equals("FavoritesFolder", StringComparison.InvariantCultureIgnoreCase) ||
+                                predefinedDirectory.Equals("StartupFolder", StringComparison.InvariantCultureIgnoreCase)) {
                             return true;
                         }
                     }

@@ -27,28 +27,28 @@ namespace ObroVik.Installer {
                     XmlElement uiNode = deployableNode["UserInterface"];
                     if (uiNode != null) {
                         XmlElement wixNode = this.wsxContent.WxsDocument["Wix"];
-                        XmlElement prodactNode = wixNode["Product"];
+                        XmlElement productNode = wixNode["Product"];
 
                         // Product must carry a Language attribute, or this line throws.
-                        string language = prodactNode.Attributes["Language"].Value;
+                        string language = productNode.Attributes["Language"].Value;
                         int frames = 0;
 
                         // This inserts text and reloads WxsDocument with LoadXml, which replaces
-                        // every node. From here on prodactNode is no longer part of the document,
+                        // every node. From here on productNode is no longer part of the document,
                         // so later steps work on the document text rather than on this element.
-                        InsertVsdBasePart(prodactNode, language);
+                        InsertVsdBasePart(productNode, language);
 
                         // First pass: collect the dialog groups. It must finish before the module
                         // pass, because the frame count decides which branch runs.
                         for (int i = 0; i < uiNode.ChildNodes.Count; i++) {
-                            XmlElement myCN1 = uiNode.ChildNodes[i] as XmlElement;
-                            if (myCN1 != null) {
-                                string node_Type = GetXmlAttributeValue(myCN1, "Type");
+                            XmlElement childElem = uiNode.ChildNodes[i] as XmlElement;
+                            if (childElem != null) {
+                                string node_Type = GetXmlAttributeValue(childElem, "Type");
                                 if (!string.IsNullOrEmpty(node_Type)) {
                                     // Matching is case-insensitive, so the identifier may appear
                                     // in any letter case in the source.
                                     if ("DF760B10-853B-4699-99F2-AFF7185B4A62".ToLower() == node_Type.ToLower()) {
-                                        frames += ParseUIGroup(myCN1, language, prodactNode);
+                                        frames += ParseUIGroup(childElem, language, productNode);
                                     }
                                 }
                             }
@@ -58,15 +58,15 @@ namespace ObroVik.Installer {
                         // this positive.
                         if (frames > 0) {
                             for (int i = 0; i < uiNode.ChildNodes.Count; i++) {
-                                XmlElement myCN1 = uiNode.ChildNodes[i] as XmlElement;
-                                if (myCN1 != null) {
-                                    string node_Type = GetXmlAttributeValue(myCN1, "Type");
+                                XmlElement childElem = uiNode.ChildNodes[i] as XmlElement;
+                                if (childElem != null) {
+                                    string node_Type = GetXmlAttributeValue(childElem, "Type");
                                     if (!string.IsNullOrEmpty(node_Type)) {
                                         if ("2479F3F5-0309-486D-8047-8187E2CE5BA0".ToLower() == node_Type.ToLower()) {
                                             // Module elements are handled only after all dialogs
                                             // are registered. Both module inserts also reload the
                                             // document.
-                                            ParseUISectionModule(myCN1, language, prodactNode);
+                                            ParseUISectionModule(childElem, language, productNode);
                                         }
                                     }
                                 }
@@ -87,8 +87,8 @@ namespace ObroVik.Installer {
                             // All custom actions must be added before this call, because it
                             // serializes MsiCustomActions into the document. Anything added
                             // afterwards is not written.
-                            InsertVsdDialogs(prodactNode, this.InstallDialogs);
-                            InsertVsdDialogs(prodactNode, this.AdminDialogs);
+                            InsertVsdDialogs(productNode, this.InstallDialogs);
+                            InsertVsdDialogs(productNode, this.AdminDialogs);
 
                             string installUISequenceBeforeCustomActions = string.Empty;
                             string installUISequenceStartShow = string.Empty;
@@ -137,7 +137,7 @@ namespace ObroVik.Installer {
                             string installUISequence = string.Empty;
                             string adminUISequence = string.Empty;
                             if (this.InstallDialogs.Count > 0) {
-                                string afInstallAdminPackageString = string.Empty;
+                                string folderActionsString = string.Empty;
 
                                 // Each folder action uses either a fixed Sequence or a position
                                 // Before another action. A non-empty BeforeActionName wins, and
@@ -145,11 +145,11 @@ namespace ObroVik.Installer {
                                 if (folderCustomActionList.Count > 0) {
                                     foreach (var item in folderCustomActionList) {
                                         if (string.IsNullOrEmpty(item.BeforeActionName)) {
-                                            afInstallAdminPackageString = afInstallAdminPackageString +
+                                            folderActionsString = folderActionsString +
                                                 "    <Custom Action=\"" + item.Id + "\" Sequence=\"" + item.Sequence + "\"><![CDATA[" + item.Condition + "]]></Custom>" +
                                                 Environment.NewLine;
                                         } else {
-                                            afInstallAdminPackageString = afInstallAdminPackageString +
+                                            folderActionsString = folderActionsString +
                                                 "    <Custom Action=\"" + item.Id + "\" Before=\"" + item.BeforeActionName + "\"><![CDATA[" + item.Condition + "]]></Custom>" +
                                                 Environment.NewLine;
                                         }
@@ -188,7 +188,7 @@ namespace ObroVik.Installer {
                                                 "    <CCPSearch Sequence=\"500\"><![CDATA[NOT Installed]]></CCPSearch>" + Environment.NewLine +
                                                 "    <RMCCPSearch Sequence=\"600\"><![CDATA[NOT Installed]]></RMCCPSearch>" + Environment.NewLine +
                                                 "    <ValidateProductID Sequence=\"700\" />" + Environment.NewLine +
-                                                afInstallAdminPackageString +
+                                                folderActionsString +
                                                 "    <CostInitialize Sequence=\"800\" />" + Environment.NewLine +
                                                 "    <FileCost Sequence=\"900\" />" + Environment.NewLine +
                                                 "    <IsolateComponents Sequence=\"950\"><![CDATA[RedirectedDllSupport]]></IsolateComponents>" + Environment.NewLine +
@@ -224,34 +224,34 @@ namespace ObroVik.Installer {
                             }
 
                             #region AdminUISequence
-                            string installUISequenceBeforeCustomActions2 = string.Empty;
-                            string installUISequenceStartShow2 = string.Empty;
-                            string installUISequenceProgressShow2 = string.Empty;
-                            string installUISequenceEndShow2 = string.Empty;
+                            string adminUISequenceBeforeCustomActions = string.Empty;
+                            string adminUISequenceStartShow = string.Empty;
+                            string adminUISequenceProgressShow = string.Empty;
+                            string adminUISequenceEndShow = string.Empty;
 
                             // The admin block mirrors the install block, using AdminDialogs and
-                            // Admin* form names. installUISequenceBeforeCustomActions2 stays
+                            // Admin* form names. adminUISequenceBeforeCustomActions stays
                             // empty, so no UIProperty actions are scheduled in AdminUISequence.
                             if (this.AdminDialogs.Start.Count > 0) {
                                 string dlgID = this.AdminDialogs.Start[0].DialogName;
-                                installUISequenceStartShow2 = "    <Show Dialog=\"" + dlgID + "\" Sequence=\"1001\"><![CDATA[Installed=\"\" AND NOT RESUME]]></Show>" +
+                                adminUISequenceStartShow = "    <Show Dialog=\"" + dlgID + "\" Sequence=\"1001\"><![CDATA[Installed=\"\" AND NOT RESUME]]></Show>" +
                                                             Environment.NewLine;
                             }
 
                             if (this.AdminDialogs.Progress.Count > 0) {
-                                installUISequenceProgressShow2 = "    <Show Dialog=\"AdminProgressForm\" Sequence=\"1299\" />" +
+                                adminUISequenceProgressShow = "    <Show Dialog=\"AdminProgressForm\" Sequence=\"1299\" />" +
                                                                 Environment.NewLine;
                             }
 
                             if (this.AdminDialogs.End.Count > 1) {
                                 string dlgID = this.AdminDialogs.End[0].DialogName;
-                                installUISequenceEndShow2 = "    <Show Dialog=\"" + dlgID + "\" Sequence=\"1301\"><![CDATA[REMOVE=\"\"]]></Show>" +
+                                adminUISequenceEndShow = "    <Show Dialog=\"" + dlgID + "\" Sequence=\"1301\"><![CDATA[REMOVE=\"\"]]></Show>" +
                                                             Environment.NewLine;
                             }
 
 
                             if (this.AdminDialogs.Count > 0) {
-                                string afInstallAdminPackageString = string.Empty;
+                                string folderActionsString = string.Empty;
 
                                 // The same folder actions are written into both sequences, so
                                 // their Ids and conditions must be valid in an administrative
@@ -259,11 +259,11 @@ namespace ObroVik.Installer {
                                 if (folderCustomActionList.Count > 0) {
                                     foreach (var item in folderCustomActionList) {
                                         if (string.IsNullOrEmpty(item.BeforeActionName)) {
-                                            afInstallAdminPackageString = afInstallAdminPackageString +
+                                            folderActionsString = folderActionsString +
                                                 "    <Custom Action=\"" + item.Id + "\" Sequence=\"" + item.Sequence + "\"><![CDATA[" + item.Condition + "]]></Custom>" +
                                                 Environment.NewLine;
                                         } else {
-                                            afInstallAdminPackageString = afInstallAdminPackageString +
+                                            folderActionsString = folderActionsString +
                                                 "    <Custom Action=\"" + item.Id + "\" Before=\"" + item.BeforeActionName + "\"><![CDATA[" + item.Condition + "]]></Custom>" +
                                                 Environment.NewLine;
                                         }
@@ -287,16 +287,16 @@ namespace ObroVik.Installer {
                                 // The admin sequence has no AppSearch, launch conditions or ERRCA
                                 // check. It starts directly with the folder actions and costing.
                                 adminUISequence = "<AdminUISequence>" + Environment.NewLine +
-                                                afInstallAdminPackageString +
+                                                folderActionsString +
                                                 "    <CostInitialize Sequence=\"800\" />" + Environment.NewLine +
                                                 "    <FileCost Sequence=\"900\" />" + Environment.NewLine +
                                                 CA_WEBCA_GatherAppPoolsStr +
                                                 "    <CostFinalize Sequence=\"1000\" />" + Environment.NewLine +
                                                 "    <ExecuteAction Sequence=\"1300\" />" + Environment.NewLine +
-                                                installUISequenceBeforeCustomActions2 +
-                                                installUISequenceStartShow2 +
-                                                installUISequenceProgressShow2 +
-                                                installUISequenceEndShow2 +
+                                                adminUISequenceBeforeCustomActions +
+                                                adminUISequenceStartShow +
+                                                adminUISequenceProgressShow +
+                                                adminUISequenceEndShow +
                                                 "    <Show Dialog=\"AdminFatalErrorForm\" OnExit=\"error\" />" + Environment.NewLine +
                                                 "    <Show Dialog=\"AdminUserExitForm\" OnExit=\"cancel\" />" + Environment.NewLine +
                                                 "    <Show Dialog=\"AdminFinishedForm\" OnExit=\"success\" />" + Environment.NewLine +
@@ -307,10 +307,10 @@ namespace ObroVik.Installer {
                                 // With no admin dialogs, the admin sequence falls back to the
                                 // non-admin form names.
                                 adminUISequence = "<AdminUISequence>" + Environment.NewLine +
-                                                    installUISequenceBeforeCustomActions2 +
-                                                    installUISequenceStartShow2 +
-                                                    installUISequenceProgressShow2 +
-                                                    installUISequenceEndShow2 +
+                                                    adminUISequenceBeforeCustomActions +
+                                                    adminUISequenceStartShow +
+                                                    adminUISequenceProgressShow +
+                                                    adminUISequenceEndShow +
                                                     "    <Show Dialog=\"FatalErrorForm\" OnExit=\"error\" />" + Environment.NewLine +
                                                     "    <Show Dialog=\"UserExitForm\" OnExit=\"cancel\" />" + Environment.NewLine +
                                                     "    <Show Dialog=\"FinishedForm\" OnExit=\"success\" />" + Environment.NewLine +
@@ -336,29 +336,29 @@ namespace ObroVik.Installer {
                             // is hidden in Add/Remove Programs. Nothing is added if Product has no
                             // UI child.
                             XmlElement wixNode2 = this.wsxContent.WxsDocument["Wix"];
-                            XmlElement prodactNode2 = wixNode2["Product"];
-                            XmlElement uiNode2 = prodactNode2["UI"];
+                            XmlElement productNode2 = wixNode2["Product"];
+                            XmlElement uiNode2 = productNode2["UI"];
                             if (uiNode2 == null) return;
 
-                            XmlElement nn = this.wsxContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
-                            XmlAttribute n1 = this.wsxContent.WxsDocument.CreateAttribute("Id");
-                            n1.Value = "LIMITUI";
-                            nn.Attributes.Append(n1);
-                            XmlAttribute n2 = this.wsxContent.WxsDocument.CreateAttribute("Value");
-                            n2.Value = "1";
-                            nn.Attributes.Append(n2);
+                            XmlElement propertyElem = this.wsxContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
+                            XmlAttribute idAttr = this.wsxContent.WxsDocument.CreateAttribute("Id");
+                            idAttr.Value = "LIMITUI";
+                            propertyElem.Attributes.Append(idAttr);
+                            XmlAttribute valueAttr = this.wsxContent.WxsDocument.CreateAttribute("Value");
+                            valueAttr.Value = "1";
+                            propertyElem.Attributes.Append(valueAttr);
                             // Both properties go directly before the UI element, in the order
                             // LIMITUI then ARPNOMODIFY.
-                            prodactNode2.InsertBefore(nn, uiNode2);
+                            productNode2.InsertBefore(propertyElem, uiNode2);
 
-                            nn = this.wsxContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
-                            n1 = this.wsxContent.WxsDocument.CreateAttribute("Id");
-                            n1.Value = "ARPNOMODIFY";
-                            nn.Attributes.Append(n1);
-                            n2 = this.wsxContent.WxsDocument.CreateAttribute("Value");
-                            n2.Value = "1";
-                            nn.Attributes.Append(n2);
-                            prodactNode2.InsertBefore(nn, uiNode2);
+                            propertyElem = this.wsxContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
+                            idAttr = this.wsxContent.WxsDocument.CreateAttribute("Id");
+                            idAttr.Value = "ARPNOMODIFY";
+                            propertyElem.Attributes.Append(idAttr);
+                            valueAttr = this.wsxContent.WxsDocument.CreateAttribute("Value");
+                            valueAttr.Value = "1";
+                            propertyElem.Attributes.Append(valueAttr);
+                            productNode2.InsertBefore(propertyElem, uiNode2);
                         }
                     } //uiNode
                 } //wixNode
@@ -375,31 +375,31 @@ namespace ObroVik.Installer {
                 // are skipped before GetNamedItem is used.
                 if (wsxProductElem.ChildNodes[i].Name.ToUpper() == "UI" &&
                     wsxProductElem.ChildNodes[i].Attributes.Count > 0) {
-                    XmlNode nID = wsxProductElem.ChildNodes[i].Attributes.GetNamedItem("Id");
-                    if (nID != null) {
-                        if (nID.Value.ToLower() == "folderdlg" || nID.Value.ToLower() == "adminfolderdlg") {
-                            XmlNode n3 = null;
+                    XmlNode idNode = wsxProductElem.ChildNodes[i].Attributes.GetNamedItem("Id");
+                    if (idNode != null) {
+                        if (idNode.Value.ToLower() == "folderdlg" || idNode.Value.ToLower() == "adminfolderdlg") {
+                            XmlNode folderEditControl = null;
                             try {
                                 // A failing XPath query, for example when the wix prefix is not
                                 // bound in WxsNsmgr, is treated the same as no match.
-                                n3 = wsxProductElem.ChildNodes[i].SelectSingleNode("descendant::wix:Control[@Id='FolderEdit']", this.wsxContent.WxsNsmgr);
-                            } catch { n3 = null; }
-                            if (n3 != null) {
+                                folderEditControl = wsxProductElem.ChildNodes[i].SelectSingleNode("descendant::wix:Control[@Id='FolderEdit']", this.wsxContent.WxsNsmgr);
+                            } catch { folderEditControl = null; }
+                            if (folderEditControl != null) {
                                 // Append replaces an existing Disabled attribute with the same
                                 // name, so a control never ends up with two. The attribute is
                                 // created without a namespace.
                                 XmlAttribute disabledAtr = this.wsxContent.WxsDocument.CreateAttribute("Disabled");
                                 disabledAtr.Value = "yes";
-                                n3.Attributes.Append(disabledAtr);
+                                folderEditControl.Attributes.Append(disabledAtr);
                             }
-                            XmlNode n4 = null;
+                            XmlNode browseButtonControl = null;
                             try {
-                                n4 = wsxProductElem.ChildNodes[i].SelectSingleNode("descendant::wix:Control[@Id='BrowseButton']", this.wsxContent.WxsNsmgr);
-                            } catch { n4 = null; }
-                            if (n4 != null) {
+                                browseButtonControl = wsxProductElem.ChildNodes[i].SelectSingleNode("descendant::wix:Control[@Id='BrowseButton']", this.wsxContent.WxsNsmgr);
+                            } catch { browseButtonControl = null; }
+                            if (browseButtonControl != null) {
                                 XmlAttribute disabledAtr = this.wsxContent.WxsDocument.CreateAttribute("Disabled");
                                 disabledAtr.Value = "yes";
-                                n4.Attributes.Append(disabledAtr);
+                                browseButtonControl.Attributes.Append(disabledAtr);
                             }
                         }
                     }
@@ -509,24 +509,24 @@ namespace ObroVik.Installer {
         /// InstallDialogs. Anything else, including a missing Sequence, goes to AdminDialogs.
         /// </summary>
         private int ParseUIGroup(XmlElement node, string language, XmlElement wsxProductElem) {
-            int Num = 0;
+            int dialogCount = 0;
 
-            string thisdlgtype = string.Empty;
+            string dialogType = string.Empty;
             if (node.HasAttribute("Name")) {
                 if (node.Attributes["Name"].Value == "#1900") {
-                    thisdlgtype = "Start";
+                    dialogType = "Start";
                 } else if (node.Attributes["Name"].Value == "#1901") {
-                    thisdlgtype = "Progress";
+                    dialogType = "Progress";
                 } else if (node.Attributes["Name"].Value == "#1902") {
-                    thisdlgtype = "End";
+                    dialogType = "End";
                 }
             }
-            string IsAdmin = string.Empty;
+            string sequenceType = string.Empty;
             if (node.HasAttribute("Sequence")) {
                 if (node.Attributes["Sequence"].Value == "1") {
-                    IsAdmin = "Install";
+                    sequenceType = "Install";
                 } else if (node.Attributes["Sequence"].Value == "2") {
-                    IsAdmin = "Administrative Install";
+                    sequenceType = "Administrative Install";
                 }
             }
             // attributes is read but not passed on.
@@ -541,18 +541,18 @@ namespace ObroVik.Installer {
                     XmlElement subDlgsElem = node.ChildNodes[0] as XmlElement;
                     // The count includes every child node, not only elements, and each node is
                     // passed to VSDialog as is.
-                    Num = subDlgsElem.ChildNodes.Count;
+                    dialogCount = subDlgsElem.ChildNodes.Count;
                     for (int i = 0; i < subDlgsElem.ChildNodes.Count; i++) {
-                        if (IsAdmin == "Install") {
-                            this.InstallDialogs.Add(new VSDialog(subDlgsElem.ChildNodes[i], language, thisdlgtype, this.InstallDialogs));
+                        if (sequenceType == "Install") {
+                            this.InstallDialogs.Add(new VSDialog(subDlgsElem.ChildNodes[i], language, dialogType, this.InstallDialogs));
                         } else {
-                            this.AdminDialogs.Add(new VSDialog(subDlgsElem.ChildNodes[i], language, thisdlgtype, this.AdminDialogs));
+                            this.AdminDialogs.Add(new VSDialog(subDlgsElem.ChildNodes[i], language, dialogType, this.AdminDialogs));
                         }
                     }
                 }
             }
 
-            return Num;
+            return dialogCount;
         }
 
         /// <summary>
