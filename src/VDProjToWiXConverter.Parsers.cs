@@ -18,7 +18,7 @@ namespace ObroVik.Installer {
                 System.Xml.XmlElement projectOutput = deployable["ProjectOutput"];
                 if (projectOutput != null) {
                     bool projectOutputGroupIsLinked;
-                    string projectOutputGuid, sourcePath;
+                    string projectOutputGuid, folderId;
                     FileProperties fileProperties;
                     WiXProjectOutputGroups outputGroupValue;
 
@@ -33,9 +33,9 @@ namespace ObroVik.Installer {
                         // matches on it together with the project guid and folder.
                         outputGroupValue = this.OutputGroupName2WiXValue(this.GetXmlAttributeValue(outputItem, "OutputGroupCanonicalName"));
                         projectOutputGuid = this.GetXmlAttributeValue(outputItem, "OutputProjectGuid");
-                        sourcePath = this.GetXmlAttributeValue(outputItem, "Folder");
+                        folderId = this.GetXmlAttributeValue(outputItem, "Folder");
 
-                        fileProperties = this.FindProjectOutput(projectOutputGuid, sourcePath, outputGroupValue);
+                        fileProperties = this.FindProjectOutput(projectOutputGuid, folderId, outputGroupValue);
 
                         if (fileProperties != null) {
                             // An entry already registered under the "Built" group keeps the
@@ -60,7 +60,6 @@ namespace ObroVik.Installer {
                             // Any other value, including an empty one, gives false.
                             fileProperties.AssemblyIsInGAC = this.GetXmlAttributeValue(outputItem, "AssemblyIsInGAC").Equals("TRUE", StringComparison.InvariantCultureIgnoreCase);
                             fileProperties.AssemblyDisplayName = this.GetXmlAttributeValue(outputItem, "AssemblyAsmDisplayName");
-                            fileProperties.AssemblyDisplayName = this.GetXmlAttributeValue(outputItem, "AssemblyAsmDisplayName");
                             fileProperties.ProjectOutputGroupRegister = this.Register2String(this.GetXmlAttributeValue(outputItem, "ProjectOutputGroupRegister"));
                             fileProperties.SourcePath = this.GetXmlAttributeValue(outputItem, "SourcePath");
                             fileProperties.TargetName = this.GetXmlAttributeValue(outputItem, "TargetName");
@@ -72,7 +71,7 @@ namespace ObroVik.Installer {
                             }
 
                             fileProperties.Tag = this.GetXmlAttributeValue(outputItem, "Tag");
-                            fileProperties.Folder = sourcePath;
+                            fileProperties.Folder = folderId;
                             fileProperties.FolderProperty = this.GetFolderProperty(foldersList, fileProperties.Folder);
                             // Trim and Equals are called directly on GetXmlAttributeValue results,
                             // so it must return a non-null string for missing attributes.
@@ -349,20 +348,20 @@ namespace ObroVik.Installer {
                     int orderCounter;
                     FileTypeProperties fileType;
 
-                    foreach (System.Xml.XmlElement frelement in fileTypes.ChildNodes) {
-                        xmlAttr = frelement.Attributes["Name"];
+                    foreach (System.Xml.XmlElement fileTypeItem in fileTypes.ChildNodes) {
+                        xmlAttr = fileTypeItem.Attributes["Name"];
                         if (xmlAttr != null) {
                             typeName = xmlAttr.Value;
                             fileId = string.Empty;
 
                             // Read command
-                            if (frelement.HasChildNodes) {
-                                foreach (System.Xml.XmlNode vrelement in frelement.ChildNodes) {
+                            if (fileTypeItem.HasChildNodes) {
+                                foreach (System.Xml.XmlNode commandNode in fileTypeItem.ChildNodes) {
                                     // This scans for children named "Command" and takes their
                                     // Command attribute as a file id. When several exist, the last
                                     // one wins.
-                                    if (vrelement.Name.Equals("Command", StringComparison.InvariantCultureIgnoreCase)) {
-                                        xmlAttr = vrelement.Attributes["Command"];
+                                    if (commandNode.Name.Equals("Command", StringComparison.InvariantCultureIgnoreCase)) {
+                                        xmlAttr = commandNode.Attributes["Command"];
 
                                         if (xmlAttr != null) {
                                             fileId = xmlAttr.Value;
@@ -377,47 +376,47 @@ namespace ObroVik.Installer {
                             if (!string.IsNullOrEmpty(fileId) && this.fileList.ContainsKey(fileId)) {
                                 fileType = new FileTypeProperties();
                                 fileType.Name = typeName;
-                                xmlAttr = frelement.Attributes["Description"];
+                                xmlAttr = fileTypeItem.Attributes["Description"];
                                 if (xmlAttr != null) {
                                     fileType.Description = xmlAttr.Value;
                                 }
-                                xmlAttr = frelement.Attributes["Extensions"];
+                                xmlAttr = fileTypeItem.Attributes["Extensions"];
                                 if (xmlAttr != null) {
                                     fileType.Extension = xmlAttr.Value;
                                 }
-                                xmlAttr = frelement.Attributes["MIME"];
+                                xmlAttr = fileTypeItem.Attributes["MIME"];
                                 if (xmlAttr != null) {
                                     fileType.MIME = xmlAttr.Value;
                                 }
-                                xmlAttr = frelement.Attributes["Icon"];
+                                xmlAttr = fileTypeItem.Attributes["Icon"];
                                 if (xmlAttr != null) {
                                     fileType.IconFileId = xmlAttr.Value;
                                 }
-                                xmlAttr = frelement.Attributes["IconIndex"];
+                                xmlAttr = fileTypeItem.Attributes["IconIndex"];
                                 if (xmlAttr != null) {
                                     fileType.IconIndex = xmlAttr.Value;
                                 }
 
                                 // Read verbs
-                                foreach (System.Xml.XmlNode frchild in frelement.ChildNodes) {
-                                    if (frchild.Name.Equals("Verbs", StringComparison.InvariantCultureIgnoreCase) && frchild.HasChildNodes) {
+                                foreach (System.Xml.XmlNode fileTypeChild in fileTypeItem.ChildNodes) {
+                                    if (fileTypeChild.Name.Equals("Verbs", StringComparison.InvariantCultureIgnoreCase) && fileTypeChild.HasChildNodes) {
                                         VerbProperties verb;
 
-                                        foreach (System.Xml.XmlNode vrelement in frchild.ChildNodes) {
+                                        foreach (System.Xml.XmlNode verbNode in fileTypeChild.ChildNodes) {
                                             verb = new VerbProperties();
-                                            xmlAttr = vrelement.Attributes["Command"];
+                                            xmlAttr = verbNode.Attributes["Command"];
                                             if (xmlAttr != null) {
                                                 verb.Command = xmlAttr.Value;
                                             }
-                                            xmlAttr = vrelement.Attributes["Verb"];
+                                            xmlAttr = verbNode.Attributes["Verb"];
                                             if (xmlAttr != null) {
                                                 verb.Verb = xmlAttr.Value;
                                             }
-                                            xmlAttr = vrelement.Attributes["Arguments"];
+                                            xmlAttr = verbNode.Attributes["Arguments"];
                                             if (xmlAttr != null) {
                                                 verb.Argument = xmlAttr.Value;
                                             }
-                                            xmlAttr = vrelement.Attributes["Order"];
+                                            xmlAttr = verbNode.Attributes["Order"];
                                             if (xmlAttr != null) {
                                                 orderCounter = 0;
 
@@ -586,21 +585,21 @@ namespace ObroVik.Installer {
 
                     if (launchConditions != null && launchConditions.HasChildNodes) {
                         System.Xml.XmlAttribute xmlAttr;
-                        LaunchConditionProperties lCondList;
-                        string vers, tempStr;
+                        LaunchConditionProperties launchCondition;
+                        string localizedMessage, tempStr;
                         string[] tempArray;
-                        int countChar;
+                        int equalsIndex;
 
                         foreach (System.Xml.XmlElement launchChildItem in launchConditions.ChildNodes) {
                             xmlAttr = launchChildItem.Attributes["Name"];
 
                             if (xmlAttr != null && !string.IsNullOrEmpty(xmlAttr.Value)) {
-                                lCondList = new LaunchConditionProperties();
-                                lCondList.Id = this.NormalizeId(launchChildItem.Name);
-                                lCondList.Name = xmlAttr.Value;
+                                launchCondition = new LaunchConditionProperties();
+                                launchCondition.Id = this.NormalizeId(launchChildItem.Name);
+                                launchCondition.Name = xmlAttr.Value;
                                 xmlAttr = launchChildItem.Attributes["Condition"];
                                 if (xmlAttr != null) {
-                                    lCondList.Condition = xmlAttr.Value;
+                                    launchCondition.Condition = xmlAttr.Value;
                                 }
                                 xmlAttr = launchChildItem.Attributes["FrameworkVersion"];
                                 // FrameworkVersion takes precedence. Version is read only when
@@ -609,29 +608,29 @@ namespace ObroVik.Installer {
                                     xmlAttr = launchChildItem.Attributes["Version"];
                                 }
                                 if (xmlAttr != null && !string.IsNullOrEmpty(xmlAttr.Value)) {
-                                    lCondList.FrameworkVersion = xmlAttr.Value;
+                                    launchCondition.FrameworkVersion = xmlAttr.Value;
 
                                     // Check, this is a shorted version .NET Framework Version?
-                                    if (lCondList.FrameworkVersion.Contains(",")) {
+                                    if (launchCondition.FrameworkVersion.Contains(",")) {
                                         // Appears that this is a full version of .NET Framework Version e.g.
                                         // .NETFramework, Version=v3.5, Profile=Client
-                                        tempArray = lCondList.FrameworkVersion.Split(',');
+                                        tempArray = launchCondition.FrameworkVersion.Split(',');
                                         if (tempArray.Length > 0) {
                                             foreach (string s in tempArray) {
                                                 tempStr = s.Trim();
                                                 if (tempStr.StartsWith("Version=", StringComparison.InvariantCultureIgnoreCase)) {
-                                                    countChar = tempStr.IndexOf('=');
+                                                    equalsIndex = tempStr.IndexOf('=');
 
                                                     // A bare "Version=" or "Profile=" with nothing after
                                                     // the equals sign leaves the field unset.
-                                                    if (tempStr.Length > (countChar + 1)) {
-                                                        lCondList.ShortFrameworkVersion = tempStr.Substring((countChar + 1));
+                                                    if (tempStr.Length > (equalsIndex + 1)) {
+                                                        launchCondition.ShortFrameworkVersion = tempStr.Substring((equalsIndex + 1));
                                                     }
                                                 } else if (tempStr.StartsWith("Profile=", StringComparison.InvariantCultureIgnoreCase)) {
-                                                    countChar = tempStr.IndexOf('=');
+                                                    equalsIndex = tempStr.IndexOf('=');
 
-                                                    if (tempStr.Length > (countChar + 1)) {
-                                                        lCondList.FrameworkProfile = tempStr.Substring((countChar + 1));
+                                                    if (tempStr.Length > (equalsIndex + 1)) {
+                                                        launchCondition.FrameworkProfile = tempStr.Substring((equalsIndex + 1));
                                                     }
                                                 }
                                             }
@@ -640,23 +639,23 @@ namespace ObroVik.Installer {
                                         // A version without a comma is taken as already short. A
                                         // "v" is prefixed when missing, so "4.5" becomes "v4.5"
                                         // while "v4.0" stays unchanged.
-                                        lCondList.ShortFrameworkVersion = lCondList.FrameworkVersion;
+                                        launchCondition.ShortFrameworkVersion = launchCondition.FrameworkVersion;
 
-                                        if (!lCondList.ShortFrameworkVersion.StartsWith("v")) {
-                                            lCondList.ShortFrameworkVersion = "v" + lCondList.ShortFrameworkVersion;
+                                        if (!launchCondition.ShortFrameworkVersion.StartsWith("v")) {
+                                            launchCondition.ShortFrameworkVersion = "v" + launchCondition.ShortFrameworkVersion;
                                         }
                                     }
                                 }
                                 xmlAttr = launchChildItem.Attributes["Message"];
                                 if (xmlAttr != null) {
-                                    if (!string.IsNullOrEmpty(lCondList.ShortFrameworkVersion)) {
+                                    if (!string.IsNullOrEmpty(launchCondition.ShortFrameworkVersion)) {
                                         // Both placeholders are replaced by the localized
                                         // VSDNETMSG text with "[1]" set to the short version. This
                                         // happens only when a short version is known.
                                         if (xmlAttr.Value.Equals("[VSDNETMSG]", StringComparison.InvariantCultureIgnoreCase) || xmlAttr.Value.Equals("[VSDNETURLMSG]", StringComparison.InvariantCultureIgnoreCase)) {
-                                            vers = Property2LocalizedString("VSDNETMSG");
-                                            if (!string.IsNullOrEmpty(vers)) {
-                                                lCondList.Message = vers.Replace("[1]", lCondList.ShortFrameworkVersion);
+                                            localizedMessage = Property2LocalizedString("VSDNETMSG");
+                                            if (!string.IsNullOrEmpty(localizedMessage)) {
+                                                launchCondition.Message = localizedMessage.Replace("[1]", launchCondition.ShortFrameworkVersion);
                                             }
                                         }
                                     }
@@ -664,19 +663,19 @@ namespace ObroVik.Installer {
                                     // When no substitution took place, or the localized text was
                                     // empty, the raw Message attribute is kept, placeholder
                                     // included.
-                                    if (string.IsNullOrEmpty(lCondList.Message)) {
-                                        lCondList.Message = xmlAttr.Value;
+                                    if (string.IsNullOrEmpty(launchCondition.Message)) {
+                                        launchCondition.Message = xmlAttr.Value;
                                     }
                                 }
                                 xmlAttr = launchChildItem.Attributes["InstallUrl"];
                                 if (xmlAttr != null) {
-                                    lCondList.InstallUrl = xmlAttr.Value;
+                                    launchCondition.InstallUrl = xmlAttr.Value;
                                 }
                                 xmlAttr = launchChildItem.Attributes["AllowLaterVersions"];
                                 if (xmlAttr != null) {
-                                    lCondList.AllowLaterVersions = xmlAttr.Value.Equals("TRUE", StringComparison.InvariantCultureIgnoreCase);
+                                    launchCondition.AllowLaterVersions = xmlAttr.Value.Equals("TRUE", StringComparison.InvariantCultureIgnoreCase);
                                 }
-                                this.launchConditionList.Add(lCondList);
+                                this.launchConditionList.Add(launchCondition);
                             }
                         }
                     }

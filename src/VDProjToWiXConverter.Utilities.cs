@@ -410,11 +410,11 @@ namespace ObroVik.Installer
         string[] FindShortcuts(string dirId)
         {
             List<string> list = new List<string>();
-            foreach (ShortcutProperties so in shortcutList.Values)
+            foreach (ShortcutProperties shortcut in shortcutList.Values)
             {
                 // Case-sensitive match, unlike the other lookups here.
-                if (so.FolderProperty.Equals(dirId))
-                    list.Add(so.Id);
+                if (shortcut.FolderProperty.Equals(dirId))
+                    list.Add(shortcut.Id);
             }
             return list.ToArray();
         }
@@ -687,8 +687,7 @@ namespace ObroVik.Installer
         /// </summary>
         bool IsFullyQualifiedName(string name)
         {
-            string[] arr = name.Split(new char[] { ',' });
-            return arr.Length > 1;
+            return name.Split(new char[] { ',' }).Length > 1;
         }
 
         /// <summary>
@@ -778,11 +777,11 @@ namespace ObroVik.Installer
                 {
                     string fileName = Path.GetFileName(file.SourcePath);
 
-                    string[] sa = text.Split(new char[] { ';' });
+                    string[] parts = text.Split(new char[] { ';' });
                     // Needs the project path at index 1 and the output list at index 3.
-                    if (sa.Length >= 4)
+                    if (parts.Length >= 4)
                     {
-                        using (StringReader reader = new StringReader(sa[3]))
+                        using (StringReader reader = new StringReader(parts[3]))
                         {
                             string filePath;
                             while (true)
@@ -796,7 +795,7 @@ namespace ObroVik.Installer
                                     {
                                         file.SourcePath = filePath;
                                         if (!Path.IsPathRooted(file.SourcePath))
-                                            file.SourcePath = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(sa[1]), file.SourcePath));
+                                            file.SourcePath = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(parts[1]), file.SourcePath));
                                         file.SourcePath = Path.Combine(GetRelativeDirectory(WiXProjectDirectory, Path.GetDirectoryName(file.SourcePath)), Path.GetFileName(file.SourcePath));
                                         return true;
                                     }
@@ -847,8 +846,8 @@ namespace ObroVik.Installer
                 if (elemList.Count > 0)
                 {
                     string relativePath;
-                    XmlElement element2;
-                    List<string> list2 = new List<string>();
+                    XmlElement projectElement;
+                    List<string> referencedProjectPaths = new List<string>();
                     foreach (XmlNode node in elemList)
                     {
                         relativePath = String.Empty;
@@ -864,10 +863,10 @@ namespace ObroVik.Installer
                             {
                                 if (element.HasChildNodes && element.HasAttribute("Include"))
                                 {
-                                    element2 = element["Project"];
-                                    if ((element2 != null) && element2.FirstChild != null)
+                                    projectElement = element["Project"];
+                                    if ((projectElement != null) && projectElement.FirstChild != null)
                                     {
-                                        list.Add(element2.FirstChild.Value);
+                                        list.Add(projectElement.FirstChild.Value);
                                         relativePath = element.Attributes["Include"].Value;
                                     }
                                 }
@@ -877,12 +876,12 @@ namespace ObroVik.Installer
                         {
                             if (!Path.IsPathRooted(relativePath))
                                 relativePath = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(projectFilePath), relativePath));
-                            list2.Add(relativePath);
+                            referencedProjectPaths.Add(relativePath);
                         }
 
                         // add project references recursively
-                        foreach (string path3 in list2)
-                            list.AddRange(EnumerateDependentProjectGuids(path3));
+                        foreach (string referencedProjectPath in referencedProjectPaths)
+                            list.AddRange(EnumerateDependentProjectGuids(referencedProjectPath));
                     }
                 }
             }
@@ -938,15 +937,15 @@ namespace ObroVik.Installer
             // for in the owner's own directory.
             if (string.IsNullOrEmpty(file.Owner.ProjectOutputGuid))
             {
-                string path2 = file.Owner.SourcePath;
-                if (IsPath(path2))
+                string ownerPath = file.Owner.SourcePath;
+                if (IsPath(ownerPath))
                 {
-                    if (!Path.IsPathRooted(path2))
-                        path2 = Path.GetFullPath(Path.Combine(WiXProjectDirectory, path2));
-                    string str2 = Path.Combine(Path.GetDirectoryName(path2), Path.GetFileName(file.SourcePath));
-                    if (File.Exists(str2))
+                    if (!Path.IsPathRooted(ownerPath))
+                        ownerPath = Path.GetFullPath(Path.Combine(WiXProjectDirectory, ownerPath));
+                    string siblingPath = Path.Combine(Path.GetDirectoryName(ownerPath), Path.GetFileName(file.SourcePath));
+                    if (File.Exists(siblingPath))
                     {
-                        file.SourcePath = Path.Combine(GetRelativeDirectory(WiXProjectDirectory, Path.GetDirectoryName(str2)), Path.GetFileName(str2));
+                        file.SourcePath = Path.Combine(GetRelativeDirectory(WiXProjectDirectory, Path.GetDirectoryName(siblingPath)), Path.GetFileName(siblingPath));
                         return true;
                     }
                 }
@@ -957,8 +956,7 @@ namespace ObroVik.Installer
             {
                 if (_solutionProjects != null)
                 {
-                    List<string> list = GetReferencedProjectGuids(file);
-                    foreach (string projectGuid in list)
+                    foreach (string projectGuid in GetReferencedProjectGuids(file))
                     {
                         if (FindFileInVSReferencesList(file, projectGuid))
                             return true;
@@ -969,10 +967,10 @@ namespace ObroVik.Installer
                         if (!string.IsNullOrEmpty(text))
                         {
                             string originalFileName = Path.GetFileNameWithoutExtension(file.SourcePath);
-                            string[] Data = text.Split(new char[] { ';' });
-                            if (Data.Length >= 3)
+                            string[] parts = text.Split(new char[] { ';' });
+                            if (parts.Length >= 3)
                             {
-                                ArrayList refFiles = GetReferenceList(Data[1]);
+                                ArrayList refFiles = GetReferenceList(parts[1]);
                                 foreach (string reference in refFiles)
                                 {
                                     if (IsPath(reference))
@@ -982,7 +980,7 @@ namespace ObroVik.Installer
                                         {
                                             string newSourcePath = reference;
                                             if (!Path.IsPathRooted(newSourcePath))
-                                                newSourcePath = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Data[1]), newSourcePath));
+                                                newSourcePath = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(parts[1]), newSourcePath));
 
                                             if (File.Exists(newSourcePath))
                                             {
