@@ -495,7 +495,7 @@ namespace ObroVik.Installer
                         LoadVSDialogProps(node.ChildNodes[i], language);
                 }
                 VSDialogProperty regbinValue = null;
-                VSDialogProperty regexeValue = null;
+                VSDialogProperty regArgsValue = null;
                 VSDialogProperty checkbox1PropValue = null;
                 VSDialogProperty checkbox1Value = null;
                 VSDialogProperty checkbox2PropValue = null;
@@ -542,14 +542,14 @@ namespace ObroVik.Installer
                     if (this._properties[i].Name.ToLower() == "splashbitmap")
                         HandleBannerBitmapProperty(this._properties[i]);
                     if (this._properties[i].Name.ToLower() == "registerexeargs")
-                        regexeValue = this._properties[i];
+                        regArgsValue = this._properties[i];
                     if (this._properties[i].Name.ToLower() == "registerexebin")
                         regbinValue = this._properties[i];
-                    if ((regexeValue != null) && (regbinValue != null))
+                    if ((regArgsValue != null) && (regbinValue != null))
                     {
-                        HandleRegisterBinandArgsProperties(regbinValue, regexeValue);
+                        HandleRegisterBinandArgsProperties(regbinValue, regArgsValue);
                         regbinValue = null;
-                        regexeValue = null;
+                        regArgsValue = null;
                     }
                     if (this._properties[i].Name.ToLower() == "serial")
                         HandleSerialTemplateProperty(this._properties[i]);

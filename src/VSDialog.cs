@@ -17,17 +17,17 @@ namespace ObroVik.Installer
                 // The arguments are read before the Setting check, but they are used only in the
                 // "0" and "2" branches.
                 string strValueProp = args.FindPropValue("Value");
-                string hideExe = exe.FindPropValue("Setting");
-                if (!string.IsNullOrEmpty(hideExe))
+                string exeSetting = exe.FindPropValue("Setting");
+                if (!string.IsNullOrEmpty(exeSetting))
                 {
                     // With Setting "0" the action gets an empty binary id, and the placeholder is
                     // stripped so that no binary reference is written into the dialog.
-                    if (hideExe == "0")
+                    if (exeSetting == "0")
                     {
                         _owner.MsiCustomActions.Add(new MsiCustomAction(MsiCustomType.Binary, "RegisterUserExeForm_Action", string.Empty, strValueProp, "ignore"));
                         RemoveSubstring(ref _vsdContent, "{BinaryIDPlaceholder}");
                     }
-                    else if (hideExe == "2")
+                    else if (exeSetting == "2")
                     {
                         string strValue = exe.FindPropValue("Value");
                         FileProperties outFile;
@@ -145,7 +145,7 @@ namespace ObroVik.Installer
             private void HandleButtonLabelProperty(VSDialogProperty vsDialogProperty, string index)
             {
                 string btnStartPlaceholder = "{Button" + index + "_START}";
-                string btnEndhPlaceholder = "{Button" + index + "_END}";
+                string btnEndPlaceholder = "{Button" + index + "_END}";
 
                 string strValue = vsDialogProperty.FindPropValue("Value");
                 string strDefaultValue = vsDialogProperty.FindPropValue("DefaultValue");
@@ -153,10 +153,10 @@ namespace ObroVik.Installer
                 if (strValue == strDefaultValue)
                 {
                     RemoveSubstring(ref _vsdContent, btnStartPlaceholder);
-                    RemoveSubstring(ref _vsdContent, btnEndhPlaceholder);
+                    RemoveSubstring(ref _vsdContent, btnEndPlaceholder);
                 }
                 else
-                    ReplaceSubstring(ref _vsdContent, btnStartPlaceholder, btnEndhPlaceholder, strValue);
+                    ReplaceSubstring(ref _vsdContent, btnStartPlaceholder, btnEndPlaceholder, strValue);
             }
             /// <summary>
             /// The value marker is upper case ("{BUTTON1_VALUE}") and the label marker is mixed
@@ -193,11 +193,11 @@ namespace ObroVik.Installer
             private void HandleCheckboxLabelProperty(VSDialogProperty vsDialogProperty, string index)
             {
                 string checkAStartPlaceholder = "{CHECKBOXA" + index + "_START}";
-                string checkAEndhPlaceholder = "{CHECKBOXA" + index + "_END}";
+                string checkAEndPlaceholder = "{CHECKBOXA" + index + "_END}";
                 string checkBStartPlaceholder = "{CHECKBOXB" + index + "_START}";
-                string checkBEndhPlaceholder = "{CHECKBOXB" + index + "_END}";
+                string checkBEndPlaceholder = "{CHECKBOXB" + index + "_END}";
                 string checkCStartPlaceholder = "{CHECKBOXC" + index + "_START}";
-                string checkCEndhPlaceholder = "{CHECKBOXC" + index + "_END}";
+                string checkCEndPlaceholder = "{CHECKBOXC" + index + "_END}";
 
                 string strValue = vsDialogProperty.FindPropValue("Value");
                 string strDefaultValue = vsDialogProperty.FindPropValue("DefaultValue");
@@ -205,17 +205,17 @@ namespace ObroVik.Installer
                 if (strValue == strDefaultValue)
                 {
                     RemoveSubstring(ref _vsdContent, checkAStartPlaceholder);
-                    RemoveSubstring(ref _vsdContent, checkAEndhPlaceholder);
+                    RemoveSubstring(ref _vsdContent, checkAEndPlaceholder);
                     RemoveSubstring(ref _vsdContent, checkBStartPlaceholder);
-                    RemoveSubstring(ref _vsdContent, checkBEndhPlaceholder);
+                    RemoveSubstring(ref _vsdContent, checkBEndPlaceholder);
                     RemoveSubstring(ref _vsdContent, checkCStartPlaceholder);
-                    RemoveSubstring(ref _vsdContent, checkCEndhPlaceholder);
+                    RemoveSubstring(ref _vsdContent, checkCEndPlaceholder);
                 }
                 else
                 {
-                    ReplaceSubstring(ref _vsdContent, checkAStartPlaceholder, checkAEndhPlaceholder, strValue);
-                    ReplaceSubstring(ref _vsdContent, checkBStartPlaceholder, checkBEndhPlaceholder, strValue);
-                    ReplaceSubstring(ref _vsdContent, checkCStartPlaceholder, checkCEndhPlaceholder, strValue);
+                    ReplaceSubstring(ref _vsdContent, checkAStartPlaceholder, checkAEndPlaceholder, strValue);
+                    ReplaceSubstring(ref _vsdContent, checkBStartPlaceholder, checkBEndPlaceholder, strValue);
+                    ReplaceSubstring(ref _vsdContent, checkCStartPlaceholder, checkCEndPlaceholder, strValue);
                 }
             }
             /// <summary>
@@ -252,21 +252,21 @@ namespace ObroVik.Installer
 
                 string strValueProp = checkProperty.FindPropValue("Value");
                 string strValueValue = checkValue.FindPropValue("Value");
-                string propIndex = string.Empty;
+                string actionName = string.Empty;
                 // The custom action name depends on which check dialog template is loaded. The
                 // order of the checks matters: the first name found in the text wins, and any text
                 // containing neither of the first two names is treated as the third dialog.
                 if (_vsdContent.Contains("CustomCheck1Dlg"))
-                    propIndex = "CustomCheckA_SetProperty_CHECKBOX" + index;
+                    actionName = "CustomCheckA_SetProperty_CHECKBOX" + index;
                 else if (_vsdContent.Contains("CustomCheck2Dlg"))
-                    propIndex = "CustomCheckB_SetProperty_CHECKBOX" + index;
+                    actionName = "CustomCheckB_SetProperty_CHECKBOX" + index;
                 else
-                    propIndex = "CustomCheckC_SetProperty_CHECKBOX" + index;
+                    actionName = "CustomCheckC_SetProperty_CHECKBOX" + index;
                 // Each checkbox property gets its own UI custom action named by dialog letter and
                 // index, for example "CustomCheckB_SetProperty_CHECKBOX2". The action sets the
                 // property to the dialog's Value. It is added on every call, so handling the same
                 // index twice adds it twice.
-                _owner.MsiCustomActions.Add(new MsiCustomAction(MsiCustomType.UIProperty, propIndex, strValueProp, strValueValue, "firstSequence"));
+                _owner.MsiCustomActions.Add(new MsiCustomAction(MsiCustomType.UIProperty, actionName, strValueProp, strValueValue, "firstSequence"));
 
                 // All three letter variants are replaced because the code does not know which one
                 // the loaded template contains. The property name is written into the control only
@@ -283,28 +283,28 @@ namespace ObroVik.Installer
             private void HandleEditLabelProperty(VSDialogProperty vsDialogProperty, string index)
             {
                 string editAStartPlaceholder = "{EDITA" + index + "_START}";
-                string editAEndhPlaceholder = "{EDITA" + index + "_END}";
+                string editAEndPlaceholder = "{EDITA" + index + "_END}";
                 string editBStartPlaceholder = "{EDITB" + index + "_START}";
-                string editBEndhPlaceholder = "{EDITB" + index + "_END}";
+                string editBEndPlaceholder = "{EDITB" + index + "_END}";
                 string editCStartPlaceholder = "{EDITC" + index + "_START}";
-                string editCEndhPlaceholder = "{EDITC" + index + "_END}";
+                string editCEndPlaceholder = "{EDITC" + index + "_END}";
 
                 string strValue = vsDialogProperty.FindPropValue("Value");
                 string strDefaultValue = vsDialogProperty.FindPropValue("DefaultValue");
                 if (strValue == strDefaultValue)
                 {
                     RemoveSubstring(ref _vsdContent, editAStartPlaceholder);
-                    RemoveSubstring(ref _vsdContent, editAEndhPlaceholder);
+                    RemoveSubstring(ref _vsdContent, editAEndPlaceholder);
                     RemoveSubstring(ref _vsdContent, editBStartPlaceholder);
-                    RemoveSubstring(ref _vsdContent, editBEndhPlaceholder);
+                    RemoveSubstring(ref _vsdContent, editBEndPlaceholder);
                     RemoveSubstring(ref _vsdContent, editCStartPlaceholder);
-                    RemoveSubstring(ref _vsdContent, editCEndhPlaceholder);
+                    RemoveSubstring(ref _vsdContent, editCEndPlaceholder);
                 }
                 else
                 {
-                    ReplaceSubstring(ref _vsdContent, editAStartPlaceholder, editAEndhPlaceholder, strValue);
-                    ReplaceSubstring(ref _vsdContent, editBStartPlaceholder, editBEndhPlaceholder, strValue);
-                    ReplaceSubstring(ref _vsdContent, editCStartPlaceholder, editCEndhPlaceholder, strValue);
+                    ReplaceSubstring(ref _vsdContent, editAStartPlaceholder, editAEndPlaceholder, strValue);
+                    ReplaceSubstring(ref _vsdContent, editBStartPlaceholder, editBEndPlaceholder, strValue);
+                    ReplaceSubstring(ref _vsdContent, editCStartPlaceholder, editCEndPlaceholder, strValue);
                 }
             }
             /// <summary>
@@ -331,26 +331,26 @@ namespace ObroVik.Installer
 
                 }
             }
-            private void HandleEditPropertyAndValueProperties(VSDialogProperty checkProperty, VSDialogProperty checkValue, string index)
+            private void HandleEditPropertyAndValueProperties(VSDialogProperty editProperty, VSDialogProperty editValue, string index)
             {
                 string editAProp = "{EDITA" + index + "_PROP}";
                 string editBProp = "{EDITB" + index + "_PROP}";
                 string editCProp = "{EDITC" + index + "_PROP}";
 
-                string strValueProp = checkProperty.FindPropValue("Value");
-                string strValueValue = checkValue.FindPropValue("Value");
-                string propIndex = string.Empty;
+                string strValueProp = editProperty.FindPropValue("Value");
+                string strValueValue = editValue.FindPropValue("Value");
+                string actionName = string.Empty;
                 // Same selection as for checkboxes, using the text dialog names. Text without
                 // "CustomText1Dlg" or "CustomText2Dlg" falls through to the C variant.
                 if (_vsdContent.Contains("CustomText1Dlg"))
-                    propIndex = "CustomTextA_SetProperty_EDIT" + index;
+                    actionName = "CustomTextA_SetProperty_EDIT" + index;
                 else if (_vsdContent.Contains("CustomText2Dlg"))
-                    propIndex = "CustomTextB_SetProperty_EDIT" + index;
+                    actionName = "CustomTextB_SetProperty_EDIT" + index;
                 else
-                    propIndex = "CustomTextC_SetProperty_EDIT" + index;
+                    actionName = "CustomTextC_SetProperty_EDIT" + index;
                 // The action name combines the dialog letter and the index, for example
                 // "CustomTextA_SetProperty_EDIT3". It is added on every call.
-                _owner.MsiCustomActions.Add(new MsiCustomAction(MsiCustomType.UIProperty, propIndex, strValueProp, strValueValue, "firstSequence"));
+                _owner.MsiCustomActions.Add(new MsiCustomAction(MsiCustomType.UIProperty, actionName, strValueProp, strValueValue, "firstSequence"));
 
                 // All three variants are filled, just as for checkboxes, so the same method serves
                 // any of the three text dialogs.
