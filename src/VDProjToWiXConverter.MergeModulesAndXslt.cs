@@ -33,7 +33,6 @@ namespace ObroVik.Installer
                     XmlAttribute attr;
                     XmlElement elem;
                     string mergeSource;
-                    string mergeDstPath;
                     string mergeFile;
                     string mergeFileDir;
                     string commonMergeFile;

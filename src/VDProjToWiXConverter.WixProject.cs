@@ -184,7 +184,7 @@ namespace ObroVik.Installer {
                     // Create WixProject file
                     string content = ObroVik.Installer.Resources.Trial.ResData.Setup;
                     string configText = String.Empty;
-                    string bootstrapperUrlText = String.Empty;
+                    string bootstrapperOutputName = String.Empty;
                     string bootstrapperPath = String.Empty;
                     string prerequisiteText = String.Empty;
                     string generateBootstrapperText = String.Empty;
@@ -195,15 +195,15 @@ namespace ObroVik.Installer {
                     string bootstrapperCopyComponentsValue = String.Empty;
                     string bootstrapperComponentsUrlValue = String.Empty;
                     string bootstrapperUrlValue = String.Empty;
-                    string ignoredFiles = String.Empty;
-                    string projtReftext = String.Empty;
+                    string xsltContentText = String.Empty;
+                    string projectRefText = String.Empty;
 
                     if (this.configList.Count > 0) {
                         foreach (ConfigProperties bpc in this.configList.Values) {
                             // The bootstrapper output name comes from the first configuration that
                             // has an OutputFilename. Later configurations do not override it.
-                            if (!string.IsNullOrEmpty(bpc.OutputFilename) && string.IsNullOrEmpty(bootstrapperUrlText)) {
-                                bootstrapperUrlText = Path.GetFileNameWithoutExtension(bpc.OutputFilename);
+                            if (!string.IsNullOrEmpty(bpc.OutputFilename) && string.IsNullOrEmpty(bootstrapperOutputName)) {
+                                bootstrapperOutputName = Path.GetFileNameWithoutExtension(bpc.OutputFilename);
                             }
                             // The first configuration in configList order becomes the active
                             // configuration written into the project file.
@@ -378,8 +378,8 @@ namespace ObroVik.Installer {
 						// create xml for project references
 						//
                         if (referenceList.Count > 0) {
-                            ignoredFiles = "  <ItemGroup>";
-                            projtReftext = "  <ItemGroup>";
+                            xsltContentText = "  <ItemGroup>";
+                            projectRefText = "  <ItemGroup>";
                             foreach (ReferenceProperties refPr in referenceList.Values) {
                                 // The reference path is written relative to the .wixproj
                                 // directory, so the project can still be opened after the folder
@@ -389,18 +389,18 @@ namespace ObroVik.Installer {
                                 res = res.Replace("$projectname$", refPr.ProjectName);
                                 res = res.Replace("$projectguid$", refPr.ProjectGuid);
                                 res = res.Replace("$outputgroup$", refPr.OutputGroups);
-                                if (!string.IsNullOrEmpty(projtReftext))
+                                if (!string.IsNullOrEmpty(projectRefText))
                                     res = "\r\n" + res;
-                                projtReftext = projtReftext + res;
+                                projectRefText = projectRefText + res;
 
-                                if (!String.IsNullOrEmpty(ignoredFiles))
-                                    res = "\r\n" + ignoredFiles;
+                                if (!String.IsNullOrEmpty(xsltContentText))
+                                    res = "\r\n" + xsltContentText;
                                 // The XSLT harvesting items for each reference are appended to the
                                 // same ItemGroup as the project references.
-                                ignoredFiles = ignoredFiles + this.CreateProjectOutputXml(refPr, xslDirectory);
+                                xsltContentText = xsltContentText + this.CreateProjectOutputXml(refPr, xslDirectory);
                             }
-                            ignoredFiles = ignoredFiles + "\r\n  </ItemGroup>";
-                            projtReftext = projtReftext + "\r\n  </ItemGroup>";
+                            xsltContentText = xsltContentText + "\r\n  </ItemGroup>";
+                            projectRefText = projectRefText + "\r\n  </ItemGroup>";
                         }
                         //
 						// end - create xml for project references
@@ -415,10 +415,10 @@ namespace ObroVik.Installer {
                     content = content.Replace("$generatebootstrapper$", generateBootstrapperText);
                     // If a bootstrapper output name exists, it takes priority over the project
                     // output name.
-                    if (string.IsNullOrEmpty(bootstrapperUrlText))
+                    if (string.IsNullOrEmpty(bootstrapperOutputName))
                         content = content.Replace("$outputname$", projectOutputName);
                     else
-                        content = content.Replace("$outputname$", bootstrapperUrlText);
+                        content = content.Replace("$outputname$", bootstrapperOutputName);
                     if (this.projectType == "{06A35CCD-C46D-44D5-987B-CF40FF872267}") {
                         content = content.Replace("$outputtype$", "Module");
                         content = content.Replace("$wxsfilename$", "Module");
@@ -435,8 +435,8 @@ namespace ObroVik.Installer {
                         content = content.Replace("$enableharvesting$", "False");
                     content = content.Replace("$configs$", configurations);
                     content = content.Replace("$iissupport$", this.GetIISExtensionSupportText());
-                    content = content.Replace("$projectrefs$", projtReftext);
-                    content = content.Replace("$xsltcontent$", ignoredFiles);
+                    content = content.Replace("$projectrefs$", projectRefText);
+                    content = content.Replace("$xsltcontent$", xsltContentText);
                     content = content.Replace("$activeconfigname$", activeConfigName);
                     content = content.Replace("$activeplatform$", activePlatform);
                     content = content.Replace("$XSLTDir$", "XSLT");
