@@ -142,9 +142,9 @@ namespace ObroVik.Installer
                 Commands2 commands = (Commands2)_applicationObject.Commands;
                 try
                 {
-                    Command cmdCmd = commands.Item(CommandId);
-                    if (cmdCmd != null)
-                        cmdCmd.Delete();
+                    Command command = commands.Item(CommandId);
+                    if (command != null)
+                        command.Delete();
                 }
                 catch (Exception) { }
             }
@@ -281,7 +281,7 @@ namespace ObroVik.Installer
                 XmlNodeList guids = document.GetElementsByTagName("ProjectGuid");
                 if(guids.Count > 0)
                 {
-                    XmlNode node = (XmlNode)guids[0];
+                    XmlNode node = guids[0];
                     // A project counts as a web project when it has any WebProjectProperties
                     // element.
                     webProject = (document.GetElementsByTagName("WebProjectProperties").Count > 0);
@@ -292,7 +292,7 @@ namespace ObroVik.Installer
                     guids = document.GetElementsByTagName("VisualStudioProject");
                     if (guids != null && guids.Count > 0)
                     {
-                        XmlNode node = (XmlNode)guids[0];
+                        XmlNode node = guids[0];
                         XmlAttribute attribute = node.Attributes["ProjectGUID"];
                         if (attribute != null)
                             return attribute.Value;
@@ -413,9 +413,8 @@ namespace ObroVik.Installer
         {
             string output = string.Empty;
 
-            string relativePath = string.Empty, keyName = string.Empty;
+            string relativePath = string.Empty, assemblyName = string.Empty;
 
-            EnvDTE.SolutionBuild build = project.DTE.Solution.SolutionBuild;
             switch (project.Kind)
             {
                 case "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}":
@@ -436,8 +435,8 @@ namespace ObroVik.Installer
                         }
                     }
 
-                    EnvDTE.Configuration configManager = project.ConfigurationManager.ActiveConfiguration;
-                    relativePath = System.Convert.ToString(configManager.Properties.Item("OutputPath").Value);
+                    EnvDTE.Configuration configuration = project.ConfigurationManager.ActiveConfiguration;
+                    relativePath = System.Convert.ToString(configuration.Properties.Item("OutputPath").Value);
 					// If OutputPath is empty, the output file is placed directly in the project
 					// folder. A relative OutputPath is resolved against FullPath, for example
 					// "C:\P\" plus "bin\Debug\" gives "C:\P\bin\Debug\".
@@ -486,7 +485,7 @@ namespace ObroVik.Installer
                     SaveSolution(project);
                     property = null;
                     fullPath = string.Empty;
-                    keyName = string.Empty;
+                    assemblyName = string.Empty;
                     for (int i = 1; i <= project.Properties.Count; i++)
                     {
                         property = project.Properties.Item(i);
@@ -495,7 +494,7 @@ namespace ObroVik.Installer
                             if (property.Name.Equals("FullPath", StringComparison.InvariantCultureIgnoreCase))
                                 fullPath = (string)property.Value;
                             else if (property.Name.Equals("AssemblyName", StringComparison.InvariantCultureIgnoreCase))
-                                keyName = (string)property.Value;
+                                assemblyName = (string)property.Value;
                         }
                     }
 
@@ -517,18 +516,18 @@ namespace ObroVik.Installer
                         // The output is AssemblyName followed by ".dll". For example,
                         // "Company.Lib" becomes "Company.Lib.dll".
                         if (Path.IsPathRooted(chromeOutputPath))
-                            output = Path.Combine(chromeOutputPath, keyName + ".dll");
+                            output = Path.Combine(chromeOutputPath, assemblyName + ".dll");
                         else
                         {
                             output = Path.GetFullPath(Path.Combine(fullPath, chromeOutputPath));
-                            output = Path.Combine(output, keyName + ".dll");
+                            output = Path.Combine(output, assemblyName + ".dll");
                         }
                     }
                     else 
                     {
                         // If no OutputPath was found, the output is taken to sit beside the
                         // project, under the plain AssemblyName.
-                        output = Path.Combine(fullPath, keyName);
+                        output = Path.Combine(fullPath, assemblyName);
                     }
                     break;
                 default:
@@ -737,7 +736,7 @@ namespace ObroVik.Installer
                                 }
                                 string projectName = string.Empty, projPath = string.Empty, projOutput = string.Empty;
                                 SortedList prjPathList = new SortedList();
-                                Solution solution = (Solution)_applicationObject.Solution;
+                                Solution solution = _applicationObject.Solution;
                                 string outputName = Path.GetFileNameWithoutExtension(path) +"_wix";
                                 for (int i = 1; i <= solution.Projects.Count; i++)
                                 {
