@@ -14,7 +14,7 @@ namespace ObroVik.Installer
         /// Custom actions, file types and project output comments are written to this document. The
         /// component builders write to the wixOutput they are given instead.
         /// </summary>
-        private WixFiles wsxContent;
+        private WixFiles wxsContent;
 
         /// <summary>
         /// Populate the given install sequence with the installer and custom actions.
@@ -28,18 +28,18 @@ namespace ObroVik.Installer
 
                 foreach (FolderCustomActionProperties folderCustomAction in folderCustomActionList)
                 {
-                    customActionElem = wsxContent.WxsDocument.CreateElement("Custom", WixFiles.WixNamespaceUri);
-                    AddXmlAttribute(customActionElem, "Action", folderCustomAction.Id, wsxContent);
+                    customActionElem = wxsContent.WxsDocument.CreateElement("Custom", WixFiles.WixNamespaceUri);
+                    AddXmlAttribute(customActionElem, "Action", folderCustomAction.Id, wxsContent);
                     // A folder action is placed by its absolute Sequence unless a BeforeActionName
                     // is given. In that case Before is written instead and Sequence is left out.
                     if (string.IsNullOrEmpty(folderCustomAction.BeforeActionName))
-                        AddXmlAttribute(customActionElem, "Sequence", folderCustomAction.Sequence, wsxContent);
+                        AddXmlAttribute(customActionElem, "Sequence", folderCustomAction.Sequence, wxsContent);
                     else
-                        AddXmlAttribute(customActionElem, "Before", folderCustomAction.BeforeActionName, wsxContent);
+                        AddXmlAttribute(customActionElem, "Before", folderCustomAction.BeforeActionName, wxsContent);
 
-                    customActionElem.AppendChild(wsxContent.WxsDocument.CreateCDataSection(folderCustomAction.Condition));
+                    customActionElem.AppendChild(wxsContent.WxsDocument.CreateCDataSection(folderCustomAction.Condition));
 
-                    InsertNewXmlNode(sequenceElem, customActionElem, wsxContent);
+                    InsertNewXmlNode(sequenceElem, customActionElem, wxsContent);
                 }
             }
             #endregion
@@ -56,31 +56,31 @@ namespace ObroVik.Installer
                        customActionName;
                 foreach (CustomActionProperties customAction in customActionList.Values)
                 {
-                    customActionElem = wsxContent.WxsDocument.CreateElement("Custom", WixFiles.WixNamespaceUri);
+                    customActionElem = wxsContent.WxsDocument.CreateElement("Custom", WixFiles.WixNamespaceUri);
                     if (customAction.InstallerClass)
                     {
-                        customActionDataElem = wsxContent.WxsDocument.CreateElement("Custom", WixFiles.WixNamespaceUri);
+                        customActionDataElem = wxsContent.WxsDocument.CreateElement("Custom", WixFiles.WixNamespaceUri);
                         // An installer-class action gets a property-setting action scheduled just
                         // before it in the same chain. Example: Identifier "Ca1" with
                         // InstallAction "Commit" yields "Ca1.Commit.SetProperty" after
                         // StartServices, then "Ca1.Commit" right after that.
                         customActionName = customAction.Identifier + "." + customAction.InstallAction + ".SetProperty";
-                        AddXmlAttribute(customActionDataElem, "Action", customActionName, wsxContent);
+                        AddXmlAttribute(customActionDataElem, "Action", customActionName, wxsContent);
                         // Only the exact value "Uninstall" joins the uninstall chain. Install,
                         // Commit, Rollback and any other value join the install chain.
                         if (customAction.InstallAction == "Uninstall")
                         {
-                            AddXmlAttribute(customActionDataElem, "After", lastUninstallAction, wsxContent);
+                            AddXmlAttribute(customActionDataElem, "After", lastUninstallAction, wxsContent);
                             lastUninstallAction = customActionName;
                         }
                         else
                         {
-                            AddXmlAttribute(customActionDataElem, "After", lastInstallAction, wsxContent);
+                            AddXmlAttribute(customActionDataElem, "After", lastInstallAction, wxsContent);
                             lastInstallAction = customActionName;
                         }
-                        customActionDataElem.AppendChild(wsxContent.WxsDocument.CreateCDataSection(customAction.Condition));
+                        customActionDataElem.AppendChild(wxsContent.WxsDocument.CreateCDataSection(customAction.Condition));
 
-                        InsertNewXmlNode(sequenceElem, customActionDataElem, wsxContent);
+                        InsertNewXmlNode(sequenceElem, customActionDataElem, wxsContent);
 
                         customActionName = customAction.Identifier + "." + customAction.InstallAction;
                     }
@@ -93,42 +93,42 @@ namespace ObroVik.Installer
                             // under its plain Identifier.
                             if (!string.IsNullOrEmpty(customAction.CustomActionData))
                             {
-                                customActionDataElem = wsxContent.WxsDocument.CreateElement("Custom", WixFiles.WixNamespaceUri);
+                                customActionDataElem = wxsContent.WxsDocument.CreateElement("Custom", WixFiles.WixNamespaceUri);
                                 customActionName = customAction.Identifier + ".SetProperty";
-                                AddXmlAttribute(customActionDataElem, "Action", customActionName, wsxContent);
+                                AddXmlAttribute(customActionDataElem, "Action", customActionName, wxsContent);
                                 if (customAction.InstallAction == "Uninstall")
                                 {
-                                    AddXmlAttribute(customActionDataElem, "After", lastUninstallAction, wsxContent);
+                                    AddXmlAttribute(customActionDataElem, "After", lastUninstallAction, wxsContent);
                                     lastUninstallAction = customActionName;
                                 }
                                 else
                                 {
-                                    AddXmlAttribute(customActionDataElem, "After", lastInstallAction, wsxContent);
+                                    AddXmlAttribute(customActionDataElem, "After", lastInstallAction, wxsContent);
                                     lastInstallAction = customActionName;
                                 }
-                                customActionDataElem.AppendChild(wsxContent.WxsDocument.CreateCDataSection(customAction.Condition));
+                                customActionDataElem.AppendChild(wxsContent.WxsDocument.CreateCDataSection(customAction.Condition));
 
-                                InsertNewXmlNode(sequenceElem, customActionDataElem, wsxContent);
+                                InsertNewXmlNode(sequenceElem, customActionDataElem, wxsContent);
                             }
                         }
                         customActionName = customAction.Identifier;
                     }
-                    AddXmlAttribute(customActionElem, "Action", customActionName, wsxContent);
+                    AddXmlAttribute(customActionElem, "Action", customActionName, wxsContent);
                     if (customAction.InstallAction == "Uninstall")
                     {
-                        AddXmlAttribute(customActionElem, "After", lastUninstallAction, wsxContent);
+                        AddXmlAttribute(customActionElem, "After", lastUninstallAction, wxsContent);
                         lastUninstallAction = customActionName;
                     }
                     else
                     {
-                        AddXmlAttribute(customActionElem, "After", lastInstallAction, wsxContent);
+                        AddXmlAttribute(customActionElem, "After", lastInstallAction, wxsContent);
                         lastInstallAction = customActionName;
                     }
                     // The action and its SetProperty step carry the same condition, so both run or
                     // both are skipped.
-                    customActionElem.AppendChild(wsxContent.WxsDocument.CreateCDataSection(customAction.Condition));
+                    customActionElem.AppendChild(wxsContent.WxsDocument.CreateCDataSection(customAction.Condition));
 
-                    InsertNewXmlNode(sequenceElem, customActionElem, wsxContent);
+                    InsertNewXmlNode(sequenceElem, customActionElem, wxsContent);
                 }
             }
             #endregion
@@ -181,15 +181,15 @@ namespace ObroVik.Installer
             string[] values;
             foreach (FileTypeProperties fileType in file.FileTypes)
             {
-                progIdElem = wsxContent.WxsDocument.CreateElement("ProgId", WixFiles.WixNamespaceUri);
-                AddXmlAttribute(progIdElem, "Id", fileType.Name, wsxContent);
+                progIdElem = wxsContent.WxsDocument.CreateElement("ProgId", WixFiles.WixNamespaceUri);
+                AddXmlAttribute(progIdElem, "Id", fileType.Name, wxsContent);
                 if (!string.IsNullOrEmpty(fileType.Description))
-                    AddXmlAttribute(progIdElem, "Description", fileType.Description, wsxContent);
+                    AddXmlAttribute(progIdElem, "Description", fileType.Description, wxsContent);
                 if (!string.IsNullOrEmpty(fileType.IconId))
-                    AddXmlAttribute(progIdElem, "Icon", fileType.IconId, wsxContent);
-                AddXmlAttribute(progIdElem, "Advertise", "yes", wsxContent);
+                    AddXmlAttribute(progIdElem, "Icon", fileType.IconId, wxsContent);
+                AddXmlAttribute(progIdElem, "Advertise", "yes", wxsContent);
 
-                InsertNewXmlNode(parentCompElem, progIdElem, wsxContent);
+                InsertNewXmlNode(parentCompElem, progIdElem, wxsContent);
 
                 if (!string.IsNullOrEmpty(fileType.Extension))
                 {
@@ -203,21 +203,21 @@ namespace ObroVik.Installer
                         string val = value.Trim();
                         if (!string.IsNullOrEmpty(val))
                         {
-                            fileTypeElem = wsxContent.WxsDocument.CreateElement("Extension", WixFiles.WixNamespaceUri);
-                            AddXmlAttribute(fileTypeElem, "Id", val, wsxContent);
-                            AddXmlAttribute(fileTypeElem, "ContentType", fileType.MIME, wsxContent);
+                            fileTypeElem = wxsContent.WxsDocument.CreateElement("Extension", WixFiles.WixNamespaceUri);
+                            AddXmlAttribute(fileTypeElem, "Id", val, wxsContent);
+                            AddXmlAttribute(fileTypeElem, "ContentType", fileType.MIME, wxsContent);
 
-                            InsertNewXmlNode(progIdElem, fileTypeElem, wsxContent);
+                            InsertNewXmlNode(progIdElem, fileTypeElem, wxsContent);
 
                             foreach (VerbProperties verb in fileType.VerbList)
                             {
-                                verbElem = wsxContent.WxsDocument.CreateElement("Verb", WixFiles.WixNamespaceUri);
-                                AddXmlAttribute(verbElem, "Id", verb.Verb, wsxContent);
-                                AddXmlAttribute(verbElem, "Command", verb.Command, wsxContent);
-                                AddXmlAttribute(verbElem, "Argument", verb.Argument, wsxContent);
-                                AddXmlAttribute(verbElem, "Sequence", verb.Order, wsxContent);
+                                verbElem = wxsContent.WxsDocument.CreateElement("Verb", WixFiles.WixNamespaceUri);
+                                AddXmlAttribute(verbElem, "Id", verb.Verb, wxsContent);
+                                AddXmlAttribute(verbElem, "Command", verb.Command, wxsContent);
+                                AddXmlAttribute(verbElem, "Argument", verb.Argument, wxsContent);
+                                AddXmlAttribute(verbElem, "Sequence", verb.Order, wxsContent);
 
-                                InsertNewXmlNode(fileTypeElem, verbElem, wsxContent);
+                                InsertNewXmlNode(fileTypeElem, verbElem, wxsContent);
                             }
                         }
                     }
@@ -620,7 +620,7 @@ namespace ObroVik.Installer
                     prOutDirElem = wixOutput.WxsDocument.CreateElement("Directory", WixFiles.WixNamespaceUri);
                     AddXmlAttribute(prOutDirElem, "Id", file.ProjectOutputName + "." + file.ProjectOutputGroupValue.ToString(), wixOutput);
                     InsertNewXmlNode(directoryElem, prOutDirElem, wixOutput);
-                    InsertCommentXmlNode(" The '" + file.ProjectOutputName + "' project output. ", prOutDirElem, wsxContent);
+                    InsertCommentXmlNode(" The '" + file.ProjectOutputName + "' project output. ", prOutDirElem, wxsContent);
 
                     if (isInUserProfile)
                         result.AddRange(this.CreateDirectoryComponent(prOutDirElem, file.ProjectOutputName + " project output directory", true, wixOutput));

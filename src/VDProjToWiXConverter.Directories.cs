@@ -17,7 +17,7 @@ namespace ObroVik.Installer
 		/// properties and an optional application for the two site folder types, or a web directory
 		/// tied to the current site for the third type.
 		/// </summary>
-		private void ParseWebDirectories(XmlElement parentComponentElem, ref XmlElement parentWebSiteElem, XmlNode folderNode, string folderType, WixFiles wsxContent)
+		private void ParseWebDirectories(XmlElement parentComponentElem, ref XmlElement parentWebSiteElem, XmlNode folderNode, string folderType, WixFiles wxsContent)
 		{
 			XmlAttribute xmlAttr;
 			string allowScriptSourceAccess = "no";
@@ -105,58 +105,58 @@ namespace ObroVik.Installer
 
 				// A new iis:WebSite replaces the caller's parentWebSiteElem, so web directories
 				// parsed later attach to this site.
-				parentWebSiteElem = wsxContent.WxsDocument.CreateElement("iis:WebSite", "http://schemas.microsoft.com/wix/IIsExtension");
-				AddXmlAttribute(parentWebSiteElem, "Id", "website_" + webPropId, wsxContent);
+				parentWebSiteElem = wxsContent.WxsDocument.CreateElement("iis:WebSite", "http://schemas.microsoft.com/wix/IIsExtension");
+				AddXmlAttribute(parentWebSiteElem, "Id", "website_" + webPropId, wxsContent);
 				// In a web project this folder type uses the [TARGETVDIR] property, so the
 				// installer user's virtual directory choice names the site, the alias and the
 				// application alike.
 				if (isWebType && folderType.Equals("{80453C8E-1031-40EC-8E7A-9762B297303A}"))
-					AddXmlAttribute(parentWebSiteElem, "Description", "[TARGETVDIR]", wsxContent);
+					AddXmlAttribute(parentWebSiteElem, "Description", "[TARGETVDIR]", wxsContent);
 				else
-					AddXmlAttribute(parentWebSiteElem, "Description", webOrVirtualDirName, wsxContent);
+					AddXmlAttribute(parentWebSiteElem, "Description", webOrVirtualDirName, wxsContent);
 				// Directory is upper-cased to match the Id given to non-predefined Directory
 				// elements in ParseDirectories.
-				AddXmlAttribute(parentWebSiteElem, "Directory", webPropId.ToUpperInvariant(), wsxContent);
-				InsertNewXmlNode(parentComponentElem, parentWebSiteElem, wsxContent);
+				AddXmlAttribute(parentWebSiteElem, "Directory", webPropId.ToUpperInvariant(), wxsContent);
+				InsertNewXmlNode(parentComponentElem, parentWebSiteElem, wxsContent);
 
-				XmlElement webAddrElem = wsxContent.WxsDocument.CreateElement("iis:WebAddress", "http://schemas.microsoft.com/wix/IIsExtension");
-				AddXmlAttribute(webAddrElem, "Id", "webaddr_" + webPropId, wsxContent);
-				AddXmlAttribute(webAddrElem, "Port", httpPortString, wsxContent);
-				InsertNewXmlNode(parentWebSiteElem, webAddrElem, wsxContent);
+				XmlElement webAddrElem = wxsContent.WxsDocument.CreateElement("iis:WebAddress", "http://schemas.microsoft.com/wix/IIsExtension");
+				AddXmlAttribute(webAddrElem, "Id", "webaddr_" + webPropId, wxsContent);
+				AddXmlAttribute(webAddrElem, "Port", httpPortString, wxsContent);
+				InsertNewXmlNode(parentWebSiteElem, webAddrElem, wxsContent);
 
-				XmlElement webVdirElem = wsxContent.WxsDocument.CreateElement("iis:WebVirtualDir", "http://schemas.microsoft.com/wix/IIsExtension");
-				AddXmlAttribute(webVdirElem, "Id", "webdir_" + webPropId, wsxContent);
+				XmlElement webVdirElem = wxsContent.WxsDocument.CreateElement("iis:WebVirtualDir", "http://schemas.microsoft.com/wix/IIsExtension");
+				AddXmlAttribute(webVdirElem, "Id", "webdir_" + webPropId, wxsContent);
 				if (isWebType && folderType.Equals("{80453C8E-1031-40EC-8E7A-9762B297303A}"))
-					AddXmlAttribute(webVdirElem, "Alias", "[TARGETVDIR]", wsxContent);
+					AddXmlAttribute(webVdirElem, "Alias", "[TARGETVDIR]", wxsContent);
 				else
-					AddXmlAttribute(webVdirElem, "Alias", webOrVirtualDirName, wsxContent);
-				AddXmlAttribute(webVdirElem, "Directory", webPropId.ToUpperInvariant(), wsxContent);
-				InsertNewXmlNode(parentWebSiteElem, webVdirElem, wsxContent);
+					AddXmlAttribute(webVdirElem, "Alias", webOrVirtualDirName, wxsContent);
+				AddXmlAttribute(webVdirElem, "Directory", webPropId.ToUpperInvariant(), wxsContent);
+				InsertNewXmlNode(parentWebSiteElem, webVdirElem, wxsContent);
 
-				XmlElement webPropElem = wsxContent.WxsDocument.CreateElement("iis:WebDirProperties", "http://schemas.microsoft.com/wix/IIsExtension");
-				AddXmlAttribute(webPropElem, "Id", "webprop_" + webPropId, wsxContent);
-				AddXmlAttribute(webPropElem, "Read", allowReadAccess, wsxContent);
-				AddXmlAttribute(webPropElem, "Write", allowWriteAccess, wsxContent);
-				AddXmlAttribute(webPropElem, "Script", allowScriptSourceAccess, wsxContent);
-				AddXmlAttribute(webPropElem, "Execute", allowExecute, wsxContent);
-				AddXmlAttribute(webPropElem, "LogVisits", logVisits, wsxContent);
-				AddXmlAttribute(webPropElem, "Index", index, wsxContent);
+				XmlElement webPropElem = wxsContent.WxsDocument.CreateElement("iis:WebDirProperties", "http://schemas.microsoft.com/wix/IIsExtension");
+				AddXmlAttribute(webPropElem, "Id", "webprop_" + webPropId, wxsContent);
+				AddXmlAttribute(webPropElem, "Read", allowReadAccess, wxsContent);
+				AddXmlAttribute(webPropElem, "Write", allowWriteAccess, wxsContent);
+				AddXmlAttribute(webPropElem, "Script", allowScriptSourceAccess, wxsContent);
+				AddXmlAttribute(webPropElem, "Execute", allowExecute, wxsContent);
+				AddXmlAttribute(webPropElem, "LogVisits", logVisits, wxsContent);
+				AddXmlAttribute(webPropElem, "Index", index, wxsContent);
 				// DefaultDocuments is only written when set, leaving the IIS default otherwise.
 				if (!string.IsNullOrEmpty(defaultDocument))
-					AddXmlAttribute(webPropElem, "DefaultDocuments", defaultDocument, wsxContent);
-				InsertNewXmlNode(webVdirElem, webPropElem, wsxContent);
+					AddXmlAttribute(webPropElem, "DefaultDocuments", defaultDocument, wxsContent);
+				InsertNewXmlNode(webVdirElem, webPropElem, wxsContent);
 
 				if (isApplication)
 				{
-					XmlElement webAppElem = wsxContent.WxsDocument.CreateElement("iis:WebApplication", "http://schemas.microsoft.com/wix/IIsExtension");
-					AddXmlAttribute(webAppElem, "Id", "webapp_" + webPropId, wsxContent);
+					XmlElement webAppElem = wxsContent.WxsDocument.CreateElement("iis:WebApplication", "http://schemas.microsoft.com/wix/IIsExtension");
+					AddXmlAttribute(webAppElem, "Id", "webapp_" + webPropId, wxsContent);
 					if (isWebType && folderType.Equals("{80453C8E-1031-40EC-8E7A-9762B297303A}"))
-						AddXmlAttribute(webAppElem, "Name", "[TARGETVDIR]", wsxContent);
+						AddXmlAttribute(webAppElem, "Name", "[TARGETVDIR]", wxsContent);
 					else
-						AddXmlAttribute(webAppElem, "Name", webOrVirtualDirName, wsxContent);
-					AddXmlAttribute(webAppElem, "Isolation", isolationMode, wsxContent);
-					AddXmlAttribute(webAppElem, "WebAppPool", "TargetWebAppPool", wsxContent);
-					InsertNewXmlNode(webVdirElem, webAppElem, wsxContent);
+						AddXmlAttribute(webAppElem, "Name", webOrVirtualDirName, wxsContent);
+					AddXmlAttribute(webAppElem, "Isolation", isolationMode, wxsContent);
+					AddXmlAttribute(webAppElem, "WebAppPool", "TargetWebAppPool", wxsContent);
+					InsertNewXmlNode(webVdirElem, webAppElem, wxsContent);
 
 					// Only the first ApplicationMappings element that has children is used; the
 					// loop stops after it.
@@ -201,13 +201,13 @@ namespace ObroVik.Installer
 									if (xmlAttr != null)
 										verbsString = xmlAttr.Value;
 
-									webAppExtElem = wsxContent.WxsDocument.CreateElement("iis:WebApplicationExtension", "http://schemas.microsoft.com/wix/IIsExtension");
-									AddXmlAttribute(webAppExtElem, "Executable", executableString, wsxContent);
+									webAppExtElem = wxsContent.WxsDocument.CreateElement("iis:WebApplicationExtension", "http://schemas.microsoft.com/wix/IIsExtension");
+									AddXmlAttribute(webAppExtElem, "Executable", executableString, wxsContent);
 									if (!string.IsNullOrEmpty(extensionString))
-										AddXmlAttribute(webAppExtElem, "Extension", extensionString, wsxContent);
+										AddXmlAttribute(webAppExtElem, "Extension", extensionString, wxsContent);
 									if (!String.IsNullOrEmpty(verbsString))
-										AddXmlAttribute(webAppExtElem, "Verbs", verbsString, wsxContent);
-									InsertNewXmlNode(webAppElem, webAppExtElem, wsxContent);
+										AddXmlAttribute(webAppExtElem, "Verbs", verbsString, wxsContent);
+									InsertNewXmlNode(webAppElem, webAppExtElem, wxsContent);
 								}
 							}
 							break;
@@ -232,23 +232,23 @@ namespace ObroVik.Installer
 						webSiteName = parentWebSiteElem.Attributes["Id"].Value;
 				}
 
-				XmlElement webDirElem = wsxContent.WxsDocument.CreateElement("iis:WebDir", "http://schemas.microsoft.com/wix/IIsExtension");
+				XmlElement webDirElem = wxsContent.WxsDocument.CreateElement("iis:WebDir", "http://schemas.microsoft.com/wix/IIsExtension");
 				// When the property already starts with an underscore the separator is left out,
 				// e.g. "_ABC" gives "webdir_ABC" and "ABC" also gives "webdir_ABC".
-				AddXmlAttribute(webDirElem, "Id", (webPropId.StartsWith("_", StringComparison.InvariantCultureIgnoreCase)) ? "webdir" + webPropId : "webdir_" + webPropId, wsxContent);
-				AddXmlAttribute(webDirElem, "Path", webOrVirtualDirName, wsxContent);
-				AddXmlAttribute(webDirElem, "WebSite", webSiteName, wsxContent);
-				InsertNewXmlNode(parentComponentElem, webDirElem, wsxContent);
+				AddXmlAttribute(webDirElem, "Id", (webPropId.StartsWith("_", StringComparison.InvariantCultureIgnoreCase)) ? "webdir" + webPropId : "webdir_" + webPropId, wxsContent);
+				AddXmlAttribute(webDirElem, "Path", webOrVirtualDirName, wxsContent);
+				AddXmlAttribute(webDirElem, "WebSite", webSiteName, wxsContent);
+				InsertNewXmlNode(parentComponentElem, webDirElem, wxsContent);
 
-				XmlElement webPropElem = wsxContent.WxsDocument.CreateElement("iis:WebDirProperties", "http://schemas.microsoft.com/wix/IIsExtension");
-				AddXmlAttribute(webPropElem, "Id", (webPropId.StartsWith("_", StringComparison.InvariantCultureIgnoreCase)) ? "webprop" + webPropId : "webprop_" + webPropId, wsxContent);
-				AddXmlAttribute(webPropElem, "Read", allowReadAccess, wsxContent);
-				AddXmlAttribute(webPropElem, "Write", allowWriteAccess, wsxContent);
-				AddXmlAttribute(webPropElem, "Script", allowScriptSourceAccess, wsxContent);
-				AddXmlAttribute(webPropElem, "Execute", allowExecute, wsxContent);
-				AddXmlAttribute(webPropElem, "LogVisits", logVisits, wsxContent);
-				AddXmlAttribute(webPropElem, "Index", index, wsxContent);
-				InsertNewXmlNode(webDirElem, webPropElem, wsxContent);
+				XmlElement webPropElem = wxsContent.WxsDocument.CreateElement("iis:WebDirProperties", "http://schemas.microsoft.com/wix/IIsExtension");
+				AddXmlAttribute(webPropElem, "Id", (webPropId.StartsWith("_", StringComparison.InvariantCultureIgnoreCase)) ? "webprop" + webPropId : "webprop_" + webPropId, wxsContent);
+				AddXmlAttribute(webPropElem, "Read", allowReadAccess, wxsContent);
+				AddXmlAttribute(webPropElem, "Write", allowWriteAccess, wxsContent);
+				AddXmlAttribute(webPropElem, "Script", allowScriptSourceAccess, wxsContent);
+				AddXmlAttribute(webPropElem, "Execute", allowExecute, wxsContent);
+				AddXmlAttribute(webPropElem, "LogVisits", logVisits, wxsContent);
+				AddXmlAttribute(webPropElem, "Index", index, wxsContent);
+				InsertNewXmlNode(webDirElem, webPropElem, wxsContent);
 			}
 			#endregion
 		}
@@ -445,7 +445,7 @@ namespace ObroVik.Installer
 		/// Reads the project-wide settings and creates the WiX document with its Product or Module
 		/// and Package elements; returns true only once that document exists.
 		/// </summary>
-		private bool ParseCommonProperties(ref XmlElement wsxProductElem)
+		private bool ParseCommonProperties(ref XmlElement wxsProductElem)
 		{
 			XmlElement root;
 			XmlElement parent;
@@ -531,35 +531,35 @@ namespace ObroVik.Installer
 							aspNetVersion = GetXmlAttributeValue(productElem, "AspNetVersion");
 						#endregion
 
-						// The WiX document is only created here, so wsxContent stays unset
+						// The WiX document is only created here, so wxsContent stays unset
 						// whenever this method returns false.
-						wsxContent = new WixFiles(String.Format(emptyWxs, productCode.ToUpper(), upgradeCode.ToUpper(), System.Security.SecurityElement.Escape(productName)));
-						root = wsxContent.WxsDocument["Wix"];
-						wsxProductElem = root["Product"];
+						wxsContent = new WixFiles(String.Format(emptyWxs, productCode.ToUpper(), upgradeCode.ToUpper(), System.Security.SecurityElement.Escape(productName)));
+						root = wxsContent.WxsDocument["Wix"];
+						wxsProductElem = root["Product"];
 						// These attributes are assumed to exist in the emptyWxs template; if one
 						// is missing, the indexer returns null and the assignment throws.
-						wsxProductElem.Attributes["Codepage"].Value = codePage;
-						wsxProductElem.Attributes["Language"].Value = languageId;
-						wsxProductElem.Attributes["Manufacturer"].Value = manufacturer;
-						wsxProductElem.Attributes["Name"].Value = productName;
-						wsxProductElem.Attributes["Version"].Value = productVersion;
+						wxsProductElem.Attributes["Codepage"].Value = codePage;
+						wxsProductElem.Attributes["Language"].Value = languageId;
+						wxsProductElem.Attributes["Manufacturer"].Value = manufacturer;
+						wxsProductElem.Attributes["Name"].Value = productName;
+						wxsProductElem.Attributes["Version"].Value = productVersion;
 
-						parent = wsxProductElem["Package"];
-						AddXmlAttribute(parent, "AdminImage", "no", wsxContent);
+						parent = wxsProductElem["Package"];
+						AddXmlAttribute(parent, "AdminImage", "no", wxsContent);
 						if (!string.IsNullOrEmpty(arpComments))
-							AddXmlAttribute(parent, "Comments", arpComments, wsxContent);
-						AddXmlAttribute(parent, "Compressed", "yes", wsxContent);
-						AddXmlAttribute(parent, "Description", title, wsxContent);
-						AddXmlAttribute(parent, "InstallerVersion", "300", wsxContent);
-						AddXmlAttribute(parent, "InstallPrivileges", InstallScope2Privileges(installScope), wsxContent);
-						AddXmlAttribute(parent, "InstallScope", installScope, wsxContent);
+							AddXmlAttribute(parent, "Comments", arpComments, wxsContent);
+						AddXmlAttribute(parent, "Compressed", "yes", wxsContent);
+						AddXmlAttribute(parent, "Description", title, wxsContent);
+						AddXmlAttribute(parent, "InstallerVersion", "300", wxsContent);
+						AddXmlAttribute(parent, "InstallPrivileges", InstallScope2Privileges(installScope), wxsContent);
+						AddXmlAttribute(parent, "InstallScope", installScope, wxsContent);
 						if (!string.IsNullOrEmpty(keywords))
-							AddXmlAttribute(parent, "Keywords", keywords, wsxContent);
-						AddXmlAttribute(parent, "Languages", languageId, wsxContent);
-						AddXmlAttribute(parent, "Manufacturer", manufacturer, wsxContent);
-						AddXmlAttribute(parent, "Platform", targetPlatform, wsxContent);
-						AddXmlAttribute(parent, "ReadOnly", "no", wsxContent);
-						AddXmlAttribute(parent, "ShortNames", "no", wsxContent);
+							AddXmlAttribute(parent, "Keywords", keywords, wxsContent);
+						AddXmlAttribute(parent, "Languages", languageId, wxsContent);
+						AddXmlAttribute(parent, "Manufacturer", manufacturer, wxsContent);
+						AddXmlAttribute(parent, "Platform", targetPlatform, wxsContent);
+						AddXmlAttribute(parent, "ReadOnly", "no", wxsContent);
+						AddXmlAttribute(parent, "ShortNames", "no", wxsContent);
 
 						XmlElement BootstrapperElem = deployableElem["MsiBootstrapper"];
 						if (BootstrapperElem != null)
@@ -599,14 +599,14 @@ namespace ObroVik.Installer
 
 						postBuildEvent = GetXmlAttributeValue(mergeModuleElem, "PostBuildEvent");
 
-						wsxContent = new WixFiles(String.Format(emptyModuleWxs, moduleSignature));
-						root = wsxContent.WxsDocument["Wix"];
-						wsxProductElem = root["Module"];
-						wsxProductElem.Attributes["Codepage"].Value = codePage;
-						wsxProductElem.Attributes["Language"].Value = languageId;
-						wsxProductElem.Attributes["Version"].Value = productVersion;
+						wxsContent = new WixFiles(String.Format(emptyModuleWxs, moduleSignature));
+						root = wxsContent.WxsDocument["Wix"];
+						wxsProductElem = root["Module"];
+						wxsProductElem.Attributes["Codepage"].Value = codePage;
+						wxsProductElem.Attributes["Language"].Value = languageId;
+						wxsProductElem.Attributes["Version"].Value = productVersion;
 
-						parent = wsxProductElem["Package"];
+						parent = wxsProductElem["Package"];
 						// A signature of the form "Name.GUID" keeps only the text after the first
 						// dot, so "MyModule.1234ABCD-..." yields a GUID string for the package Id.
 						String uppercaseMergeModuleSignature = moduleSignature.ToUpperInvariant();
@@ -616,20 +616,20 @@ namespace ObroVik.Installer
 						// If that text is not a valid GUID, a fresh random Id is used, so each
 						// conversion then gives a different package code.
 						if (Guid.TryParse(uppercaseMergeModuleSignature, out packageCode))
-							AddXmlAttribute(parent, "Id", packageCode.ToString("B").ToUpperInvariant(), wsxContent);
+							AddXmlAttribute(parent, "Id", packageCode.ToString("B").ToUpperInvariant(), wxsContent);
 						else
-							AddXmlAttribute(parent, "Id", Guid.NewGuid().ToString("B").ToUpperInvariant(), wsxContent);
+							AddXmlAttribute(parent, "Id", Guid.NewGuid().ToString("B").ToUpperInvariant(), wxsContent);
 						if (!string.IsNullOrEmpty(arpComments))
-							AddXmlAttribute(parent, "Comments", arpComments, wsxContent);
-						AddXmlAttribute(parent, "Description", title, wsxContent);
-						AddXmlAttribute(parent, "InstallerVersion", "300", wsxContent);
+							AddXmlAttribute(parent, "Comments", arpComments, wxsContent);
+						AddXmlAttribute(parent, "Description", title, wxsContent);
+						AddXmlAttribute(parent, "InstallerVersion", "300", wxsContent);
 						if (!string.IsNullOrEmpty(keywords))
-							AddXmlAttribute(parent, "Keywords", keywords, wsxContent);
-						AddXmlAttribute(parent, "Languages", languageId, wsxContent);
-						AddXmlAttribute(parent, "Manufacturer", manufacturer, wsxContent);
-						AddXmlAttribute(parent, "Platform", targetPlatform, wsxContent);
-						AddXmlAttribute(parent, "ReadOnly", "no", wsxContent);
-						AddXmlAttribute(parent, "ShortNames", "no", wsxContent);
+							AddXmlAttribute(parent, "Keywords", keywords, wxsContent);
+						AddXmlAttribute(parent, "Languages", languageId, wxsContent);
+						AddXmlAttribute(parent, "Manufacturer", manufacturer, wxsContent);
+						AddXmlAttribute(parent, "Platform", targetPlatform, wxsContent);
+						AddXmlAttribute(parent, "ReadOnly", "no", wxsContent);
+						AddXmlAttribute(parent, "ShortNames", "no", wxsContent);
 
 						return true;
 					}

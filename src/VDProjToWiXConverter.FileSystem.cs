@@ -58,85 +58,85 @@ namespace ObroVik.Installer
 							{
 								// The search elements below are nested inside this Property, so
 								// the property receives whatever the search finds.
-								XmlElement productFragmentLocator = this.wsxContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
-								AddXmlAttribute(productFragmentLocator, "Id", locatorItem.Property, this.wsxContent);
-								InsertNewXmlNode(productFragment, productFragmentLocator, this.wsxContent);
+								XmlElement productFragmentLocator = this.wxsContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
+								AddXmlAttribute(productFragmentLocator, "Id", locatorItem.Property, this.wxsContent);
+								InsertNewXmlNode(productFragment, productFragmentLocator, this.wxsContent);
 
 								if (locatorItem.Type.Equals("{B8A5E33E-1082-4FE2-AC2E-1197791E9409}", StringComparison.InvariantCultureIgnoreCase))
 								{
 									#region Search by file version
-									InsertCommentXmlNode(" The '" + locatorItem.Name + "' Windows Installer Search. ", productFragmentLocator, this.wsxContent);
-									XmlElement productFragmentSearch = this.wsxContent.WxsDocument.CreateElement("ComponentSearch", WixFiles.WixNamespaceUri);
+									InsertCommentXmlNode(" The '" + locatorItem.Name + "' Windows Installer Search. ", productFragmentLocator, this.wxsContent);
+									XmlElement productFragmentSearch = this.wxsContent.WxsDocument.CreateElement("ComponentSearch", WixFiles.WixNamespaceUri);
 									// The Id is a fresh GUID with hyphens turned into underscores
 									// and an underscore prefix so it forms a valid identifier. For
 									// example, 0f8fad5b-d9cb-469f-a165-70867728950e becomes
 									// _0f8fad5b_d9cb_469f_a165_70867728950e. A new value is
 									// produced on every run.
-									AddXmlAttribute(productFragmentSearch, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wsxContent);
-									AddXmlAttribute(productFragmentSearch, "Guid", locatorItem.ComponentId, this.wsxContent);
-									InsertNewXmlNode(productFragmentLocator, productFragmentSearch, this.wsxContent);
+									AddXmlAttribute(productFragmentSearch, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wxsContent);
+									AddXmlAttribute(productFragmentSearch, "Guid", locatorItem.ComponentId, this.wxsContent);
+									InsertNewXmlNode(productFragmentLocator, productFragmentSearch, this.wxsContent);
 									#endregion
 								}
 								else if (locatorItem.Type.Equals("{CF66B7F7-B7DA-4B08-A67A-233430638C9C}", StringComparison.InvariantCultureIgnoreCase))
 								{
 									#region Search the registry value
-									InsertCommentXmlNode(" The '" + locatorItem.Name + "' Registry Search. ", productFragmentLocator, this.wsxContent);
-									XmlElement productFragmentSearch = this.wsxContent.WxsDocument.CreateElement("RegistrySearch", WixFiles.WixNamespaceUri);
-									AddXmlAttribute(productFragmentSearch, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wsxContent);
-									AddXmlAttribute(productFragmentSearch, "Root", locatorItem.Root, this.wsxContent);
-									AddXmlAttribute(productFragmentSearch, "Key", locatorItem.RegKey, this.wsxContent);
-									AddXmlAttribute(productFragmentSearch, "Name", locatorItem.Value, this.wsxContent);
+									InsertCommentXmlNode(" The '" + locatorItem.Name + "' Registry Search. ", productFragmentLocator, this.wxsContent);
+									XmlElement productFragmentSearch = this.wxsContent.WxsDocument.CreateElement("RegistrySearch", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentSearch, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wxsContent);
+									AddXmlAttribute(productFragmentSearch, "Root", locatorItem.Root, this.wxsContent);
+									AddXmlAttribute(productFragmentSearch, "Key", locatorItem.RegKey, this.wxsContent);
+									AddXmlAttribute(productFragmentSearch, "Name", locatorItem.Value, this.wxsContent);
 									// Raw type makes the property receive the registry value as
 									// stored rather than as a path.
-									AddXmlAttribute(productFragmentSearch, "Type", "raw", this.wsxContent);
-									InsertNewXmlNode(productFragmentLocator, productFragmentSearch, this.wsxContent);
+									AddXmlAttribute(productFragmentSearch, "Type", "raw", this.wxsContent);
+									InsertNewXmlNode(productFragmentLocator, productFragmentSearch, this.wxsContent);
 									#endregion
 								}
 								else if (locatorItem.Type.Equals("{39E1837C-0DB9-45A2-89C8-438377A77565}", StringComparison.InvariantCultureIgnoreCase))
 								{
 									#region Search the directory (by using the file search)
-									InsertCommentXmlNode(" The '" + locatorItem.Name + "' File Search. ", productFragmentLocator, this.wsxContent);
-									XmlElement productFragmentSearch = this.wsxContent.WxsDocument.CreateElement("DirectorySearch", WixFiles.WixNamespaceUri);
-									AddXmlAttribute(productFragmentSearch, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wsxContent);
-									AddXmlAttribute(productFragmentSearch, "Depth", locatorItem.Depth, this.wsxContent);
-									AddXmlAttribute(productFragmentSearch, "Path", locatorItem.Folder, this.wsxContent);
-									InsertNewXmlNode(productFragmentLocator, productFragmentSearch, this.wsxContent);
+									InsertCommentXmlNode(" The '" + locatorItem.Name + "' File Search. ", productFragmentLocator, this.wxsContent);
+									XmlElement productFragmentSearch = this.wxsContent.WxsDocument.CreateElement("DirectorySearch", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentSearch, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wxsContent);
+									AddXmlAttribute(productFragmentSearch, "Depth", locatorItem.Depth, this.wxsContent);
+									AddXmlAttribute(productFragmentSearch, "Path", locatorItem.Folder, this.wxsContent);
+									InsertNewXmlNode(productFragmentLocator, productFragmentSearch, this.wxsContent);
 
 									// The file search is nested inside the directory search, so
 									// the file is looked for under Path down to Depth levels.
-									XmlElement productFragmentFileSearch = this.wsxContent.WxsDocument.CreateElement("FileSearch", WixFiles.WixNamespaceUri);
-									AddXmlAttribute(productFragmentFileSearch, "Name", locatorItem.FileName, this.wsxContent);
+									XmlElement productFragmentFileSearch = this.wxsContent.WxsDocument.CreateElement("FileSearch", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentFileSearch, "Name", locatorItem.FileName, this.wxsContent);
 									// Each limit is written only when the source gave it, so an
 									// empty limit adds no constraint.
 									if (!string.IsNullOrEmpty(locatorItem.MinVesion))
 									{
-										AddXmlAttribute(productFragmentFileSearch, "MinVersion", locatorItem.MinVesion, this.wsxContent);
+										AddXmlAttribute(productFragmentFileSearch, "MinVersion", locatorItem.MinVesion, this.wxsContent);
 									}
 									if (!string.IsNullOrEmpty(locatorItem.MaxVersion))
 									{
-										AddXmlAttribute(productFragmentFileSearch, "MaxVersion", locatorItem.MaxVersion, this.wsxContent);
+										AddXmlAttribute(productFragmentFileSearch, "MaxVersion", locatorItem.MaxVersion, this.wxsContent);
 									}
 									if (!string.IsNullOrEmpty(locatorItem.MinSize))
 									{
-										AddXmlAttribute(productFragmentFileSearch, "MinSize", locatorItem.MinSize, this.wsxContent);
+										AddXmlAttribute(productFragmentFileSearch, "MinSize", locatorItem.MinSize, this.wxsContent);
 									}
 									if (!string.IsNullOrEmpty(locatorItem.MaxSize))
 									{
-										AddXmlAttribute(productFragmentFileSearch, "MaxSize", locatorItem.MaxSize, this.wsxContent);
+										AddXmlAttribute(productFragmentFileSearch, "MaxSize", locatorItem.MaxSize, this.wxsContent);
 									}
 									if (!string.IsNullOrEmpty(locatorItem.MinDate))
 									{
-										AddXmlAttribute(productFragmentFileSearch, "MinDate", locatorItem.MinDate, this.wsxContent);
+										AddXmlAttribute(productFragmentFileSearch, "MinDate", locatorItem.MinDate, this.wxsContent);
 									}
 									if (!string.IsNullOrEmpty(locatorItem.MaxDate))
 									{
-										AddXmlAttribute(productFragmentFileSearch, "MaxDate", locatorItem.MaxDate, this.wsxContent);
+										AddXmlAttribute(productFragmentFileSearch, "MaxDate", locatorItem.MaxDate, this.wxsContent);
 									}
 									if (!string.IsNullOrEmpty(locatorItem.Languages))
 									{
-										AddXmlAttribute(productFragmentFileSearch , "Languages", locatorItem.Languages, this.wsxContent);
+										AddXmlAttribute(productFragmentFileSearch , "Languages", locatorItem.Languages, this.wxsContent);
 									}
-									InsertNewXmlNode(productFragmentSearch, productFragmentFileSearch, this.wsxContent);
+									InsertNewXmlNode(productFragmentSearch, productFragmentFileSearch, this.wxsContent);
 									#endregion
 								}
 							}
@@ -157,13 +157,13 @@ namespace ObroVik.Installer
 								// reference.
 								if (!string.IsNullOrEmpty(launchCondition.ShortFrameworkVersion))
 								{
-									productFragmentPropertyRef = this.wsxContent.WxsDocument.CreateElement("PropertyRef", WixFiles.WixNamespaceUri);
+									productFragmentPropertyRef = this.wxsContent.WxsDocument.CreateElement("PropertyRef", WixFiles.WixNamespaceUri);
 
 									// Add the Microsoft .NET Framework property reference 
 									switch(launchCondition.ShortFrameworkVersion)
 									{
 										case "v3.0":
-											AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK30", this.wsxContent);
+											AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK30", this.wxsContent);
 											// The "Installed OR" prefix lets repair and uninstall
 											// go ahead on a machine where the framework is no
 											// longer present.
@@ -173,12 +173,12 @@ namespace ObroVik.Installer
 										case "v3.5":
 											if (launchCondition.FrameworkProfile.Equals("Client", StringComparison.InvariantCultureIgnoreCase))
 											{
-												AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK35_CLIENT", this.wsxContent);
+												AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK35_CLIENT", this.wxsContent);
 												condition = "Installed OR NETFRAMEWORK35_CLIENT";
 											}
 											else
 											{
-												AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK35", this.wsxContent);
+												AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK35", this.wxsContent);
 												condition = "Installed OR NETFRAMEWORK35";
 											}
 											break;
@@ -186,44 +186,44 @@ namespace ObroVik.Installer
 										case "v4.0":
 											if (launchCondition.FrameworkProfile.Equals("Client", StringComparison.InvariantCultureIgnoreCase))
 											{
-												AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK40CLIENT", this.wsxContent);
+												AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK40CLIENT", this.wxsContent);
 												condition = "Installed OR NETFRAMEWORK40CLIENT";
 
 											}
 											else
 											{
-												AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK40FULL", this.wsxContent);
+												AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK40FULL", this.wxsContent);
 												condition = "Installed OR NETFRAMEWORK40FULL";
 											}
 											break;
 
 										default:
-											AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK20", this.wsxContent);
+											AddXmlAttribute(productFragmentPropertyRef, "Id", "NETFRAMEWORK20", this.wxsContent);
 											condition = "Installed OR NETFRAMEWORK20";
 											break;
 									}
 
 									// Append a new XML node with the property reference for the Microsoft .NET Framework
-									InsertNewXmlNode(productFragment, productFragmentPropertyRef, this.wsxContent);
+									InsertNewXmlNode(productFragment, productFragmentPropertyRef, this.wxsContent);
 								}
 
 								//  Append a new XML node with the source condition
 								if (!string.IsNullOrEmpty(condition))
 								{
-									productFragmentLaunchCondition = this.wsxContent.WxsDocument.CreateElement("Condition", WixFiles.WixNamespaceUri);
-									AddXmlAttribute(productFragmentLaunchCondition, "Message", launchCondition.Message, this.wsxContent);
-									productFragmentLaunchCondition.AppendChild(this.wsxContent.WxsDocument.CreateCDataSection(condition));
-									InsertNewXmlNode(productFragment, productFragmentLaunchCondition, this.wsxContent);
+									productFragmentLaunchCondition = this.wxsContent.WxsDocument.CreateElement("Condition", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentLaunchCondition, "Message", launchCondition.Message, this.wxsContent);
+									productFragmentLaunchCondition.AppendChild(this.wxsContent.WxsDocument.CreateCDataSection(condition));
+									InsertNewXmlNode(productFragment, productFragmentLaunchCondition, this.wxsContent);
 								}
 
 								// Append a comment XML node
 								if (productFragmentPropertyRef != null)
 								{
-									InsertCommentXmlNode(" The '" + launchCondition.Name + "' launch condition. ", productFragmentPropertyRef, this.wsxContent);
+									InsertCommentXmlNode(" The '" + launchCondition.Name + "' launch condition. ", productFragmentPropertyRef, this.wxsContent);
 								}
 								else if (productFragmentLaunchCondition != null)
 								{
-									InsertCommentXmlNode(" The '" + launchCondition.Name + "' launch condition. ", productFragmentLaunchCondition, this.wsxContent);
+									InsertCommentXmlNode(" The '" + launchCondition.Name + "' launch condition. ", productFragmentLaunchCondition, this.wxsContent);
 								}
 
 								#endregion
@@ -469,10 +469,10 @@ namespace ObroVik.Installer
 							// Add root icon elements
 							foreach (string iconId in productFragmentIconSortedList.Keys)
 							{
-								XmlElement productFragmentIcon = this.wsxContent.WxsDocument.CreateElement("Icon", WixFiles.WixNamespaceUri);
-								AddXmlAttribute(productFragmentIcon, "Id", iconId, this.wsxContent);
-								AddXmlAttribute(productFragmentIcon, "SourceFile", productFragmentIconSortedList[iconId], this.wsxContent);
-								InsertNewXmlNode(productFragment, productFragmentIcon, this.wsxContent);
+								XmlElement productFragmentIcon = this.wxsContent.WxsDocument.CreateElement("Icon", WixFiles.WixNamespaceUri);
+								AddXmlAttribute(productFragmentIcon, "Id", iconId, this.wxsContent);
+								AddXmlAttribute(productFragmentIcon, "SourceFile", productFragmentIconSortedList[iconId], this.wxsContent);
+								InsertNewXmlNode(productFragment, productFragmentIcon, this.wxsContent);
 							}
 						}
 
@@ -488,38 +488,38 @@ namespace ObroVik.Installer
 					    string resDir = Path.Combine("Resources", "Binary");
 
 						// DLL library with the managed custom actions
-						productFragmentDll = this.wsxContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
-						AddXmlAttribute(productFragmentDll, "Id", "ADXDPCADLL", this.wsxContent);
+						productFragmentDll = this.wxsContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentDll, "Id", "ADXDPCADLL", this.wxsContent);
 						// Any platform other than "x86" gets the 64-bit DLL.
 						if (targetPlatform == "x86")
 						{
-							AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca.dll"), this.wsxContent);
+							AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca.dll"), this.wxsContent);
 						}
 						else
 						{
-							AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca64.dll"), this.wsxContent);
+							AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca64.dll"), this.wxsContent);
 						}
-						InsertNewXmlNode(productFragment, productFragmentDll, this.wsxContent);
+						InsertNewXmlNode(productFragment, productFragmentDll, this.wxsContent);
 
 						// Web custom actions
-						InsertCommentXmlNode(" The web site custom actions. ", productFragmentDll, this.wsxContent);
-						productFragmentWebCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
-						AddXmlAttribute(productFragmentWebCustomAction, "Id", "WEBCA_GatherWebSites", this.wsxContent);
-						AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "ADXDPCADLL", this.wsxContent);
-						AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "GatherWebSites", this.wsxContent);
-						InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wsxContent);
+						InsertCommentXmlNode(" The web site custom actions. ", productFragmentDll, this.wxsContent);
+						productFragmentWebCustomAction = this.wxsContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentWebCustomAction, "Id", "WEBCA_GatherWebSites", this.wxsContent);
+						AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "ADXDPCADLL", this.wxsContent);
+						AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "GatherWebSites", this.wxsContent);
+						InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wxsContent);
 
-						productFragmentWebCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
-						AddXmlAttribute(productFragmentWebCustomAction, "Id", "WEBCA_GatherAppPools", this.wsxContent);
-						AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "ADXDPCADLL", this.wsxContent);
-						AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "GatherAppPools", this.wsxContent);
-						InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wsxContent);
+						productFragmentWebCustomAction = this.wxsContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentWebCustomAction, "Id", "WEBCA_GatherAppPools", this.wxsContent);
+						AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "ADXDPCADLL", this.wxsContent);
+						AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "GatherAppPools", this.wxsContent);
+						InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wxsContent);
 
-						productFragmentWebCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
-						AddXmlAttribute(productFragmentWebCustomAction, "Id", "WEBCA_CreateURLs", this.wsxContent);
-						AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "ADXDPCADLL", this.wsxContent);
-						AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "CreateURLs", this.wsxContent);
-						InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wsxContent);
+						productFragmentWebCustomAction = this.wxsContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentWebCustomAction, "Id", "WEBCA_CreateURLs", this.wxsContent);
+						AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "ADXDPCADLL", this.wxsContent);
+						AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "CreateURLs", this.wxsContent);
+						InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wxsContent);
 					}
 					#endregion
 
@@ -547,39 +547,39 @@ namespace ObroVik.Installer
 											this.managedRuntimeVersion = "v4.0";
 										}
 
-										productFragmentDll = this.wsxContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
-										AddXmlAttribute(productFragmentDll, "Id", "InstallUtil", this.wsxContent);
-										AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "InstallUtil"), this.wsxContent);
-										InsertNewXmlNode(productFragment, productFragmentDll, this.wsxContent);
+										productFragmentDll = this.wxsContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
+										AddXmlAttribute(productFragmentDll, "Id", "InstallUtil", this.wxsContent);
+										AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "InstallUtil"), this.wxsContent);
+										InsertNewXmlNode(productFragment, productFragmentDll, this.wxsContent);
 
-										InsertCommentXmlNode(" The support for managed custom actions. ", productFragmentDll, this.wsxContent);
+										InsertCommentXmlNode(" The support for managed custom actions. ", productFragmentDll, this.wxsContent);
 
-										productFragmentDll = this.wsxContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
-										AddXmlAttribute(productFragmentDll, "Id", "InstallUtilConfig", this.wsxContent);
-										AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "InstallUtilConfig"), this.wsxContent);
-										InsertNewXmlNode(productFragment, productFragmentDll, this.wsxContent);
+										productFragmentDll = this.wxsContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
+										AddXmlAttribute(productFragmentDll, "Id", "InstallUtilConfig", this.wxsContent);
+										AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "InstallUtilConfig"), this.wxsContent);
+										InsertNewXmlNode(productFragment, productFragmentDll, this.wxsContent);
 
 										if (!this.isWebType)
 										{
 											// DLL library with the custom actions. In the web context, always present
-											productFragmentDll = this.wsxContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
-											AddXmlAttribute(productFragmentDll, "Id", "ADXDPCADLL", this.wsxContent);
+											productFragmentDll = this.wxsContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
+											AddXmlAttribute(productFragmentDll, "Id", "ADXDPCADLL", this.wxsContent);
 											if (targetPlatform == "x86")
 											{
-												AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca.dll"), this.wsxContent);
+												AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca.dll"), this.wxsContent);
 											}
 											else
 											{
-												AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca64.dll"), this.wsxContent);
+												AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca64.dll"), this.wxsContent);
 											}
-											InsertNewXmlNode(productFragment, productFragmentDll, this.wsxContent);
+											InsertNewXmlNode(productFragment, productFragmentDll, this.wxsContent);
 										}
 
-										productFragmentWebCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
-										AddXmlAttribute(productFragmentWebCustomAction, "Id", "CA_CreateConfig", this.wsxContent);
-										AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "ADXDPCADLL", this.wsxContent);
-										AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "GetConfig", this.wsxContent);
-										InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wsxContent);
+										productFragmentWebCustomAction = this.wxsContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+										AddXmlAttribute(productFragmentWebCustomAction, "Id", "CA_CreateConfig", this.wxsContent);
+										AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "ADXDPCADLL", this.wxsContent);
+										AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "GetConfig", this.wxsContent);
+										InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wxsContent);
 									}
 								}
 								else if (customActionFile.Exclude)
@@ -587,7 +587,7 @@ namespace ObroVik.Installer
 									// Adds a Windows Installer binary element, if needed
 									if (customActionFile.BinaryElement == null)
 									{
-										customActionFile.BinaryElement = this.wsxContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
+										customActionFile.BinaryElement = this.wxsContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
 										if (!string.IsNullOrEmpty(customActionFile.ProjectOutputGuid))
 										{
 											// Project outputs use the shared id when they have one,
@@ -601,9 +601,9 @@ namespace ObroVik.Installer
 										{
 											tempBinaryId = customActionFile.Id;
 										}
-										AddXmlAttribute(customActionFile.BinaryElement, "Id", tempBinaryId, this.wsxContent);
-										AddXmlAttribute(customActionFile.BinaryElement, "SourceFile", customActionFile.SourcePath, this.wsxContent);
-										InsertNewXmlNode(productFragment, customActionFile.BinaryElement, this.wsxContent);
+										AddXmlAttribute(customActionFile.BinaryElement, "Id", tempBinaryId, this.wxsContent);
+										AddXmlAttribute(customActionFile.BinaryElement, "SourceFile", customActionFile.SourcePath, this.wxsContent);
+										InsertNewXmlNode(productFragment, customActionFile.BinaryElement, this.wxsContent);
 									}
 								}
 							}
@@ -641,26 +641,26 @@ namespace ObroVik.Installer
 									tempFileId = "com" + tempBinaryId;
 								}
 
-								productFragmentWebCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+								productFragmentWebCustomAction = this.wxsContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
 								// Installer-class actions are suffixed with the install action so
 								// that the matching SetProperty action below can target a property
 								// of exactly that name.
 								if (customActionItem.InstallerClass)
 								{
-									AddXmlAttribute(productFragmentWebCustomAction, "Id", customActionItem.Identifier + "." + customActionItem.InstallAction, this.wsxContent);
+									AddXmlAttribute(productFragmentWebCustomAction, "Id", customActionItem.Identifier + "." + customActionItem.InstallAction, this.wxsContent);
 								}
 								else
 								{
-									AddXmlAttribute(productFragmentWebCustomAction, "Id", customActionItem.Identifier, this.wsxContent);
+									AddXmlAttribute(productFragmentWebCustomAction, "Id", customActionItem.Identifier, this.wxsContent);
 								}
-								InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wsxContent);
+								InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wxsContent);
 
-                                InsertCommentXmlNode(" The '" + customActionItem.Name + "' custom action. ", productFragmentWebCustomAction, this.wsxContent);
+                                InsertCommentXmlNode(" The '" + customActionItem.Name + "' custom action. ", productFragmentWebCustomAction, this.wxsContent);
 
                                 if (customActionFile.BinaryElement != null)
 								{
 									// Binary key
-									AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", tempBinaryId, this.wsxContent);
+									AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", tempBinaryId, this.wxsContent);
 
 									// Condition
 									if (string.IsNullOrEmpty(customActionItem.Condition))
@@ -691,7 +691,7 @@ namespace ObroVik.Installer
                                     if (!customActionItem.InstallerClass)
                                     {
                                         // File key
-                                        AddXmlAttribute(productFragmentWebCustomAction, "FileKey", tempBinaryId, this.wsxContent);
+                                        AddXmlAttribute(productFragmentWebCustomAction, "FileKey", tempBinaryId, this.wxsContent);
                                     }
 
 									// Condition
@@ -728,15 +728,15 @@ namespace ObroVik.Installer
                                 {
                                     case "Install":
                                     case "Uninstall":
-                                        AddXmlAttribute(productFragmentWebCustomAction, "Execute", "deferred", this.wsxContent);
+                                        AddXmlAttribute(productFragmentWebCustomAction, "Execute", "deferred", this.wxsContent);
                                         break;
 
                                     case "Commit":
-                                        AddXmlAttribute(productFragmentWebCustomAction, "Execute", "commit", this.wsxContent);
+                                        AddXmlAttribute(productFragmentWebCustomAction, "Execute", "commit", this.wxsContent);
                                         break;
 
                                     case "Rollback":
-                                        AddXmlAttribute(productFragmentWebCustomAction, "Execute", "rollback", this.wsxContent);
+                                        AddXmlAttribute(productFragmentWebCustomAction, "Execute", "rollback", this.wxsContent);
                                         break;
                                 }
 
@@ -747,30 +747,30 @@ namespace ObroVik.Installer
 										if (customActionItem.InstallerClass)
 										{
 											// Sets the .NET Framework script
-											AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "InstallUtil", this.wsxContent);
-											AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "ManagedInstall", this.wsxContent);
-											AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "no", this.wsxContent);
+											AddXmlAttribute(productFragmentWebCustomAction, "BinaryKey", "InstallUtil", this.wxsContent);
+											AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", "ManagedInstall", this.wxsContent);
+											AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "no", this.wxsContent);
 										}
 										else
 										{
 											// Executable file
 											if (customActionItem.FileType.Equals("DLL"))
 											{
-												AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", customActionItem.EntryPoint, this.wsxContent);
-												AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "no", this.wsxContent);
+												AddXmlAttribute(productFragmentWebCustomAction, "DllEntry", customActionItem.EntryPoint, this.wxsContent);
+												AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "no", this.wxsContent);
 											}
 											else
 											{
-												AddXmlAttribute(productFragmentWebCustomAction, "ExeCommand", customActionItem.Arguments, this.wsxContent);
+												AddXmlAttribute(productFragmentWebCustomAction, "ExeCommand", customActionItem.Arguments, this.wxsContent);
 												// Only adxregistrator.exe runs impersonated; every
 												// other EXE runs with no impersonation.
 												if (Path.GetFileName(customActionFile.SourcePath).Equals("adxregistrator.exe", StringComparison.InvariantCultureIgnoreCase))
 												{
-													AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "yes", this.wsxContent);
+													AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "yes", this.wxsContent);
 												}
 												else
 												{
-													AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "no", this.wsxContent);
+													AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "no", this.wxsContent);
 												}
 											}
 										}
@@ -784,18 +784,18 @@ namespace ObroVik.Installer
 										if (customActionItem.InstallerClass)
 										{
 											// Property with options, depending on the installation operation
-											productFragmentWebCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
-											AddXmlAttribute(productFragmentWebCustomAction, "Id", customActionItem.Identifier + "." + customActionItem.InstallAction + ".SetProperty", this.wsxContent);
-											AddXmlAttribute(productFragmentWebCustomAction, "Property", customActionItem.Identifier + "." + customActionItem.InstallAction, this.wsxContent);
+											productFragmentWebCustomAction = this.wxsContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+											AddXmlAttribute(productFragmentWebCustomAction, "Id", customActionItem.Identifier + "." + customActionItem.InstallAction + ".SetProperty", this.wxsContent);
+											AddXmlAttribute(productFragmentWebCustomAction, "Property", customActionItem.Identifier + "." + customActionItem.InstallAction, this.wxsContent);
 
 											string param = customActionItem.CustomActionData.Trim();
 											tempItemString = string.Format("/installtype=notransaction /action={0} /LogFile= {1}\"[#{2}]\" \"[VSDFxConfigFile]\"",
 												customActionItem.InstallAction.ToLowerInvariant(),
 												string.IsNullOrEmpty(param) ? string.Empty : param + " ",
 												tempBinaryId);
-											AddXmlAttribute(productFragmentWebCustomAction, "Value", tempItemString, this.wsxContent);
+											AddXmlAttribute(productFragmentWebCustomAction, "Value", tempItemString, this.wxsContent);
 
-											InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wsxContent);
+											InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wxsContent);
 										}
 										break;
 
@@ -804,27 +804,27 @@ namespace ObroVik.Installer
 										// Sets the console script
 										if (customActionItem.FileType.Equals("JS"))
 										{
-											AddXmlAttribute(productFragmentWebCustomAction, "JScriptCall", string.Empty, this.wsxContent);
+											AddXmlAttribute(productFragmentWebCustomAction, "JScriptCall", string.Empty, this.wxsContent);
 										}
 										else
 										{
 											if (customActionItem.FileType.Equals("VBS"))
 											{
-												AddXmlAttribute(productFragmentWebCustomAction, "VBScriptCall", string.Empty, this.wsxContent);
+												AddXmlAttribute(productFragmentWebCustomAction, "VBScriptCall", string.Empty, this.wxsContent);
 											}
 										}
-										AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "no", this.wsxContent);
+										AddXmlAttribute(productFragmentWebCustomAction, "Impersonate", "no", this.wxsContent);
 										// Script actions get a SetProperty action only when there
 										// is custom action data, and its property is named after
 										// the action Id.
 										if (!string.IsNullOrEmpty(customActionItem.CustomActionData))
 										{
 											// Property with arguments
-											productFragmentWebCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
-											AddXmlAttribute(productFragmentWebCustomAction, "Id", customActionItem.Identifier + ".SetProperty", this.wsxContent);
-											AddXmlAttribute(productFragmentWebCustomAction, "Property", customActionItem.Identifier, this.wsxContent);
-											AddXmlAttribute(productFragmentWebCustomAction, "Value", customActionItem.CustomActionData, this.wsxContent);
-											InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wsxContent);
+											productFragmentWebCustomAction = this.wxsContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+											AddXmlAttribute(productFragmentWebCustomAction, "Id", customActionItem.Identifier + ".SetProperty", this.wxsContent);
+											AddXmlAttribute(productFragmentWebCustomAction, "Property", customActionItem.Identifier, this.wxsContent);
+											AddXmlAttribute(productFragmentWebCustomAction, "Value", customActionItem.CustomActionData, this.wxsContent);
+											InsertNewXmlNode(productFragment, productFragmentWebCustomAction, this.wxsContent);
 										}
 										break;
 								}
@@ -839,13 +839,13 @@ namespace ObroVik.Installer
 					#endregion
 
 					// Directory tree of the installation package
-					XmlElement productFragmentTargetDir = this.wsxContent.WxsDocument.CreateElement("Directory", WixFiles.WixNamespaceUri);
-					AddXmlAttribute(productFragmentTargetDir, "Id", "TARGETDIR", this.wsxContent);
-					AddXmlAttribute(productFragmentTargetDir, "Name", "SourceDir", this.wsxContent);
-					InsertNewXmlNode(productFragment, productFragmentTargetDir, this.wsxContent);
+					XmlElement productFragmentTargetDir = this.wxsContent.WxsDocument.CreateElement("Directory", WixFiles.WixNamespaceUri);
+					AddXmlAttribute(productFragmentTargetDir, "Id", "TARGETDIR", this.wxsContent);
+					AddXmlAttribute(productFragmentTargetDir, "Name", "SourceDir", this.wxsContent);
+					InsertNewXmlNode(productFragment, productFragmentTargetDir, this.wxsContent);
 					// The returned comment node is the anchor used for the later insert-before
 					// calls.
-					topLevelDirectory = InsertCommentXmlNode(" The directory tree of the installation package. ", productFragmentTargetDir, this.wsxContent);
+					topLevelDirectory = InsertCommentXmlNode(" The directory tree of the installation package. ", productFragmentTargetDir, this.wxsContent);
 					this.targetDirElement = productFragmentTargetDir;
 
 					#region Web folders
@@ -877,45 +877,45 @@ namespace ObroVik.Installer
 										// Set and add the target web virtual directory property
 										if (this.isWebType)
 										{
-											tempTargetVirtualDirPropElement = this.wsxContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
-											AddXmlAttribute(tempTargetVirtualDirPropElement, "Id", "TARGETVDIR", this.wsxContent);
-											AddXmlAttribute(tempTargetVirtualDirPropElement, "Value", string.Empty, this.wsxContent);
+											tempTargetVirtualDirPropElement = this.wxsContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
+											AddXmlAttribute(tempTargetVirtualDirPropElement, "Id", "TARGETVDIR", this.wxsContent);
+											AddXmlAttribute(tempTargetVirtualDirPropElement, "Value", string.Empty, this.wxsContent);
 											// TARGETVDIR is created only for web projects, and
 											// only it receives the virtual directory value below.
-											InsertBeforeNewXmlNode(productFragment, topLevelDirectory, tempTargetVirtualDirPropElement, this.wsxContent);
-											InsertCommentXmlNode(" The name of the target virtual directory. ", tempTargetVirtualDirPropElement, this.wsxContent);
+											InsertBeforeNewXmlNode(productFragment, topLevelDirectory, tempTargetVirtualDirPropElement, this.wxsContent);
+											InsertCommentXmlNode(" The name of the target virtual directory. ", tempTargetVirtualDirPropElement, this.wxsContent);
 										}
 
 										// Set and add the application pool property
-										tempTargetWebAppPoolPropElement = this.wsxContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
-										AddXmlAttribute(tempTargetWebAppPoolPropElement, "Id", "TARGETAPPPOOL", this.wsxContent);
-										AddXmlAttribute(tempTargetWebAppPoolPropElement, "Value", "DefaultAppPool", this.wsxContent);
-										InsertBeforeNewXmlNode(productFragment, topLevelDirectory, tempTargetWebAppPoolPropElement, this.wsxContent);
-										InsertCommentXmlNode(" The name of the application pool. ", tempTargetWebAppPoolPropElement, this.wsxContent);
+										tempTargetWebAppPoolPropElement = this.wxsContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
+										AddXmlAttribute(tempTargetWebAppPoolPropElement, "Id", "TARGETAPPPOOL", this.wxsContent);
+										AddXmlAttribute(tempTargetWebAppPoolPropElement, "Value", "DefaultAppPool", this.wxsContent);
+										InsertBeforeNewXmlNode(productFragment, topLevelDirectory, tempTargetWebAppPoolPropElement, this.wxsContent);
+										InsertCommentXmlNode(" The name of the application pool. ", tempTargetWebAppPoolPropElement, this.wxsContent);
 
 										// Set and add the IIS root property
-										tempIISRootPropElement = this.wsxContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
-										AddXmlAttribute(tempIISRootPropElement, "Id", "IISROOT", this.wsxContent);
-										InsertBeforeNewXmlNode(productFragment, topLevelDirectory, tempIISRootPropElement, this.wsxContent);
-										InsertCommentXmlNode(" Search for the IIS root directory from the registry. ", tempIISRootPropElement, this.wsxContent);
-										tempIISRootRegSearchElement = this.wsxContent.WxsDocument.CreateElement("RegistrySearch", WixFiles.WixNamespaceUri);
-										AddXmlAttribute(tempIISRootRegSearchElement, "Id", "IISROOT", this.wsxContent);
-										AddXmlAttribute(tempIISRootRegSearchElement, "Root", "HKLM", this.wsxContent);
-										AddXmlAttribute(tempIISRootRegSearchElement, "Key", "Software\\Microsoft\\InetStp", this.wsxContent);
-										AddXmlAttribute(tempIISRootRegSearchElement, "Name", "PathWWWRoot", this.wsxContent);
-										AddXmlAttribute(tempIISRootRegSearchElement, "Type", "directory", this.wsxContent);
-										InsertNewXmlNode(tempIISRootPropElement, tempIISRootRegSearchElement, this.wsxContent);
+										tempIISRootPropElement = this.wxsContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
+										AddXmlAttribute(tempIISRootPropElement, "Id", "IISROOT", this.wxsContent);
+										InsertBeforeNewXmlNode(productFragment, topLevelDirectory, tempIISRootPropElement, this.wxsContent);
+										InsertCommentXmlNode(" Search for the IIS root directory from the registry. ", tempIISRootPropElement, this.wxsContent);
+										tempIISRootRegSearchElement = this.wxsContent.WxsDocument.CreateElement("RegistrySearch", WixFiles.WixNamespaceUri);
+										AddXmlAttribute(tempIISRootRegSearchElement, "Id", "IISROOT", this.wxsContent);
+										AddXmlAttribute(tempIISRootRegSearchElement, "Root", "HKLM", this.wxsContent);
+										AddXmlAttribute(tempIISRootRegSearchElement, "Key", "Software\\Microsoft\\InetStp", this.wxsContent);
+										AddXmlAttribute(tempIISRootRegSearchElement, "Name", "PathWWWRoot", this.wxsContent);
+										AddXmlAttribute(tempIISRootRegSearchElement, "Type", "directory", this.wxsContent);
+										InsertNewXmlNode(tempIISRootPropElement, tempIISRootRegSearchElement, this.wxsContent);
 
 										// Set and add properties for the AppPool
-										tempWebAppPoolElement = this.wsxContent.WxsDocument.CreateElement("iis:WebAppPool", "http://schemas.microsoft.com/wix/IIsExtension");
-										AddXmlAttribute(tempWebAppPoolElement, "Id", "TargetWebAppPool", this.wsxContent);
-										AddXmlAttribute(tempWebAppPoolElement, "Name", "[TARGETAPPPOOL]", this.wsxContent);
-										InsertBeforeNewXmlNode(productFragment, topLevelDirectory, tempWebAppPoolElement, this.wsxContent);
-										InsertCommentXmlNode(" The application pool for all web directories. ", tempWebAppPoolElement, this.wsxContent);
+										tempWebAppPoolElement = this.wxsContent.WxsDocument.CreateElement("iis:WebAppPool", "http://schemas.microsoft.com/wix/IIsExtension");
+										AddXmlAttribute(tempWebAppPoolElement, "Id", "TargetWebAppPool", this.wxsContent);
+										AddXmlAttribute(tempWebAppPoolElement, "Name", "[TARGETAPPPOOL]", this.wxsContent);
+										InsertBeforeNewXmlNode(productFragment, topLevelDirectory, tempWebAppPoolElement, this.wxsContent);
+										InsertCommentXmlNode(" The application pool for all web directories. ", tempWebAppPoolElement, this.wxsContent);
 										// Append a new reference for the WIX IIS schema namespace 
-										if (!(this.wsxContent.WxsDocument.DocumentElement.HasAttribute("xmlns:iis")))
+										if (!(this.wxsContent.WxsDocument.DocumentElement.HasAttribute("xmlns:iis")))
 										{
-											AddXmlAttribute(this.wsxContent.WxsDocument.DocumentElement, "xmlns:iis", "http://schemas.microsoft.com/wix/IIsExtension", this.wsxContent);
+											AddXmlAttribute(this.wxsContent.WxsDocument.DocumentElement, "xmlns:iis", "http://schemas.microsoft.com/wix/IIsExtension", this.wxsContent);
 										}
 									}
 									if (tempTargetVirtualDirPropElement != null)
@@ -965,7 +965,7 @@ namespace ObroVik.Installer
 										(tempItemString.Equals("{80453C8E-1031-40EC-8E7A-9762B297303A}") || tempItemString.Equals("{B217119D-EFCE-4DB2-B977-4E6C310987BC}") || tempItemString.Equals("{4C6F2762-250E-4E7D-82DC-65B304135C98}")), 
 										productFragmentRefFileIdList, 
 										ref fVirtualSitePropertyElement,
-										this.wsxContent);
+										this.wxsContent);
 								}
 							}
 						}
@@ -977,39 +977,39 @@ namespace ObroVik.Installer
 					if (!this.isWebType && !this.supportManagedCustomActions)
 					{
 						string resDir = Path.Combine("Resources", "Binary");
-						productFragmentDll = this.wsxContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
-						AddXmlAttribute(productFragmentDll, "Id", "ADXDPCADLL", this.wsxContent);
+						productFragmentDll = this.wxsContent.WxsDocument.CreateElement("Binary", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentDll, "Id", "ADXDPCADLL", this.wxsContent);
 						if (targetPlatform == "x86")
 						{
-							AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca.dll"), this.wsxContent);
+							AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca.dll"), this.wxsContent);
 						}
 						else
 						{
-							AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca64.dll"), this.wsxContent);
+							AddXmlAttribute(productFragmentDll, "SourceFile", Path.Combine(resDir, "adxdpca64.dll"), this.wxsContent);
 						}
-						InsertNewXmlNode(topLevelDirectory.ParentNode, topLevelDirectory, productFragmentDll, this.wsxContent);
+						InsertNewXmlNode(topLevelDirectory.ParentNode, topLevelDirectory, productFragmentDll, this.wxsContent);
 					}
 					#region Custom actions
 					if (this.folderCustomActionList.Count > 0)
 					{
 						foreach (FolderCustomActionProperties folderCustomActionItem in this.folderCustomActionList)
 						{
-							XmlElement productFragmentFolderCustomAction = this.wsxContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
-							AddXmlAttribute(productFragmentFolderCustomAction, "Id", folderCustomActionItem.Id, this.wsxContent);
+							XmlElement productFragmentFolderCustomAction = this.wxsContent.WxsDocument.CreateElement("CustomAction", WixFiles.WixNamespaceUri);
+							AddXmlAttribute(productFragmentFolderCustomAction, "Id", folderCustomActionItem.Id, this.wxsContent);
 							if (!string.IsNullOrEmpty(folderCustomActionItem.BinaryKey))
 							{
-								AddXmlAttribute(productFragmentFolderCustomAction, "BinaryKey", folderCustomActionItem.BinaryKey, this.wsxContent);
-								AddXmlAttribute(productFragmentFolderCustomAction, "DllEntry", folderCustomActionItem.DllEntry, this.wsxContent);
+								AddXmlAttribute(productFragmentFolderCustomAction, "BinaryKey", folderCustomActionItem.BinaryKey, this.wxsContent);
+								AddXmlAttribute(productFragmentFolderCustomAction, "DllEntry", folderCustomActionItem.DllEntry, this.wxsContent);
 							}
 							else
 							{
-								AddXmlAttribute(productFragmentFolderCustomAction, "Property", folderCustomActionItem.Property, this.wsxContent);
-								AddXmlAttribute(productFragmentFolderCustomAction, "Value", folderCustomActionItem.Value, this.wsxContent);
+								AddXmlAttribute(productFragmentFolderCustomAction, "Property", folderCustomActionItem.Property, this.wxsContent);
+								AddXmlAttribute(productFragmentFolderCustomAction, "Value", folderCustomActionItem.Value, this.wxsContent);
 							}
-							AddXmlAttribute(productFragmentFolderCustomAction, "Execute", folderCustomActionItem.Execute, this.wsxContent);
-							InsertNewXmlNode(topLevelDirectory.ParentNode, topLevelDirectory, productFragmentFolderCustomAction, this.wsxContent);
+							AddXmlAttribute(productFragmentFolderCustomAction, "Execute", folderCustomActionItem.Execute, this.wxsContent);
+							InsertNewXmlNode(topLevelDirectory.ParentNode, topLevelDirectory, productFragmentFolderCustomAction, this.wxsContent);
 
-							InsertCommentXmlNode(" Initialize the '" + folderCustomActionItem.Property + "' directory property. ", productFragmentFolderCustomAction, this.wsxContent);
+							InsertCommentXmlNode(" Initialize the '" + folderCustomActionItem.Property + "' directory property. ", productFragmentFolderCustomAction, this.wxsContent);
 
 							// A retargetable folder gets a Configuration entry and a Substitution
 							// that rewrites this action's Target column with the configured value.
@@ -1017,22 +1017,22 @@ namespace ObroVik.Installer
 							if (folderCustomActionItem.IsRetargetable)
 							{
 								// Support retargeting
-								XmlElement productFragmentFolderConfigProperty = this.wsxContent.WxsDocument.CreateElement("Configuration", WixFiles.WixNamespaceUri);
-								AddXmlAttribute(productFragmentFolderConfigProperty, "Name", "config." + folderCustomActionItem.Property, this.wsxContent);
-								AddXmlAttribute(productFragmentFolderConfigProperty, "Format", "Text", this.wsxContent);
-								AddXmlAttribute(productFragmentFolderConfigProperty, "Type", "Formatted", this.wsxContent);
-								AddXmlAttribute(productFragmentFolderConfigProperty, "ContextData", "_RetargetableFolder", this.wsxContent);
-								AddXmlAttribute(productFragmentFolderConfigProperty, "DefaultValue", folderCustomActionItem.Value, this.wsxContent);
-								AddXmlAttribute(productFragmentFolderConfigProperty, "NonNullable", "yes", this.wsxContent);
-								AddXmlAttribute(productFragmentFolderConfigProperty, "DisplayName", folderCustomActionItem.DisplayName, this.wsxContent);
-								InsertBeforeNewXmlNode(topLevelDirectory.ParentNode, productFragmentFolderCustomAction, productFragmentFolderConfigProperty, this.wsxContent);
+								XmlElement productFragmentFolderConfigProperty = this.wxsContent.WxsDocument.CreateElement("Configuration", WixFiles.WixNamespaceUri);
+								AddXmlAttribute(productFragmentFolderConfigProperty, "Name", "config." + folderCustomActionItem.Property, this.wxsContent);
+								AddXmlAttribute(productFragmentFolderConfigProperty, "Format", "Text", this.wxsContent);
+								AddXmlAttribute(productFragmentFolderConfigProperty, "Type", "Formatted", this.wxsContent);
+								AddXmlAttribute(productFragmentFolderConfigProperty, "ContextData", "_RetargetableFolder", this.wxsContent);
+								AddXmlAttribute(productFragmentFolderConfigProperty, "DefaultValue", folderCustomActionItem.Value, this.wxsContent);
+								AddXmlAttribute(productFragmentFolderConfigProperty, "NonNullable", "yes", this.wxsContent);
+								AddXmlAttribute(productFragmentFolderConfigProperty, "DisplayName", folderCustomActionItem.DisplayName, this.wxsContent);
+								InsertBeforeNewXmlNode(topLevelDirectory.ParentNode, productFragmentFolderCustomAction, productFragmentFolderConfigProperty, this.wxsContent);
 
-								XmlElement productFragmentFolderConfigPropertySubstitution = this.wsxContent.WxsDocument.CreateElement("Substitution", WixFiles.WixNamespaceUri);
-								AddXmlAttribute(productFragmentFolderConfigPropertySubstitution, "Table", "CustomAction", this.wsxContent);
-								AddXmlAttribute(productFragmentFolderConfigPropertySubstitution, "Row", folderCustomActionItem.Id, this.wsxContent);
-								AddXmlAttribute(productFragmentFolderConfigPropertySubstitution, "Column", "Target", this.wsxContent);
-								AddXmlAttribute(productFragmentFolderConfigPropertySubstitution, "Value", "[=config." + folderCustomActionItem.Property + "]", this.wsxContent);
-								InsertBeforeNewXmlNode(topLevelDirectory.ParentNode, productFragmentFolderCustomAction, productFragmentFolderConfigPropertySubstitution, this.wsxContent);
+								XmlElement productFragmentFolderConfigPropertySubstitution = this.wxsContent.WxsDocument.CreateElement("Substitution", WixFiles.WixNamespaceUri);
+								AddXmlAttribute(productFragmentFolderConfigPropertySubstitution, "Table", "CustomAction", this.wxsContent);
+								AddXmlAttribute(productFragmentFolderConfigPropertySubstitution, "Row", folderCustomActionItem.Id, this.wxsContent);
+								AddXmlAttribute(productFragmentFolderConfigPropertySubstitution, "Column", "Target", this.wxsContent);
+								AddXmlAttribute(productFragmentFolderConfigPropertySubstitution, "Value", "[=config." + folderCustomActionItem.Property + "]", this.wxsContent);
+								InsertBeforeNewXmlNode(topLevelDirectory.ParentNode, productFragmentFolderCustomAction, productFragmentFolderConfigPropertySubstitution, this.wxsContent);
 							}
 						}
 					}
@@ -1063,21 +1063,21 @@ namespace ObroVik.Installer
 						if (productFragmentRefFileIdList.Count > 0 ||
 							productFragmentRefProjectIdSortedList.Count > 0)
 						{
-							fileSystemGroupElement = this.wsxContent.WxsDocument.CreateElement("ComponentGroup", WixFiles.WixNamespaceUri);
-							AddXmlAttribute(fileSystemGroupElement, "Id", "FileSystemGroup", this.wsxContent);
-							InsertNewXmlNode(productFragment, fileSystemGroupElement, this.wsxContent);
-							InsertCommentXmlNode(" The FileSystem group of the installation package. ", fileSystemGroupElement, this.wsxContent);
+							fileSystemGroupElement = this.wxsContent.WxsDocument.CreateElement("ComponentGroup", WixFiles.WixNamespaceUri);
+							AddXmlAttribute(fileSystemGroupElement, "Id", "FileSystemGroup", this.wxsContent);
+							InsertNewXmlNode(productFragment, fileSystemGroupElement, this.wxsContent);
+							InsertCommentXmlNode(" The FileSystem group of the installation package. ", fileSystemGroupElement, this.wxsContent);
 							foreach (string projectOutputName in productFragmentRefProjectIdSortedList.Keys)
 							{
-								productFragmentGroupRef = this.wsxContent.WxsDocument.CreateElement("ComponentGroupRef", WixFiles.WixNamespaceUri);
-								AddXmlAttribute(productFragmentGroupRef, "Id", projectOutputName + "." + productFragmentRefProjectIdSortedList[projectOutputName], this.wsxContent);
-								InsertNewXmlNode(fileSystemGroupElement, productFragmentGroupRef, this.wsxContent);
+								productFragmentGroupRef = this.wxsContent.WxsDocument.CreateElement("ComponentGroupRef", WixFiles.WixNamespaceUri);
+								AddXmlAttribute(productFragmentGroupRef, "Id", projectOutputName + "." + productFragmentRefProjectIdSortedList[projectOutputName], this.wxsContent);
+								InsertNewXmlNode(fileSystemGroupElement, productFragmentGroupRef, this.wxsContent);
 							}
 							foreach (string refComponentId in productFragmentRefFileIdList)
 							{
-								productFragmentGroupRef = this.wsxContent.WxsDocument.CreateElement("ComponentRef", WixFiles.WixNamespaceUri);
-								AddXmlAttribute(productFragmentGroupRef, "Id", refComponentId, this.wsxContent);
-								InsertNewXmlNode(fileSystemGroupElement, productFragmentGroupRef, this.wsxContent);
+								productFragmentGroupRef = this.wxsContent.WxsDocument.CreateElement("ComponentRef", WixFiles.WixNamespaceUri);
+								AddXmlAttribute(productFragmentGroupRef, "Id", refComponentId, this.wxsContent);
+								InsertNewXmlNode(fileSystemGroupElement, productFragmentGroupRef, this.wxsContent);
 							}
 						}
 					}
@@ -1090,10 +1090,10 @@ namespace ObroVik.Installer
 						#region Creates directories and components
 						if (this.projectType != "{06A35CCD-C46D-44D5-987B-CF40FF872267}")
 						{
-							registryGroupElement = this.wsxContent.WxsDocument.CreateElement("ComponentGroup", WixFiles.WixNamespaceUri);
-							AddXmlAttribute(registryGroupElement, "Id", "RegistryGroup", this.wsxContent);
-							InsertNewXmlNode(productFragment, registryGroupElement, this.wsxContent);
-							InsertCommentXmlNode(" The Registry group of the installation package. ", registryGroupElement, this.wsxContent);
+							registryGroupElement = this.wxsContent.WxsDocument.CreateElement("ComponentGroup", WixFiles.WixNamespaceUri);
+							AddXmlAttribute(registryGroupElement, "Id", "RegistryGroup", this.wxsContent);
+							InsertNewXmlNode(productFragment, registryGroupElement, this.wxsContent);
+							InsertCommentXmlNode(" The Registry group of the installation package. ", registryGroupElement, this.wxsContent);
 						}
 						else
 						{
@@ -1106,45 +1106,45 @@ namespace ObroVik.Installer
 						foreach (RegistryKeyProperties registryKeysItem in this.registryKeyList)
 						{
 							collapsedRegValues.Clear();
-							productFragmentComponent = this.wsxContent.WxsDocument.CreateElement("Component", WixFiles.WixNamespaceUri);
-							AddXmlAttribute(productFragmentComponent, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wsxContent);
-							AddXmlAttribute(productFragmentComponent, "Guid", CreateNewGuid(), this.wsxContent);
+							productFragmentComponent = this.wxsContent.WxsDocument.CreateElement("Component", WixFiles.WixNamespaceUri);
+							AddXmlAttribute(productFragmentComponent, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wxsContent);
+							AddXmlAttribute(productFragmentComponent, "Guid", CreateNewGuid(), this.wxsContent);
 							// The key component uses the key's Transitive flag, and its values are
 							// written under the RegistryKey element.
-							AddXmlAttribute(productFragmentComponent, "Transitive", registryKeysItem.Transitive? "yes" : "no", this.wsxContent);
+							AddXmlAttribute(productFragmentComponent, "Transitive", registryKeysItem.Transitive? "yes" : "no", this.wxsContent);
 							if (this.projectType != "{06A35CCD-C46D-44D5-987B-CF40FF872267}")
 							{
-								AddXmlAttribute(productFragmentComponent, "Directory", "TARGETDIR", this.wsxContent);
+								AddXmlAttribute(productFragmentComponent, "Directory", "TARGETDIR", this.wxsContent);
 							}
-							InsertNewXmlNode(registryGroupElement, productFragmentComponent, this.wsxContent);
+							InsertNewXmlNode(registryGroupElement, productFragmentComponent, this.wxsContent);
 
 							if (!string.IsNullOrEmpty(registryKeysItem.Condition))
 							{
-								XmlElement productFragmentComponentCondition = this.wsxContent.WxsDocument.CreateElement("Condition", WixFiles.WixNamespaceUri);
+								XmlElement productFragmentComponentCondition = this.wxsContent.WxsDocument.CreateElement("Condition", WixFiles.WixNamespaceUri);
 
-								productFragmentComponentCondition.AppendChild(this.wsxContent.WxsDocument.CreateCDataSection(registryKeysItem.Condition));
-								InsertNewXmlNode(productFragmentComponent, productFragmentComponentCondition, this.wsxContent);
+								productFragmentComponentCondition.AppendChild(this.wxsContent.WxsDocument.CreateCDataSection(registryKeysItem.Condition));
+								InsertNewXmlNode(productFragmentComponent, productFragmentComponentCondition, this.wxsContent);
 							}
 							
-							productFragmentRegistryKey = this.wsxContent.WxsDocument.CreateElement("RegistryKey", WixFiles.WixNamespaceUri);
-							AddXmlAttribute(productFragmentRegistryKey, "Root", registryKeysItem.RootKeyName, this.wsxContent);
-							AddXmlAttribute(productFragmentRegistryKey, "Key", registryKeysItem.Name, this.wsxContent);
-							AddXmlAttribute(productFragmentRegistryKey, "ForceCreateOnInstall", registryKeysItem.AlwaysCreate ? "yes" : "no", this.wsxContent);
-							AddXmlAttribute(productFragmentRegistryKey, "ForceDeleteOnUninstall", registryKeysItem.DeleteAtUninstall ? "yes" : "no", this.wsxContent);
-							InsertNewXmlNode(productFragmentComponent, productFragmentRegistryKey, this.wsxContent);
+							productFragmentRegistryKey = this.wxsContent.WxsDocument.CreateElement("RegistryKey", WixFiles.WixNamespaceUri);
+							AddXmlAttribute(productFragmentRegistryKey, "Root", registryKeysItem.RootKeyName, this.wxsContent);
+							AddXmlAttribute(productFragmentRegistryKey, "Key", registryKeysItem.Name, this.wxsContent);
+							AddXmlAttribute(productFragmentRegistryKey, "ForceCreateOnInstall", registryKeysItem.AlwaysCreate ? "yes" : "no", this.wxsContent);
+							AddXmlAttribute(productFragmentRegistryKey, "ForceDeleteOnUninstall", registryKeysItem.DeleteAtUninstall ? "yes" : "no", this.wxsContent);
+							InsertNewXmlNode(productFragmentComponent, productFragmentRegistryKey, this.wxsContent);
 
 							foreach (RegistryValueProperties registryValuesItem in registryKeysItem.ValueList)
 							{
 								if (!registryValuesItem.Transitive && string.IsNullOrEmpty(registryValuesItem.Condition))
 								{
-									productFragmentRegistryValue = this.wsxContent.WxsDocument.CreateElement("RegistryValue", WixFiles.WixNamespaceUri);
-									AddXmlAttribute(productFragmentRegistryValue, "Type", registryValuesItem.ValueType, this.wsxContent);
+									productFragmentRegistryValue = this.wxsContent.WxsDocument.CreateElement("RegistryValue", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentRegistryValue, "Type", registryValuesItem.ValueType, this.wxsContent);
 									if (!string.IsNullOrEmpty(registryValuesItem.Name))
 									{
-										AddXmlAttribute(productFragmentRegistryValue, "Name", registryValuesItem.Name, this.wsxContent);
+										AddXmlAttribute(productFragmentRegistryValue, "Name", registryValuesItem.Name, this.wxsContent);
 									}
-									AddXmlAttribute(productFragmentRegistryValue, "Value", registryValuesItem.Value, this.wsxContent);
-									InsertNewXmlNode(productFragmentRegistryKey, productFragmentRegistryValue, this.wsxContent);
+									AddXmlAttribute(productFragmentRegistryValue, "Value", registryValuesItem.Value, this.wxsContent);
+									InsertNewXmlNode(productFragmentRegistryKey, productFragmentRegistryValue, this.wxsContent);
 								}
 								else
 								{
@@ -1159,35 +1159,35 @@ namespace ObroVik.Installer
 								{
 									// Add the registry value with condition
 									RegistryValueProperties currentRegValue = collapsedRegValues[i] as RegistryValueProperties;
-									productFragmentComponent = this.wsxContent.WxsDocument.CreateElement("Component", WixFiles.WixNamespaceUri);
-									AddXmlAttribute(productFragmentComponent, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wsxContent);
-									AddXmlAttribute(productFragmentComponent, "Guid", CreateNewGuid(), this.wsxContent);
-									AddXmlAttribute(productFragmentComponent, "Transitive", currentRegValue.Transitive ? "yes" : "no", this.wsxContent);
+									productFragmentComponent = this.wxsContent.WxsDocument.CreateElement("Component", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentComponent, "Id", "_" + CreateNewGuid().Replace("-", "_"), this.wxsContent);
+									AddXmlAttribute(productFragmentComponent, "Guid", CreateNewGuid(), this.wxsContent);
+									AddXmlAttribute(productFragmentComponent, "Transitive", currentRegValue.Transitive ? "yes" : "no", this.wxsContent);
 									if (this.projectType != "{06A35CCD-C46D-44D5-987B-CF40FF872267}")
 									{
-										AddXmlAttribute(productFragmentComponent, "Directory", "TARGETDIR", this.wsxContent);
+										AddXmlAttribute(productFragmentComponent, "Directory", "TARGETDIR", this.wxsContent);
 									}
-									InsertNewXmlNode(registryGroupElement, productFragmentComponent, this.wsxContent);
+									InsertNewXmlNode(registryGroupElement, productFragmentComponent, this.wxsContent);
 
 									if (!string.IsNullOrEmpty(currentRegValue.Condition))
 									{
-										XmlElement productFragmentComponentCondition = this.wsxContent.WxsDocument.CreateElement("Condition", WixFiles.WixNamespaceUri);
-										productFragmentComponentCondition.AppendChild(this.wsxContent.WxsDocument.CreateCDataSection(currentRegValue.Condition));
-										InsertNewXmlNode(productFragmentComponent, productFragmentComponentCondition, this.wsxContent);
+										XmlElement productFragmentComponentCondition = this.wxsContent.WxsDocument.CreateElement("Condition", WixFiles.WixNamespaceUri);
+										productFragmentComponentCondition.AppendChild(this.wxsContent.WxsDocument.CreateCDataSection(currentRegValue.Condition));
+										InsertNewXmlNode(productFragmentComponent, productFragmentComponentCondition, this.wxsContent);
 									}
 
 									// A value in its own component carries Root and Key itself,
 									// because it has no RegistryKey parent.
-									productFragmentRegistryValue = this.wsxContent.WxsDocument.CreateElement("RegistryValue", WixFiles.WixNamespaceUri);
-									AddXmlAttribute(productFragmentRegistryValue, "Root", registryKeysItem.RootKeyName, this.wsxContent);
-									AddXmlAttribute(productFragmentRegistryValue, "Key", registryKeysItem.Name, this.wsxContent);
-									AddXmlAttribute(productFragmentRegistryValue, "Type", currentRegValue.ValueType, this.wsxContent);
+									productFragmentRegistryValue = this.wxsContent.WxsDocument.CreateElement("RegistryValue", WixFiles.WixNamespaceUri);
+									AddXmlAttribute(productFragmentRegistryValue, "Root", registryKeysItem.RootKeyName, this.wxsContent);
+									AddXmlAttribute(productFragmentRegistryValue, "Key", registryKeysItem.Name, this.wxsContent);
+									AddXmlAttribute(productFragmentRegistryValue, "Type", currentRegValue.ValueType, this.wxsContent);
 									if (!string.IsNullOrEmpty(currentRegValue.Name))
 									{
-										AddXmlAttribute(productFragmentRegistryValue, "Name", currentRegValue.Name, this.wsxContent);
+										AddXmlAttribute(productFragmentRegistryValue, "Name", currentRegValue.Name, this.wxsContent);
 									}
-									AddXmlAttribute(productFragmentRegistryValue, "Value", currentRegValue.Value, this.wsxContent);
-									InsertNewXmlNode(productFragmentComponent, productFragmentRegistryValue, this.wsxContent);
+									AddXmlAttribute(productFragmentRegistryValue, "Value", currentRegValue.Value, this.wxsContent);
+									InsertNewXmlNode(productFragmentComponent, productFragmentRegistryValue, this.wxsContent);
 								}
 							}
 						}
@@ -1201,60 +1201,60 @@ namespace ObroVik.Installer
 					{
 						// Every component group and merge module referenced below is installed
 						// through this single level-1 feature.
-						XmlElement productFragmentFeature = this.wsxContent.WxsDocument.CreateElement("Feature", WixFiles.WixNamespaceUri);
-						AddXmlAttribute(productFragmentFeature, "Id", "CompleteInstall", this.wsxContent);
-						AddXmlAttribute(productFragmentFeature, "Title", "All Files", this.wsxContent);
-						AddXmlAttribute(productFragmentFeature, "Level", "1", this.wsxContent);
-						InsertNewXmlNode(productFragment, productFragmentFeature, this.wsxContent);
-						InsertCommentXmlNode(" The composite feature of the installation package. ", productFragmentFeature, this.wsxContent);
+						XmlElement productFragmentFeature = this.wxsContent.WxsDocument.CreateElement("Feature", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentFeature, "Id", "CompleteInstall", this.wxsContent);
+						AddXmlAttribute(productFragmentFeature, "Title", "All Files", this.wxsContent);
+						AddXmlAttribute(productFragmentFeature, "Level", "1", this.wxsContent);
+						InsertNewXmlNode(productFragment, productFragmentFeature, this.wxsContent);
+						InsertCommentXmlNode(" The composite feature of the installation package. ", productFragmentFeature, this.wxsContent);
 						if (fileSystemGroupElement != null)
 						{
-							XmlElement productFragmentFeatureGroupRef = this.wsxContent.WxsDocument.CreateElement("ComponentGroupRef", WixFiles.WixNamespaceUri);
-							AddXmlAttribute(productFragmentFeatureGroupRef, "Id", "FileSystemGroup", this.wsxContent);
-							InsertNewXmlNode(productFragmentFeature, productFragmentFeatureGroupRef, this.wsxContent);
+							XmlElement productFragmentFeatureGroupRef = this.wxsContent.WxsDocument.CreateElement("ComponentGroupRef", WixFiles.WixNamespaceUri);
+							AddXmlAttribute(productFragmentFeatureGroupRef, "Id", "FileSystemGroup", this.wxsContent);
+							InsertNewXmlNode(productFragmentFeature, productFragmentFeatureGroupRef, this.wxsContent);
 						}
 						if (registryGroupElement != null)
 						{
-							XmlElement productFragmentRegFeatureGroupRef = this.wsxContent.WxsDocument.CreateElement("ComponentGroupRef", WixFiles.WixNamespaceUri);
-							AddXmlAttribute(productFragmentRegFeatureGroupRef, "Id", "RegistryGroup", this.wsxContent);
-							InsertNewXmlNode(productFragmentFeature, productFragmentRegFeatureGroupRef, this.wsxContent);
+							XmlElement productFragmentRegFeatureGroupRef = this.wxsContent.WxsDocument.CreateElement("ComponentGroupRef", WixFiles.WixNamespaceUri);
+							AddXmlAttribute(productFragmentRegFeatureGroupRef, "Id", "RegistryGroup", this.wxsContent);
+							InsertNewXmlNode(productFragmentFeature, productFragmentRegFeatureGroupRef, this.wxsContent);
 						}
 						if (productFragmentRefMergeIdList.Count > 0)
 						{
 							foreach (string mergeId in productFragmentRefMergeIdList)
 							{
-								productFragmentMergeRef = this.wsxContent.WxsDocument.CreateElement("MergeRef", WixFiles.WixNamespaceUri);
-								AddXmlAttribute(productFragmentMergeRef, "Id", mergeId, this.wsxContent);
-								InsertNewXmlNode(productFragmentFeature, productFragmentMergeRef, this.wsxContent);
+								productFragmentMergeRef = this.wxsContent.WxsDocument.CreateElement("MergeRef", WixFiles.WixNamespaceUri);
+								AddXmlAttribute(productFragmentMergeRef, "Id", mergeId, this.wxsContent);
+								InsertNewXmlNode(productFragmentFeature, productFragmentMergeRef, this.wxsContent);
 							}
 						}
 						//Upgrade
-						XmlElement productFragmentUpgrade = this.wsxContent.WxsDocument.CreateElement("Upgrade", WixFiles.WixNamespaceUri);
-						AddXmlAttribute(productFragmentUpgrade, "Id", upgradeCode, this.wsxContent);
-						InsertNewXmlNode(productFragment, productFragmentUpgrade, this.wsxContent);
+						XmlElement productFragmentUpgrade = this.wxsContent.WxsDocument.CreateElement("Upgrade", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentUpgrade, "Id", upgradeCode, this.wxsContent);
+						InsertNewXmlNode(productFragment, productFragmentUpgrade, this.wxsContent);
 						// The upgrade entry only detects versions from 1.0.0 up into
 						// NEWERPRODUCTFOUND. It removes nothing.
-						XmlElement productFragmentUpgradeVersion = this.wsxContent.WxsDocument.CreateElement("UpgradeVersion", WixFiles.WixNamespaceUri);
-						AddXmlAttribute(productFragmentUpgradeVersion, "Minimum", "1.0.0", this.wsxContent);
-						AddXmlAttribute(productFragmentUpgradeVersion, "Property", "NEWERPRODUCTFOUND", this.wsxContent);
-						AddXmlAttribute(productFragmentUpgradeVersion, "OnlyDetect", "yes", this.wsxContent);
-						AddXmlAttribute(productFragmentUpgradeVersion, "IncludeMinimum", "yes", this.wsxContent);
-						InsertNewXmlNode(productFragmentUpgrade, productFragmentUpgradeVersion, this.wsxContent);
+						XmlElement productFragmentUpgradeVersion = this.wxsContent.WxsDocument.CreateElement("UpgradeVersion", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentUpgradeVersion, "Minimum", "1.0.0", this.wxsContent);
+						AddXmlAttribute(productFragmentUpgradeVersion, "Property", "NEWERPRODUCTFOUND", this.wxsContent);
+						AddXmlAttribute(productFragmentUpgradeVersion, "OnlyDetect", "yes", this.wxsContent);
+						AddXmlAttribute(productFragmentUpgradeVersion, "IncludeMinimum", "yes", this.wxsContent);
+						InsertNewXmlNode(productFragmentUpgrade, productFragmentUpgradeVersion, this.wxsContent);
 					}
 					#endregion
 
 					#region Install and UI sequences
-					XmlElement productFragmentInstallExecuteSequence = this.wsxContent.WxsDocument.CreateElement("InstallExecuteSequence", WixFiles.WixNamespaceUri);
-					InsertNewXmlNode(productFragment, productFragmentInstallExecuteSequence, this.wsxContent);
+					XmlElement productFragmentInstallExecuteSequence = this.wxsContent.WxsDocument.CreateElement("InstallExecuteSequence", WixFiles.WixNamespaceUri);
+					InsertNewXmlNode(productFragment, productFragmentInstallExecuteSequence, this.wxsContent);
 
 					if (this.supportManagedCustomActions)
 					{
 						// Sequence 1 places CA_CreateConfig ahead of the other sequenced actions,
 						// so the configuration exists before any managed action runs.
-						XmlElement productFragmentCreateConfigCustom = this.wsxContent.WxsDocument.CreateElement("Custom", WixFiles.WixNamespaceUri);
-						AddXmlAttribute(productFragmentCreateConfigCustom, "Action", "CA_CreateConfig", this.wsxContent);
-						AddXmlAttribute(productFragmentCreateConfigCustom, "Sequence", "1", this.wsxContent);
-						InsertNewXmlNode(productFragmentInstallExecuteSequence, productFragmentCreateConfigCustom, this.wsxContent);
+						XmlElement productFragmentCreateConfigCustom = this.wxsContent.WxsDocument.CreateElement("Custom", WixFiles.WixNamespaceUri);
+						AddXmlAttribute(productFragmentCreateConfigCustom, "Action", "CA_CreateConfig", this.wxsContent);
+						AddXmlAttribute(productFragmentCreateConfigCustom, "Sequence", "1", this.wxsContent);
+						InsertNewXmlNode(productFragmentInstallExecuteSequence, productFragmentCreateConfigCustom, this.wxsContent);
 					}
 
 					this.PopulateInstallSequenceWithCustomActions(productFragmentInstallExecuteSequence);
@@ -1264,18 +1264,18 @@ namespace ObroVik.Installer
 					if (this.projectType.Equals("{06A35CCD-C46D-44D5-987B-CF40FF872267}"))
 					{
 						// Install UI Sequence
-						XmlElement productFragmentInstallUISequence = this.wsxContent.WxsDocument.CreateElement("InstallUISequence", WixFiles.WixNamespaceUri);
-						InsertNewXmlNode(productFragment, productFragmentInstallUISequence, this.wsxContent);
+						XmlElement productFragmentInstallUISequence = this.wxsContent.WxsDocument.CreateElement("InstallUISequence", WixFiles.WixNamespaceUri);
+						InsertNewXmlNode(productFragment, productFragmentInstallUISequence, this.wxsContent);
 						this.PopulateInstallSequenceWithCustomActions(productFragmentInstallUISequence);
 
 						// Admin Execute Sequence
-						XmlElement productFragmentAdminExecuteSequence = this.wsxContent.WxsDocument.CreateElement("AdminExecuteSequence", WixFiles.WixNamespaceUri);
-						InsertNewXmlNode(productFragment, productFragmentAdminExecuteSequence, this.wsxContent);
+						XmlElement productFragmentAdminExecuteSequence = this.wxsContent.WxsDocument.CreateElement("AdminExecuteSequence", WixFiles.WixNamespaceUri);
+						InsertNewXmlNode(productFragment, productFragmentAdminExecuteSequence, this.wxsContent);
 						this.PopulateInstallSequenceWithCustomActions(productFragmentAdminExecuteSequence);
 
 						// Admin UI Sequence
-						XmlElement productFragmentAdminUISequence = this.wsxContent.WxsDocument.CreateElement("AdminUISequence", WixFiles.WixNamespaceUri);
-						InsertNewXmlNode(productFragment, productFragmentAdminUISequence, this.wsxContent);
+						XmlElement productFragmentAdminUISequence = this.wxsContent.WxsDocument.CreateElement("AdminUISequence", WixFiles.WixNamespaceUri);
+						InsertNewXmlNode(productFragment, productFragmentAdminUISequence, this.wxsContent);
 						this.PopulateInstallSequenceWithCustomActions(productFragmentAdminUISequence);
 					}
 					#endregion

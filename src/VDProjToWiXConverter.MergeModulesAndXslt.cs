@@ -20,7 +20,7 @@ namespace ObroVik.Installer
 
         /// <summary>
         /// Loops thru the declared list of MergeModule references in the VDPROJ and adds equivalent
-        /// WiX references for the WSX output.
+        /// WiX references for the WXS output.
         /// </summary>
         private void ParseMergeModules(XmlNode targetDirElem, List<string> mergeList)
         {
@@ -94,12 +94,12 @@ namespace ObroVik.Installer
                                 // unchanged.
                                 if (projectType != "{06A35CCD-C46D-44D5-987B-CF40FF872267}")
                                 {
-                                    elem = wsxContent.WxsDocument.CreateElement("Merge", WixFiles.WixNamespaceUri);
-                                    AddXmlAttribute(elem, "Id", mergeFile, wsxContent);
-                                    AddXmlAttribute(elem, "SourceFile", mergeSource, wsxContent);
-                                    AddXmlAttribute(elem, "DiskId", "1", wsxContent);
-                                    AddXmlAttribute(elem, "Language", mergeLanguage, wsxContent);
-                                    InsertNewXmlNode(targetDirElem, elem, wsxContent);
+                                    elem = wxsContent.WxsDocument.CreateElement("Merge", WixFiles.WixNamespaceUri);
+                                    AddXmlAttribute(elem, "Id", mergeFile, wxsContent);
+                                    AddXmlAttribute(elem, "SourceFile", mergeSource, wxsContent);
+                                    AddXmlAttribute(elem, "DiskId", "1", wxsContent);
+                                    AddXmlAttribute(elem, "Language", mergeLanguage, wxsContent);
+                                    InsertNewXmlNode(targetDirElem, elem, wxsContent);
                                     mergeList.Add(mergeFile);
                                 }
                                 else
@@ -114,17 +114,17 @@ namespace ObroVik.Installer
                                         resolvedMergeFile = Path.GetFullPath(Path.Combine(WiXProjectDirectory, resolvedMergeFile));
                                     }
                                     GetMergeModuleSignature(mergeFile, resolvedMergeFile, out mergeID, out mergeVersion, out mergeLanguage);
-                                    elem = wsxContent.WxsDocument.CreateElement("Dependency", WixFiles.WixNamespaceUri);
-                                    AddXmlAttribute(elem, "RequiredId", mergeID, wsxContent);
-                                    AddXmlAttribute(elem, "RequiredLanguage", mergeLanguage, wsxContent);
-                                    AddXmlAttribute(elem, "RequiredVersion", mergeVersion, wsxContent);
+                                    elem = wxsContent.WxsDocument.CreateElement("Dependency", WixFiles.WixNamespaceUri);
+                                    AddXmlAttribute(elem, "RequiredId", mergeID, wxsContent);
+                                    AddXmlAttribute(elem, "RequiredLanguage", mergeLanguage, wxsContent);
+                                    AddXmlAttribute(elem, "RequiredVersion", mergeVersion, wxsContent);
                                     // The Dependency is inserted as a sibling before the target
                                     // directory, under that directory's parent, so targetDirElem
                                     // must have a parent node.
-                                    InsertBeforeNewXmlNode(targetDirElem.ParentNode, targetDirElem, elem, wsxContent);
+                                    InsertBeforeNewXmlNode(targetDirElem.ParentNode, targetDirElem, elem, wxsContent);
                                     // The comment is attached relative to the new Dependency
                                     // element so the output names which module it came from.
-                                    InsertCommentXmlNode(" The '" + mergeFile + "' merge module reference. ", elem, wsxContent);
+                                    InsertCommentXmlNode(" The '" + mergeFile + "' merge module reference. ", elem, wxsContent);
                                 }
                             }
                         }
@@ -666,7 +666,7 @@ namespace ObroVik.Installer
             return "    <Content Include=\"XSLT\\" + file + "\" />";
         }
         /// <summary>
-        /// Returns the WSX-based IIS extension element if WebFolders are declared.
+        /// Returns the WXS-based IIS extension element if WebFolders are declared.
         /// </summary>
         private string GetIISExtensionSupportText()
         {

@@ -17,7 +17,7 @@ namespace ObroVik.Installer {
         /// Converts the setup's UserInterface section into WiX markup. If any dialog frames are
         /// found, it writes the dialogs, custom actions and both UI sequences into Product. If none
         /// are found, it adds LIMITUI and ARPNOMODIFY instead. The FolderDlg/AdminFolderDlg
-        /// adjustment at the end runs in every case, even when xmlContent is null, so wsxContent
+        /// adjustment at the end runs in every case, even when xmlContent is null, so wxsContent
         /// must already hold Wix/Product or Wix/Module.
         /// </summary>
         private void ParseUI() {
@@ -26,7 +26,7 @@ namespace ObroVik.Installer {
                 if (deployableNode != null) {
                     XmlElement uiNode = deployableNode["UserInterface"];
                     if (uiNode != null) {
-                        XmlElement wixNode = this.wsxContent.WxsDocument["Wix"];
+                        XmlElement wixNode = this.wxsContent.WxsDocument["Wix"];
                         XmlElement productNode = wixNode["Product"];
 
                         // Product must carry a Language attribute, or this line throws.
@@ -324,38 +324,38 @@ namespace ObroVik.Installer {
                             // "<UI". That also matches any element whose name starts with UI, such
                             // as UIRef. If nothing matches, neither sequence is written. The
                             // reload makes any earlier element references stale.
-                            string text = this.wsxContent.WxsDocument.OuterXml;
+                            string text = this.wxsContent.WxsDocument.OuterXml;
                             int start = text.IndexOf("<UI");
                             if (start >= 0) {
                                 text = text.Insert(start, installUISequence + adminUISequence);
-                                this.wsxContent.WxsDocument.LoadXml(text);
+                                this.wxsContent.WxsDocument.LoadXml(text);
                             }
 
                         } else {
                             // No dialog frames: the package is limited to the basic UI and Modify
                             // is hidden in Add/Remove Programs. Nothing is added if Product has no
                             // UI child.
-                            XmlElement wixNode2 = this.wsxContent.WxsDocument["Wix"];
+                            XmlElement wixNode2 = this.wxsContent.WxsDocument["Wix"];
                             XmlElement productNode2 = wixNode2["Product"];
                             XmlElement uiNode2 = productNode2["UI"];
                             if (uiNode2 == null) return;
 
-                            XmlElement propertyElem = this.wsxContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
-                            XmlAttribute idAttr = this.wsxContent.WxsDocument.CreateAttribute("Id");
+                            XmlElement propertyElem = this.wxsContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
+                            XmlAttribute idAttr = this.wxsContent.WxsDocument.CreateAttribute("Id");
                             idAttr.Value = "LIMITUI";
                             propertyElem.Attributes.Append(idAttr);
-                            XmlAttribute valueAttr = this.wsxContent.WxsDocument.CreateAttribute("Value");
+                            XmlAttribute valueAttr = this.wxsContent.WxsDocument.CreateAttribute("Value");
                             valueAttr.Value = "1";
                             propertyElem.Attributes.Append(valueAttr);
                             // Both properties go directly before the UI element, in the order
                             // LIMITUI then ARPNOMODIFY.
                             productNode2.InsertBefore(propertyElem, uiNode2);
 
-                            propertyElem = this.wsxContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
-                            idAttr = this.wsxContent.WxsDocument.CreateAttribute("Id");
+                            propertyElem = this.wxsContent.WxsDocument.CreateElement("Property", WixFiles.WixNamespaceUri);
+                            idAttr = this.wxsContent.WxsDocument.CreateAttribute("Id");
                             idAttr.Value = "ARPNOMODIFY";
                             propertyElem.Attributes.Append(idAttr);
-                            valueAttr = this.wsxContent.WxsDocument.CreateAttribute("Value");
+                            valueAttr = this.wxsContent.WxsDocument.CreateAttribute("Value");
                             valueAttr.Value = "1";
                             propertyElem.Attributes.Append(valueAttr);
                             productNode2.InsertBefore(propertyElem, uiNode2);
@@ -367,37 +367,37 @@ namespace ObroVik.Installer {
             #region changes to WiXUI_InstallDir dialog
             // This runs even if nothing above was inserted, and reads Wix/Product (Wix/Module for a
             // merge module) from the reloaded document.
-            XmlElement wsxWixElem = this.wsxContent.WxsDocument["Wix"];
-            XmlElement wsxProductElem = wsxWixElem["Product"] ?? wsxWixElem["Module"];
+            XmlElement wxsWixElem = this.wxsContent.WxsDocument["Wix"];
+            XmlElement wxsProductElem = wxsWixElem["Product"] ?? wxsWixElem["Module"];
 
-            for (int i = 0; i < wsxProductElem.ChildNodes.Count; i++) {
+            for (int i = 0; i < wxsProductElem.ChildNodes.Count; i++) {
                 // The name test is case-insensitive. Nodes without attributes, such as text nodes,
                 // are skipped before GetNamedItem is used.
-                if (wsxProductElem.ChildNodes[i].Name.ToUpper() == "UI" &&
-                    wsxProductElem.ChildNodes[i].Attributes.Count > 0) {
-                    XmlNode idNode = wsxProductElem.ChildNodes[i].Attributes.GetNamedItem("Id");
+                if (wxsProductElem.ChildNodes[i].Name.ToUpper() == "UI" &&
+                    wxsProductElem.ChildNodes[i].Attributes.Count > 0) {
+                    XmlNode idNode = wxsProductElem.ChildNodes[i].Attributes.GetNamedItem("Id");
                     if (idNode != null) {
                         if (idNode.Value.ToLower() == "folderdlg" || idNode.Value.ToLower() == "adminfolderdlg") {
                             XmlNode folderEditControl = null;
                             try {
                                 // A failing XPath query, for example when the wix prefix is not
                                 // bound in WxsNsmgr, is treated the same as no match.
-                                folderEditControl = wsxProductElem.ChildNodes[i].SelectSingleNode("descendant::wix:Control[@Id='FolderEdit']", this.wsxContent.WxsNsmgr);
+                                folderEditControl = wxsProductElem.ChildNodes[i].SelectSingleNode("descendant::wix:Control[@Id='FolderEdit']", this.wxsContent.WxsNsmgr);
                             } catch { folderEditControl = null; }
                             if (folderEditControl != null) {
                                 // Append replaces an existing Disabled attribute with the same
                                 // name, so a control never ends up with two. The attribute is
                                 // created without a namespace.
-                                XmlAttribute disabledAtr = this.wsxContent.WxsDocument.CreateAttribute("Disabled");
+                                XmlAttribute disabledAtr = this.wxsContent.WxsDocument.CreateAttribute("Disabled");
                                 disabledAtr.Value = "yes";
                                 folderEditControl.Attributes.Append(disabledAtr);
                             }
                             XmlNode browseButtonControl = null;
                             try {
-                                browseButtonControl = wsxProductElem.ChildNodes[i].SelectSingleNode("descendant::wix:Control[@Id='BrowseButton']", this.wsxContent.WxsNsmgr);
+                                browseButtonControl = wxsProductElem.ChildNodes[i].SelectSingleNode("descendant::wix:Control[@Id='BrowseButton']", this.wxsContent.WxsNsmgr);
                             } catch { browseButtonControl = null; }
                             if (browseButtonControl != null) {
-                                XmlAttribute disabledAtr = this.wsxContent.WxsDocument.CreateAttribute("Disabled");
+                                XmlAttribute disabledAtr = this.wxsContent.WxsDocument.CreateAttribute("Disabled");
                                 disabledAtr.Value = "yes";
                                 browseButtonControl.Attributes.Append(disabledAtr);
                             }
@@ -412,25 +412,25 @@ namespace ObroVik.Installer {
         /// Appends the base dialog text for the language just before &lt;/Product&gt; and reloads
         /// the document. An empty text or a missing &lt;/Product&gt; leaves the document unchanged.
         /// </summary>
-        private void InsertVsdBasePart(XmlElement wsxProductElem, string language) {
+        private void InsertVsdBasePart(XmlElement wxsProductElem, string language) {
             string text = this.GetVsdBaseDialog(language);
             if (!string.IsNullOrEmpty(text)) {
-                string docText = this.wsxContent.WxsDocument.OuterXml;
+                string docText = this.wxsContent.WxsDocument.OuterXml;
                 int productEnd = docText.IndexOf("</Product>");
                 if (productEnd >= 0) {
                     docText = docText.Insert(productEnd, text);
-                    this.wsxContent.WxsDocument.LoadXml(docText);
+                    this.wxsContent.WxsDocument.LoadXml(docText);
                 }
             }
         }
 
         /// <summary>
         /// Writes a dialog collection's custom actions, binaries, chain properties and dialog
-        /// markup before &lt;/Product&gt;, then reloads the document. The wsxProductElem argument
+        /// markup before &lt;/Product&gt;, then reloads the document. The wxsProductElem argument
         /// is not used, so a stale element is harmless here.
         /// </summary>
-        private void InsertVsdDialogs(XmlElement wsxProductElem, VSDialogs dialogs) {
-            string docText = this.wsxContent.WxsDocument.OuterXml;
+        private void InsertVsdDialogs(XmlElement wxsProductElem, VSDialogs dialogs) {
+            string docText = this.wxsContent.WxsDocument.OuterXml;
             int productEnd = docText.IndexOf("</Product>");
             if (productEnd >= 0) {
                 string vsdContent = string.Empty;
@@ -498,7 +498,7 @@ namespace ObroVik.Installer {
                 // An empty collection leaves the document untouched and skips the reload.
                 if (!string.IsNullOrEmpty(vsdContent)) {
                     docText = docText.Insert(productEnd, vsdContent);
-                    this.wsxContent.WxsDocument.LoadXml(docText);
+                    this.wxsContent.WxsDocument.LoadXml(docText);
                 }
             }
         }
@@ -508,7 +508,7 @@ namespace ObroVik.Installer {
         /// map to Start, Progress and End. Any other name gives an empty type. Sequence "1" goes to
         /// InstallDialogs. Anything else, including a missing Sequence, goes to AdminDialogs.
         /// </summary>
-        private int ParseUIGroup(XmlElement node, string language, XmlElement wsxProductElem) {
+        private int ParseUIGroup(XmlElement node, string language, XmlElement wxsProductElem) {
             int dialogCount = 0;
 
             string dialogType = string.Empty;
@@ -559,7 +559,7 @@ namespace ObroVik.Installer {
         /// Handles a merge-module reference by its SourcePath. Only the two known module names add
         /// content. UseDynamicProperties and IsDependency are parsed but not used.
         /// </summary>
-        private void ParseUISectionModule(XmlElement node, string language, XmlElement wsxProductElem) {
+        private void ParseUISectionModule(XmlElement node, string language, XmlElement wxsProductElem) {
             bool useDynamicProperties = false;
             if (node.HasAttribute("UseDynamicProperties")) {
                 useDynamicProperties = TryConvertToBoolean(node.Attributes["UseDynamicProperties"].Value, useDynamicProperties);
@@ -602,11 +602,11 @@ namespace ObroVik.Installer {
 
                         // Inserting reloads WxsDocument, so any element reference taken before
                         // this point is stale.
-                        string docText = this.wsxContent.WxsDocument.OuterXml;
+                        string docText = this.wxsContent.WxsDocument.OuterXml;
                         int productEnd = docText.IndexOf("</Product>");
                         if (productEnd >= 0) {
                             docText = docText.Insert(productEnd, text);
-                            this.wsxContent.WxsDocument.LoadXml(docText);
+                            this.wxsContent.WxsDocument.LoadXml(docText);
                         }
                     }
                 } else if (SourcePath.ToLower().Contains("vsduserinterface.wim")) {
@@ -622,11 +622,11 @@ namespace ObroVik.Installer {
                         WiXDefBannerBitmap.Save(Path.Combine(resourcesDir, @"WiXDefBannerBitmap.bmp"));
                         text = text.Replace(@"{0}", @"Resources\WiXDefBannerBitmap.bmp");
 
-                        string docText = this.wsxContent.WxsDocument.OuterXml;
+                        string docText = this.wxsContent.WxsDocument.OuterXml;
                         int productEnd = docText.IndexOf("</Product>");
                         if (productEnd >= 0) {
                             docText = docText.Insert(productEnd, text);
-                            this.wsxContent.WxsDocument.LoadXml(docText);
+                            this.wxsContent.WxsDocument.LoadXml(docText);
                         }
                     }
                 }

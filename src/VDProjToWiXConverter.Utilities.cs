@@ -25,11 +25,11 @@ namespace ObroVik.Installer
         /// </summary>
         void SetINSTALLDIRProperty(XmlElement elem)
         {
-            if ((wsxContent != null) && (elem != null))
+            if ((wxsContent != null) && (elem != null))
             {
                 // Searched without a namespace, unlike FindDirectoryByProperty, so only
                 // un-namespaced Property elements are matched.
-                XmlNodeList elemList = wsxContent.WxsDocument.GetElementsByTagName("Property");
+                XmlNodeList elemList = wxsContent.WxsDocument.GetElementsByTagName("Property");
                 if (elemList.Count > 0)
                 {
                     foreach (XmlNode node in elemList)

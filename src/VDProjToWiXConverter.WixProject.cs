@@ -40,7 +40,7 @@ namespace ObroVik.Installer {
         private string CreateWixProject() {
             // Without WiX content nothing is written to disk, and the caller gets an empty string
             // in place of the project path.
-            if (this.wsxContent != null) {
+            if (this.wxsContent != null) {
                 // set variables
                 string wixProjectDirectory = this.WiXProjectDirectory;
                 string projectOutputName = _projectOutputName;
@@ -48,11 +48,11 @@ namespace ObroVik.Installer {
                 // "Setup1.vdproj" gives "Setup1.wixproj".
                 if (string.IsNullOrEmpty(projectOutputName))
                     projectOutputName = Path.GetFileNameWithoutExtension(this._vdProjFilePath);
-                string wsxFullFilename = Path.Combine(wixProjectDirectory, "Product.wxs");
+                string wxsFullFilename = Path.Combine(wixProjectDirectory, "Product.wxs");
                 // This project type produces Module.wxs and, further down, a Module output type.
                 // Every other type produces Product.wxs and a Package.
                 if (this.projectType == "{06A35CCD-C46D-44D5-987B-CF40FF872267}")
-                    wsxFullFilename = Path.Combine(wixProjectDirectory, "Module.wxs");
+                    wxsFullFilename = Path.Combine(wixProjectDirectory, "Module.wxs");
                 string wixProjectFullFilename = Path.Combine(wixProjectDirectory, projectOutputName + ".wixproj");
                 string xslDirectory = Path.Combine(wixProjectDirectory, "XSLT");
                 string xslFullFilenameProjectOutput = Path.Combine(xslDirectory, "XslProjectOutput.xslt");
@@ -64,7 +64,7 @@ namespace ObroVik.Installer {
                 SortedList<string, ReferenceProperties> referenceList = new SortedList<string, ReferenceProperties>();
                 try {
                     // Save WXS file
-                    this.wsxContent.SaveAs(wsxFullFilename);
+                    this.wxsContent.SaveAs(wxsFullFilename);
 
                     if(!Directory.Exists(xslDirectory)) {
                         Directory.CreateDirectory(xslDirectory);
@@ -458,11 +458,11 @@ namespace ObroVik.Installer {
                         referenceList.Remove(refPr.ProjectName);
                         refPr.Dispose();
                     }
-                    // wsxContent is disposed and set to null even when saving fails. A second call
+                    // wxsContent is disposed and set to null even when saving fails. A second call
                     // therefore skips all work and returns an empty string instead of writing the
                     // project again.
-                    this.wsxContent.Dispose();
-                    this.wsxContent = null;
+                    this.wxsContent.Dispose();
+                    this.wxsContent = null;
                 }
                 return wixProjectFullFilename;
             }
